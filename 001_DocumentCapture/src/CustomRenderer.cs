@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace DocumentCapture
+{
+    /// <summary>
+    /// 製品独自のレンダラ
+    /// </summary>
+    public class CustomRenderer : ToolStripProfessionalRenderer
+    {
+    }
+}

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+namespace DocumentCapture
+{
+	internal class DeviceEventManager
+	{
+		private const string DocumentCaptureEvent = "DCEX.";
+		private Dictionary<int, int> eventMappingTable = new Dictionary<int, int>();
+		private List<EventInfo> eventInfoList = new List<EventInfo>();
+		private readonly string deviceDriverName;
+		public int EventCount
+		{
+			get
+			{
+				return this.eventInfoList.Count;
+			}
+		}
+		public IEnumerable<EventInfo> Events
+		{
+			get
+			{
+                foreach (EventInfo current in this.eventInfoList)
+                {
+                    yield return current;
+                }
+			}
+		}
+		public DeviceEventManager(EventIdTable idTable, string driverName, ScannerEventType eventType, int modelId)
+		{
+			if (idTable == null)
+			{
+				throw new ArgumentNullException("idTable");
+			}
+			this.deviceDriverName = driverName;
+			this.LoadEvents(eventType, idTable, modelId);
+			this.LoadEventMapping(driverName);
+		}
+		internal DeviceEventManager()
+		{
+		}
+		/// <summary>
+		/// Calls are dropped from non-DEBUG builds.
+		/// </summary>
+		[Conditional("DEBUG")]
+		internal void TestInitialize(List<EventInfo> eventInfo, Dictionary<int, int> eventProjectMapping)
+		{
+			this.eventMappingTable = eventProjectMapping;
+			this.eventInfoList = eventInfo;
+		}
+		private void LoadEventMapping(string driverName)
+		{
+			IniDocument iniDocument = new IniDocument();
+			iniDocument.Load(SpecialPath.EventMappingFile);
+			foreach (EventInfo current in this.eventInfoList)
+			{
+				string key = current.Id.ToString(CultureInfo.InvariantCulture);
+				int valueAsInt = iniDocument.GetValueAsInt(DocumentCaptureEvent + driverName, key, -1);
+				// A missing key or negative value means no mapping, so GetMappedProjectId returns
+				// DefaultProjectId.
+				if (valueAsInt >= 0)
+				{
+					this.eventMappingTable[current.Id] = valueAsInt;
+				}
+			}
+		}
+		public int GetMappedProjectId(EventInfo ei)
+		{
+			if (this.eventMappingTable.ContainsKey(ei.Id))
+			{
+				return this.eventMappingTable[ei.Id];
+			}
+			return ei.DefaultProjectId;
+		}
+		public bool ContainsEventId(int eventId)
+		{
+			return this.eventInfoList.FindIndex((EventInfo ei) => eventId == ei.Id) >= 0;
+		}
+		public void SetProject(EventInfo ei, ProjectInfo projectInfo)
+		{
+			// Unknown events and unsupported projects are ignored without error.
+			if (!this.ContainsEventId(ei.Id))
+			{
+				return;
+			}
+			if (!ei.IsSupported(projectInfo))
+			{
+				return;
+			}
+			this.eventMappingTable[ei.Id] = projectInfo.Id;
+		}
+		private void LoadEvents(ScannerEventType eventType, EventIdTable table, int modelId)
+		{
+			this.eventInfoList.Clear();
+			int[] array = table.CreateTable();
+			if (array == null)
+			{
+				throw new InvalidDataException();
+			}
+			string[] files = Directory.GetFiles(SpecialPath.EventInfoDir, "*.plg");
+			EventInfo eventInfo = null;
+			string[] array2 = files;
+			for (int i = 0; i < array2.Length; i++)
+			{
+				string filePath = array2[i];
+				EventInfo eventInfo2 = new EventInfo(filePath, modelId);
+				// For the default job event id the lambda ignores n, so its file matches whenever
+				// the table is non-empty, even if the table lacks that id.
+				if (Array.FindIndex<int>(array, (int n) => n == eventInfo2.Id || eventInfo2.Id == table.DefaultJobEventId) >= 0)
+				{
+					if (eventInfo2.Id == table.DefaultJobEventId)
+					{
+						eventInfo = eventInfo2;
+					}
+					else
+					{
+						this.AddEvent(eventInfo2);
+					}
+				}
+			}
+			if (eventType == ScannerEventType.Job)
+			{
+				if (eventInfo == null)
+				{
+					// With no default job file, the first loaded event (in file enumeration order,
+					// before sorting) is the template; this throws if no file matched.
+					eventInfo = this.eventInfoList[0];
+				}
+				// Table ids with no matching .plg file get a clone of the template. The default
+				// job event itself is only listed if the table holds its id.
+				this.BuildJobEventInfo(eventInfo, array);
+			}
+			// Ascending Id order, applied after the clones are added.
+			this.eventInfoList.Sort((EventInfo e0, EventInfo e1) => (e0.Id != e1.Id) ? ((e0.Id < e1.Id) ? -1 : 1) : 0);
+		}
+		private void BuildJobEventInfo(EventInfo templateEvent, int[] eventIdTable)
+		{
+			int[] array = eventIdTable;
+			for (int i = 0; i < array.Length; i++)
+			{
+				int eventId = array[i];
+				if (this.eventInfoList.FindIndex((EventInfo ei) => ei.Id == eventId) < 0)
+				{
+					EventInfo ei = new EventInfo(templateEvent, eventId);
+					this.AddEvent(ei);
+				}
+			}
+		}
+		private void AddEvent(EventInfo ei)
+		{
+			this.eventInfoList.Add(ei);
+		}
+		internal void Save()
+		{
+			string eventMappingFile = SpecialPath.EventMappingFile;
+			// With no events the file is left unwritten.
+			if (this.EventCount == 0)
+			{
+				return;
+			}
+			IniDocument iniDocument = new IniDocument();
+			iniDocument.Load(eventMappingFile);
+			string section = DocumentCaptureEvent + this.deviceDriverName;
+			iniDocument.SetValueAsInt(section, "HasDCU", 1);
+			// Only mapped ids are written; other keys loaded from the file are kept.
+			foreach (int current in this.eventMappingTable.Keys)
+			{
+				iniDocument.SetValueAsInt(section, current.ToString(CultureInfo.InvariantCulture), this.eventMappingTable[current]);
+			}
+			iniDocument.Save(eventMappingFile);
+		}
+	}
+}

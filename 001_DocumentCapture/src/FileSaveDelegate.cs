@@ -1,0 +1,7 @@
+namespace DocumentCapture
+{
+    /// <summary>
+    /// Saves through the encode manager using the given save settings.
+    /// </summary>
+    internal delegate void FileSaveDelegate(FileEncodeManager param, SaveSetting saveSetting);
+}

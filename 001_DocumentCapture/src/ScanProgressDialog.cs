@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.IO;
+using DocumentCaptureCore;
+
+namespace DocumentCapture
+{
+	public partial class ScanProgressDialog : Form
+	{
+		private ProjectManager projectManager;
+		private Timer timer;
+		private volatile bool isStarted;
+
+		// 結果用
+		List<string> resultFiles = new List<string>();
+
+		public ScanProgressDialog()
+		{
+			InitializeComponent();
+			this.Text = Properties.Resources.String_AppName;
+		}
+
+		internal void ScanProc(ProjectManager projectManager)
+		{
+			string pvsFile = Path.GetTempFileName();
+
+			try
+			{
+				ScanSetting pvs = new ScanSetting();
+				pvs.DriverUIVisible = true;
+				pvs.Save(pvsFile);
+
+				ScanResult scanResult;
+				// Parents the driver's UI to the owner if there is one, so it appears above the
+				// calling window.
+				IntPtr hWnd = Owner != null ? Owner.Handle : Handle;
+				var lst = DeviceRunner.DoScan(hWnd, projectManager.Device.DriverInfo.Name, pvsFile, false, false, false, out scanResult);
+				// Brings the dialog back to the front after the driver UI closes.
+				this.Activate();
+
+				this.resultFiles = lst;
+				// Closing here ends ShowDialog in StartStan, which then returns resultFiles.
+				this.DialogResult = System.Windows.Forms.DialogResult.OK;
+				this.Close();
+			}
+			catch (Exception)
+			{
+				try
+				{
+					if (File.Exists(pvsFile))
+					{
+						File.Delete(pvsFile);
+					}
+				}
+				catch
+				{
+
+				}
+
+				// On failure the caller gets an empty list and Cancel.
+				resultFiles = new List<string>();
+				this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+				this.Close();
+			}
+		}
+
+		internal List<string> StartStan(IWin32Window window, ProjectManager projectManager)
+		{
+			this.projectManager = projectManager;
+
+			timer = new Timer();
+			// The scan starts from a timer tick so that the modal dialog is already shown and has
+			// a handle.
+			timer.Interval = 1000;
+			timer.Tick += new EventHandler(timer_Tick);
+			timer.Start();
+
+			ShowDialog(window);
+
+			timer.Stop();
+			timer.Dispose();
+			timer = null;
+
+			return resultFiles;
+		}
+
+		void timer_Tick(object sender, EventArgs e)
+		{
+			// isStarted makes sure only one tick starts a scan, even before the timer is stopped.
+			if (!isStarted && this.IsHandleCreated)
+			{
+				isStarted = true;
+				ScanProc(projectManager);
+				timer.Stop();
+			}
+		}
+	}
+}
