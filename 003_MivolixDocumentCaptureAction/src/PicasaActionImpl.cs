@@ -359,7 +359,7 @@ namespace Mivolix.DocumentCapture.Action
 					{
 						string albumId = jdItem[StringTable.Get(1299739981)].ToString();
 						string strTitle = jdItem[StringTable.Get(1299739985)].ToString();
-						AlbumInfo info = new AlbumInfo(albumId, strTitle);
+						AlbumInfo info = new AlbumInfo(strTitle, albumId);
 						if (info != null)
 						{
 							nlist.Add(info);
@@ -544,6 +544,7 @@ namespace Mivolix.DocumentCapture.Action
 				{
 					// Sends an HTTP response to the browser.
 					var context = http.EndGetContext(result);
+					string code = context.Request.QueryString.Get("code");
 					var response = context.Response;
 					string responseString = "<html><head><meta http-equiv='refresh' content='10;url=http://docscan.example/support/os/android/02_03/auth/index.html'></head><body>Please close HTML page</body></html>";
 
@@ -570,6 +571,12 @@ namespace Mivolix.DocumentCapture.Action
 							http.Stop();
 						}
 						catch { }
+					}
+					AuthenticateEventArgs e = new AuthenticateEventArgs();
+					e.AuthResult = Authenticate(code, redirectURI, code_verifier);
+					if (AuthenticateEvent != null)
+					{
+						AuthenticateEvent(e);
 					}
 				}
 			}), http);

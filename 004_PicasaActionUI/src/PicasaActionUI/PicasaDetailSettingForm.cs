@@ -98,7 +98,7 @@ namespace PicasaActionUI
 
         private PicasaActionImpl CreateAction()
         {
-            PicasaActionImpl action = new PicasaActionImpl();
+            PicasaActionImpl action = picasaSettingControl1.Action;
             return new PicasaActionImpl(action);
             
         }
@@ -123,6 +123,8 @@ namespace PicasaActionUI
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         private void UpdateSettingUI(PicasaActionImpl action)
         {
+            nameText.Text = action.Name;
+            Action = action;
         }
 
         public DialogResult ShowSetting(System.Windows.Forms.IWin32Window parent)

@@ -121,10 +121,10 @@ namespace PicasaActionUI
                   case PicasaActionImpl.AuthenticateResult.Success:
                     UpdateAlbumCombo();
                     break;
-                case PicasaActionImpl.AuthenticateResult.Failed:
+                case PicasaActionImpl.AuthenticateResult.Failure:
                     ShowLoginError();
                     break;
-                case PicasaActionImpl.AuthenticateResult.InsufficientScopeError:
+                case PicasaActionImpl.AuthenticateResult.InsufficientScope:
                     ShowInsufficientScopeError();
                     break;
                 default:

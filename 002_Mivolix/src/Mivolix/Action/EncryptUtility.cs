@@ -7,7 +7,7 @@ using System.IO;
 
 namespace Mivolix.Action
 {
-    class EncryptUtility
+    partial class EncryptUtility
     {
         /// <summary>
         /// Derives the key and IV from one PBKDF2 stream, so the key bytes are taken first and the

@@ -44,6 +44,7 @@ namespace Mivolix.DocumentCapture.Action
             Id = Guid.NewGuid();            
             AlbumId = string.Empty;
             AlbumName = string.Empty;
+            AccessToken = string.Empty;
         }
 
      
@@ -500,7 +501,7 @@ namespace Mivolix.DocumentCapture.Action
 
         /// <summary>
         /// Elements are matched by name, so their order in the file does not matter. The version
-        /// element is entered but nothing is checked against it.
+        /// element is skipped; nothing is checked against it.
         /// </summary>
         public void ReadXml(System.Xml.XmlReader reader)
         {
@@ -509,7 +510,7 @@ namespace Mivolix.DocumentCapture.Action
 
             Dictionary<string, XmlElementFoundEventHandler> table = new Dictionary<string, XmlElementFoundEventHandler>();
             {
-                table.Add(StringTable.aa(2041193464), () => { reader.ReadStartElement(); }); //version
+                table.Add(StringTable.aa(2041193464), () => { reader.Skip(); }); //version
                 table.Add(StringTable.aa(2041193446), () => { Name = reader.ReadElementContentAsString(); });
                 table.Add(StringTable.aa(2041193425), () => { Id = Guid.Parse(reader.ReadElementContentAsString()); });
                 table.Add(StringTable.aa(2041193434), () => { AlbumId = (reader.ReadElementContentAsString()); });
@@ -534,8 +535,8 @@ namespace Mivolix.DocumentCapture.Action
             writer.WriteElementString(StringTable.aa(2041193464), StringTable.aa(2041193358));
             writer.WriteElementString(StringTable.aa(2041193446), Name);
             writer.WriteElementString(StringTable.aa(2041193425), Id.ToString(StringTable.aa(2041192458)));
-            // The token is written encrypted unless it is empty. A null token, or a null for any
-            // other field here, throws or writes nothing, depending on the call.
+            // The token is written encrypted unless it is empty. A null for any other field here
+            // writes an empty element.
             EncryptUtility.WriteEncodeTextToXml(writer, StringTable.aa(2041192504), AccessToken, StringTable.aa(2041195685));
             writer.WriteElementString(StringTable.aa(2041193416), AlbumName);
             writer.WriteElementString(StringTable.aa(2041193434), AlbumId);

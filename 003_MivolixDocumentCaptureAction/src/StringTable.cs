@@ -1,0 +1,14 @@
+using System;
+
+/// <summary>
+/// Stand-in for the plug-in's hidden string table: it holds no strings and returns String.Empty
+/// for every id, so whatever needs one of these strings (addresses, keys, element names, the type
+/// id) stops there. aa(int), which the linked EncryptUtility calls, comes from FacebookAction's file.
+/// </summary>
+internal static partial class StringTable
+{
+    internal static string Get(int id)
+    {
+        return String.Empty;
+    }
+}
