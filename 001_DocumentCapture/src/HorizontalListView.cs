@@ -498,6 +498,7 @@ namespace DocumentCapture
                 item.Tag = itemName;
                 items[i] = item;
             }
+            thumbnailView.Items.Clear();
             thumbnailView.Items.AddRange(items);
 
             LayoutItems();

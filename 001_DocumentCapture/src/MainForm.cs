@@ -791,6 +791,10 @@ namespace DocumentCapture {
             ActionStore store = this.actionDataStore;
 
             using (IActionRunnerUI form = am.CreateRunnerForm()) {
+                // An action with no runner UI, such as the built-in save, is done once saved.
+                if (form == null) {
+                    return true;
+                }
                 if (selectedAction != null) {
                     try {
                         form.SelectedAction = selectedAction;
@@ -1663,7 +1667,7 @@ namespace DocumentCapture {
             //※クリップボード参照は動作が重いので必要な時以外は参照しない。
             IDataObject doo = Clipboard.GetDataObject();
             // The clipboard is read only when the menu opens, because reading it is slow.
-            pasteToolStripMenuItem.Enabled = doo.GetDataPresent(typeof(ImageFileIndices))
+            pasteToolStripMenuItem.Enabled = doo != null && doo.GetDataPresent(typeof(ImageFileIndices))
                 && !this.backgroundWorker1.IsBusy;
 
             if (this.backgroundWorker1.IsBusy) {
@@ -3499,7 +3503,7 @@ namespace DocumentCapture {
                     using (Mivolix.PhotoScan.IO.PngReader reader = new Mivolix.PhotoScan.IO.PngReader()) {
                         try {
                             if (reader.Open(file)) {
-                                PngDbImage image = this.CreateImage(pow, reader);
+                                PngDbImage image = CreateImage(pow, reader);
                                 if (image.Image != null) {
                                     return image;
                                 }

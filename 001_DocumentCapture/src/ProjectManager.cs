@@ -5,6 +5,7 @@ using System.IO;
 using System.Security.Permissions;
 using DocumentCapture;
 using DocumentCapture.IniAccess;
+using Mivolix.Action;
 
 namespace DocumentCapture
 {

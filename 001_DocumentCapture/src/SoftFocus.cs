@@ -44,10 +44,9 @@ namespace DocumentCapture
             // The stride is rounded up to a multiple of four to match GDI+ row alignment; for
             // example a width of 5 gives 15 bytes, rounded up to 16.
             int stride = (reader.Width * 3 + 3) & ~3;
-            // The product is stride times width, not stride times height, so the choice of tile
-            // mode depends only on the width. For example 3000 px gives 9000 * 3000 = 27,000,000,
-            // which is above the threshold of 25,165,824.
-            if (stride * reader.Width > Threashold)
+            // Tile mode is chosen when the whole image, stride times height, exceeds the
+            // threshold. For example 3000x3000 gives 9000 * 3000 = 27,000,000 > 25,165,824.
+            if (stride * reader.Height > Threashold)
             {
                 ProcessInTileMode(reader, writerFactory);
             }

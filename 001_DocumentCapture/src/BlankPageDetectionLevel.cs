@@ -1,0 +1,9 @@
+namespace DocumentCapture
+{
+    internal enum BlankPageDetectionLevel
+    {
+        Low,
+        Medium,
+        High
+    }
+}

@@ -1,0 +1,14 @@
+namespace DocumentCapture
+{
+    /// <summary>Where the scanner takes the paper from.</summary>
+    internal enum DocumentSource
+    {
+        Flatbed,
+        ADF,
+        Auto,
+        DuplexADF,
+        Stitching,
+        SingleCarrierSheet,
+        DoubleCarrierSheet
+    }
+}

@@ -1,0 +1,9 @@
+namespace DocumentCaptureCore
+{
+    /// <summary>
+    /// Receives the progress of a project run.
+    /// </summary>
+    internal interface IProjectProgressCallback
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace DocumentCapture
+{
+    /// <summary>
+    /// Colour mode of a scan.
+    /// </summary>
+    public enum ImageType
+    {
+        BW,
+        Color,
+        Gray,
+        Auto
+    }
+}

@@ -1,0 +1,12 @@
+namespace DocumentCaptureCore
+{
+    /// <summary>
+    /// How a project run ended.
+    /// </summary>
+    internal enum ProjectResultCode
+    {
+        Success,
+        Canceled,
+        Error
+    }
+}

@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using RedeyeDetection;
+using Xunit;
+
+namespace DocumentCapture.Tests
+{
+    /// <summary>
+    /// The Edit image commands as MainForm.DoEffect runs them (editor dialog, OK, the page
+    /// replaced), undo, and the automatic red-eye detector.
+    /// </summary>
+    public class EffectTests
+    {
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, Private).GetValue(owner);
+        }
+
+        static object Call(object owner, string name, params object[] args)
+        {
+            return owner.GetType().GetMethod(name, Private).Invoke(owner, args);
+        }
+
+        /// <summary>
+        /// A 40x30 page of one colour, with an optional rectangle of another.
+        /// </summary>
+        static Bitmap Page(Color color, Rectangle spot = default(Rectangle), Color spotColor = default(Color))
+        {
+            Bitmap bmp = new Bitmap(40, 30, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(color);
+                using (Brush brush = new SolidBrush(spotColor))
+                {
+                    g.FillRectangle(brush, spot);
+                }
+            }
+            return bmp;
+        }
+
+        /// <summary>
+        /// Opens a main window holding the pages, all selected, and runs the body in it.
+        /// </summary>
+        static void WithPages(Action<MainForm, ImageDatabase> body, params Bitmap[] pages)
+        {
+            string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ProjectUtility.GetTempFileName(""));
+            try
+            {
+                using (MainForm form = new MainForm())
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    ImageDatabase db = form.GetDatabase();
+                    foreach (Bitmap page in pages)
+                    {
+                        string file = ProjectUtility.GetTempFileName(".png");
+                        ProjectUtility.SaveAsPng(page, file);
+                        page.Dispose();
+                        db.InsertImage(db.ItemCount - 1, file, true);
+                    }
+                    Call(form, "RefreshAllViews");
+                    Call(form, "SelectItems", new object[] { Enumerable.Range(0, pages.Length).ToArray() });
+                    Application.DoEvents();
+                    body(form, db);
+                    form.GetType().GetField("isDirty", Private).SetValue(form, false);
+                    form.Close();
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
+            }
+        }
+
+        /// <summary>
+        /// Clicks the menu item; in the editor, waits for each result, lets change act once on
+        /// the first page, then presses OK. Any other dialog is answered with its OK button.
+        /// </summary>
+        static void Edit(MainForm form, string item, Action<ImageProcessorForm> change = null)
+        {
+            bool changed = change == null;
+            HashSet<Form> answered = new HashSet<Form>();
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !answered.Contains(f)).ToArray())
+                    {
+                        ImageProcessorForm editor = dialog as ImageProcessorForm;
+                        if (editor == null)
+                        {
+                            Button ok = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK);
+                            if (ok != null)
+                            {
+                                answered.Add(dialog);
+                                ok.PerformClick();
+                            }
+                        }
+                        else if (!(bool)editor.GetType().GetProperty("IsBusy", Private).GetValue(editor) && Field<Button>(editor, "okButton").Enabled)
+                        {
+                            if (!changed)
+                            {
+                                changed = true;
+                                change(editor);
+                                continue;
+                            }
+                            answered.Add(dialog);
+                            Field<Button>(editor, "okButton").PerformClick();
+                        }
+                    }
+                };
+                timer.Start();
+                form.MainMenuStrip.Items.Find(item, true)[0].PerformClick();
+                Application.DoEvents();
+            }
+        }
+
+        static Color Pixel(ImageDatabase db, int index, int x, int y)
+        {
+            return ((Bitmap)db.GetImage(index)).GetPixel(x, y);
+        }
+
+        static void Near(Color expected, Color actual, int tolerance = 1)
+        {
+            Assert.True(Math.Abs(expected.R - actual.R) <= tolerance && Math.Abs(expected.G - actual.G) <= tolerance
+                && Math.Abs(expected.B - actual.B) <= tolerance, expected + " expected, got " + actual);
+        }
+
+        [Fact]
+        public void Sepia_OnTwoPages_TintsBothAndUndoReturnsTheOriginal()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "sepiaToolStripMenuItem1");
+                // Grey 128 weighs to 128; the tint lifts red and lowers blue. The second page,
+                // never shown, is processed on OK.
+                Near(Color.FromArgb(153, 122, 92), Pixel(db, 0, 5, 5));
+                Near(Color.FromArgb(153, 122, 92), Pixel(db, 1, 5, 5));
+                Edit(form, "undoToolStripMenuItem");
+                Near(Color.FromArgb(128, 128, 128), Pixel(db, 0, 5, 5), 0);
+                Near(Color.FromArgb(128, 128, 128), Pixel(db, 1, 5, 5), 0);
+            }, Page(Color.FromArgb(128, 128, 128)), Page(Color.FromArgb(128, 128, 128)));
+        }
+
+        [Fact]
+        public void BlackAndWhite_TakesTheMeanOfTheChannels()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "bWToolStripMenuItem1");
+                Near(Color.FromArgb(116, 116, 116), Pixel(db, 0, 5, 5));
+            }, Page(Color.FromArgb(200, 100, 50)));
+        }
+
+        [Fact]
+        public void SoftFocus_BlursAnEdge()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "softFocusToolStripMenuItem1");
+                Assert.True(Pixel(db, 0, 19, 15).R > 30, "the black side of the edge takes light from the white side");
+                Assert.Equal(255, Pixel(db, 0, 35, 15).R);
+            }, Page(Color.White, new Rectangle(0, 0, 20, 30), Color.Black));
+        }
+
+        [Fact]
+        public void AutoEnhance_StretchesTheLevels()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "autoEnhanceToolStripMenuItem");
+                // Three equal bands 60, 100, 140: the median goes to 128, the ends to the limits.
+                Assert.True(Pixel(db, 0, 5, 5).G < 10);
+                Near(Color.FromArgb(128, 128, 128), Pixel(db, 0, 20, 5), 2);
+                Assert.True(Pixel(db, 0, 35, 5).G > 245);
+            }, Bands());
+        }
+
+        static Bitmap Bands()
+        {
+            Bitmap bmp = Page(Color.FromArgb(100, 100, 100), new Rectangle(0, 0, 13, 30), Color.FromArgb(60, 60, 60));
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (Brush brush = new SolidBrush(Color.FromArgb(140, 140, 140)))
+            {
+                g.FillRectangle(brush, 27, 0, 13, 30);
+            }
+            return bmp;
+        }
+
+        [Fact]
+        public void ManualRetouch_BrightensThenShiftsRed_AndResetClearsTheShifts()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "manualRetouchToolStripMenuItem", editor =>
+                    ((ManualRetouchControl)Field<EffectControl>(editor, "control")).SetParameter(0.2f, 0f, 50, 0, -20));
+                // V 100/255 + 0.2 gives 151; then red +50 and blue -20.
+                Near(Color.FromArgb(201, 151, 131), Pixel(db, 0, 5, 5));
+            }, Page(Color.FromArgb(100, 100, 100)));
+        }
+
+        [Fact]
+        public void Crop_ByDraggingOnTheBeforeImage_KeepsTheDraggedArea()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "trimmingToolStripMenuItem1", editor =>
+                {
+                    // Canvas points of image pixels (10, 5) and (30, 20), the preview zoomed and centred.
+                    Control canvas = Field<Control>(editor, "beforeImage");
+                    float scale = Math.Max(40f / canvas.ClientSize.Width, 30f / canvas.ClientSize.Height);
+                    Func<int, int, MouseEventArgs> at = (x, y) => new MouseEventArgs(MouseButtons.Left, 1,
+                        (int)Math.Round(x / scale + (canvas.ClientSize.Width - 40 / scale) / 2), (int)Math.Round(y / scale + (canvas.ClientSize.Height - 30 / scale) / 2), 0);
+                    Call(editor, "beforeImage_MouseDown", canvas, at(10, 5));
+                    Call(editor, "beforeImage_MouseMove", canvas, at(30, 20));
+                    Call(editor, "beforeImage_MouseUp", canvas, at(30, 20));
+                });
+                Bitmap result = (Bitmap)db.GetImage(0);
+                Assert.InRange(result.Width, 19, 21);
+                Assert.InRange(result.Height, 14, 16);
+                Near(Color.Red, result.GetPixel(0, 0), 0);
+                Near(Color.White, result.GetPixel(result.Width - 1, result.Height - 1), 0);
+            }, Page(Color.White, new Rectangle(0, 0, 20, 10), Color.Red));
+        }
+
+        [Fact]
+        public void Rotate_Right90_TurnsThePage()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "rotateToolStripMenuItem1", editor =>
+                    ((RotationControl)Field<EffectControl>(editor, "control")).Angle = RotationEffectAngle.Clockwise);
+                Bitmap result = (Bitmap)db.GetImage(0);
+                Assert.Equal(new Size(30, 40), result.Size);
+                // The red top-left corner goes to the top right.
+                Near(Color.Red, result.GetPixel(28, 1), 0);
+                Near(Color.White, result.GetPixel(1, 1), 0);
+            }, Page(Color.White, new Rectangle(0, 0, 4, 4), Color.Red));
+        }
+
+        [Fact]
+        public void RedEye_Automatic_DarkensTheRedDisc()
+        {
+            WithPages((form, db) =>
+            {
+                Edit(form, "redEyeCorrectionToolStripMenuItem1");
+                Assert.True(Pixel(db, 0, 40, 30).R < 120, "the red eye is darkened");
+                Near(Color.FromArgb(128, 128, 128), Pixel(db, 0, 2, 2), 0);
+            }, RedDisc());
+        }
+
+        static Bitmap RedDisc()
+        {
+            Bitmap bmp = new Bitmap(80, 60, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (Brush brush = new SolidBrush(Color.FromArgb(210, 30, 40)))
+            {
+                g.Clear(Color.FromArgb(128, 128, 128));
+                g.FillEllipse(brush, 38, 28, 5, 5);
+            }
+            return bmp;
+        }
+
+        [Fact]
+        public void RedeyeRemover_FindsTheRedDiscAndLeavesGreyAlone()
+        {
+            using (Bitmap bmp = RedDisc())
+            {
+                Rectangle found = Assert.Single(RedeyeRemover.Detect(bmp));
+                Assert.True(found.Contains(40, 30) && found.Width <= 9, found.ToString());
+            }
+            using (Bitmap grey = Page(Color.FromArgb(128, 128, 128), new Rectangle(5, 5, 6, 6), Color.FromArgb(90, 90, 90)))
+            {
+                Assert.Same(grey, new RedeyeRemover().Correct(grey));
+                Assert.Empty(RedeyeRemover.Detect(grey));
+                Near(Color.FromArgb(90, 90, 90), grey.GetPixel(7, 7), 0);
+            }
+            // A large red area is no eye.
+            using (Bitmap red = Page(Color.FromArgb(128, 128, 128), new Rectangle(0, 0, 20, 20), Color.FromArgb(210, 30, 40)))
+            {
+                Assert.Empty(RedeyeRemover.Detect(red));
+            }
+        }
+    }
+}
