@@ -15,11 +15,7 @@ namespace DocumentCapture
             Assembly assembly = typeof(VersionDialog).Assembly;
             string product = GetAttribute<AssemblyProductAttribute>(assembly, a => a.Product);
             string company = GetAttribute<AssemblyCompanyAttribute>(assembly, a => a.Company);
-            string version = GetAttribute<AssemblyInformationalVersionAttribute>(assembly, a => a.InformationalVersion);
-            if (string.IsNullOrEmpty(version))
-            {
-                version = assembly.GetName().Version.ToString();
-            }
+            string version = assembly.GetName().Version.ToString(3);
 
             Label nameLabel = new Label();
             nameLabel.Name = "nameLabel";

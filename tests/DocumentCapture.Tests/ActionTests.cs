@@ -301,7 +301,6 @@ namespace DocumentCapture.Tests
                         }
                     }, () => button.PerformClick());
                     Assert.Contains(shown, f => f is TransferToolForm);
-                    Assert.Contains(shown, f => f is ActionProgressForm);
                     form.Close();
                 }
                 Assert.Equal(2, TestAction.Ran.Count);

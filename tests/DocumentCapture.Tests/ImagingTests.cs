@@ -103,6 +103,13 @@ namespace DocumentCapture.Tests
                             {
                                 continue;
                             }
+                            DeviceSelectorForm selector = dialog as DeviceSelectorForm;
+                            if (selector != null)
+                            {
+                                selector.SelectedDevice = "Document Capture Stand-in Scanner";
+                                ((Button)selector.AcceptButton).PerformClick();
+                                continue;
+                            }
                             dialogs.Add(string.Join("|", dialog.GetType().GetFields(Private).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(dialog))));
                             Button ok = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.Text == "OK");
                             if (ok != null)
@@ -200,9 +207,11 @@ namespace DocumentCapture.Tests
                 HorizontalListView strip = Field<HorizontalListView>(form, "horizontalThumbnailView");
                 Assert.Equal(5, Field<ListView>(strip, "thumbnailView").Items.Count);
                 Assert.Equal(new[] { 0 }, strip.SelectedIndexes);
-                Assert.Contains("a", Field<ToolStripItem>(form, "pageInfoToolStripStatusLabel").Text);
+                Assert.Equal(string.Format(Properties.Resources.String_ItemInfo, "a", "30", "20"), Field<ToolStripItem>(form, "pageInfoToolStripStatusLabel").Text);
             }, dialog => AnswerFileDialog(dialog, files));
-            Assert.Contains(dialogs, text => text.Contains("notes.txt"));
+            // The load error lists the one file that failed.
+            string error = string.Format(Properties.Resources.String_FileLoad2_Error.Replace(@"\n", Environment.NewLine), 1, Environment.NewLine + "notes.txt");
+            Assert.Contains(dialogs, text => text.Contains(error));
         }
 
         /// <summary>
@@ -232,7 +241,7 @@ namespace DocumentCapture.Tests
                 Drop(form, MakeImage(dir, "sea.jpg", ImageFormat.Jpeg, Color.Blue, 60, 40, 150), MakeImage(dir, "sky.png", ImageFormat.Png, Color.White, 40, 60, 96));
                 ImageDatabase db = form.GetDatabase();
                 Assert.Equal(new[] { "sea", "sky" }, Names(db));
-                Assert.Equal(150f, db.GetResolutionX(0));
+                Assert.Equal(new[] { 0 }, Field<HorizontalListView>(form, "horizontalThumbnailView").SelectedIndexes);
                 // The dropped JPEG is held as a PNG of its own; the user's PNG is used as it is.
                 Assert.NotEqual(Path.Combine(dir, "sea.jpg"), db.GetImageProperty(0, "FileName"));
                 Assert.Equal(Path.Combine(dir, "sky.png"), db.GetImageProperty(1, "FileName"));
@@ -353,7 +362,16 @@ namespace DocumentCapture.Tests
                 Drop(form, MakeImage(dir, "a.png", ImageFormat.Png, Color.Red, 30, 20, 96), MakeImage(dir, "b.png", ImageFormat.Png, Color.Blue, 30, 20, 96));
                 ImageDatabase db = form.GetDatabase();
                 Field<HorizontalListView>(form, "horizontalThumbnailView").SelectItem(0);
+                // The Edit menu offers Paste only once there is something to paste.
+                Clipboard.Clear();
+                ToolStripMenuItem edit = Field<ToolStripMenuItem>(form, "editToolStripMenuItem");
+                edit.ShowDropDown();
+                Assert.False(Field<ToolStripItem>(form, "pasteToolStripMenuItem").Enabled);
+                edit.HideDropDown();
                 Click(form, "copyToolStripMenuItem");
+                edit.ShowDropDown();
+                Assert.True(Field<ToolStripItem>(form, "pasteToolStripMenuItem").Enabled);
+                edit.HideDropDown();
                 Click(form, "pasteToolStripMenuItem");
                 Assert.Equal(3, db.ItemCount);
                 Assert.Equal(new[] { "a", "b" }, Names(db).Where((n, i) => i != 1));

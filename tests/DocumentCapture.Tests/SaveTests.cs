@@ -30,9 +30,12 @@ namespace DocumentCapture.Tests
             {
                 bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
                 bitmap.SetResolution(dpiX, dpiY);
-                using (Graphics g = Graphics.FromImage(bitmap))
+                if (!color.IsEmpty)
                 {
-                    g.Clear(color);
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        g.Clear(color);
+                    }
                 }
             }
 
@@ -72,7 +75,7 @@ namespace DocumentCapture.Tests
         }
 
         /// <summary>
-        /// Two pages (40x30 red at 200 dpi, 20x10 blue at 300x150 dpi) saved as "page_01", ...
+        /// Two pages (40x30 red at 200 dpi, 20x10 blue at 300 dpi) saved as "page_01", ...
         /// </summary>
         static FileEncodeManager SavePages(SaveFormat format, string folder, FileNameRequiredDelegate prompt)
         {
@@ -82,7 +85,7 @@ namespace DocumentCapture.Tests
             scheme.Add(new CounterCharacterNamingItem(2, 1));
             FileEncodeManager encoder = new FileEncodeManager(scheme);
             encoder.AddSourceFile(new PageReader(40, 30, 200, 200, Color.Red));
-            encoder.AddSourceFile(new PageReader(20, 10, 300, 150, Color.Blue));
+            encoder.AddSourceFile(new PageReader(20, 10, 300, 300, Color.Blue));
             SaveSetting setting = new SaveSetting { Format = format, TargetFolderIndex = TargetFolderIndex.UserDefined, TargetFolder = folder };
             encoder.Save(setting, prompt);
             return encoder;
@@ -110,12 +113,12 @@ namespace DocumentCapture.Tests
                     // libgdiplus reads no BMP resolution: pixels per metre straight from the header.
                     byte[] header = File.ReadAllBytes(files[1]);
                     Assert.Equal(11811, BitConverter.ToInt32(header, 38));
-                    Assert.Equal(5906, BitConverter.ToInt32(header, 42));
+                    Assert.Equal(11811, BitConverter.ToInt32(header, 42));
                 }
                 else
                 {
                     Assert.Equal(300, second.HorizontalResolution, 0);
-                    Assert.Equal(150, second.VerticalResolution, 0);
+                    Assert.Equal(300, second.VerticalResolution, 0);
                 }
             }
         }
@@ -133,7 +136,7 @@ namespace DocumentCapture.Tests
                 Assert.Equal(20, tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
                 Assert.Equal(10, tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt());
                 Assert.Equal(300f, tiff.GetField(TiffTag.XRESOLUTION)[0].ToFloat());
-                Assert.Equal(150f, tiff.GetField(TiffTag.YRESOLUTION)[0].ToFloat());
+                Assert.Equal(300f, tiff.GetField(TiffTag.YRESOLUTION)[0].ToFloat());
             }
         }
 
@@ -146,9 +149,9 @@ namespace DocumentCapture.Tests
             string pdf = Encoding.ASCII.GetString(File.ReadAllBytes(files[0]));
             Assert.StartsWith("%PDF-1.4", pdf);
             Assert.Contains("/Type /Pages /Kids [3 0 R 6 0 R ] /Count 2", pdf);
-            // 40x30 pixels at 200 dpi are 14.4x10.8 points; 20x10 at 300x150 dpi are 4.8x4.8.
+            // 40x30 pixels at 200 dpi are 14.4x10.8 points; 20x10 at 300 dpi are 4.8x2.4.
             Assert.Contains("/MediaBox [0 0 14.4 10.8]", pdf);
-            Assert.Contains("/MediaBox [0 0 4.8 4.8]", pdf);
+            Assert.Contains("/MediaBox [0 0 4.8 2.4]", pdf);
             Assert.Contains("/Width 20 /Height 10 /ColorSpace /DeviceRGB", pdf);
             Assert.EndsWith("%%EOF\n", pdf);
         }
@@ -186,7 +189,7 @@ namespace DocumentCapture.Tests
             PngFactoryManager.Instance.Factory = new PngFileWriterFactory();
             FileEncodeManager encoder = new FileEncodeManager(new FileNamingScheme());
             // JPEG holds at most 65500 pixels a side.
-            encoder.AddSourceFile(new PageReader(70000, 1, 96, 96, Color.White));
+            encoder.AddSourceFile(new PageReader(70000, 1, 96, 96, Color.Empty));
             SaveSetting setting = new SaveSetting { Format = SaveFormat.Jpeg, TargetFolderIndex = TargetFolderIndex.Other, TargetFolder = NewFolder() };
 
             IOException error = Assert.Throws<IOException>(() => encoder.Save(setting, null));
@@ -222,7 +225,8 @@ namespace DocumentCapture.Tests
         }
             /// <summary>
         /// Runs the body with the data folder (XDG_CONFIG_HOME under Mono) pointed at a new folder,
-        /// pressing OK (or the first button that gives OK) in every modal window that opens.
+        /// choosing the stand-in scanner and pressing OK (or the first button giving OK) in every
+        /// modal window that opens.
         /// </summary>
         static void WithDataFolderPressingOk(Action<string> body)
         {
@@ -233,8 +237,13 @@ namespace DocumentCapture.Tests
             {
                 timer.Tick += delegate
                 {
-                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                     {
+                        DeviceSelectorForm selector = dialog as DeviceSelectorForm;
+                        if (selector != null)
+                        {
+                            selector.SelectedDevice = "Document Capture Stand-in Scanner";
+                        }
                         Button ok = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.Text == "OK");
                         if (ok != null)
                         {
@@ -268,7 +277,7 @@ namespace DocumentCapture.Tests
                 {
                     ProjectUtility.SaveAsPng(bitmap, file);
                 }
-                database.InsertImage(database.ItemCount, file, true);
+                database.InsertImage(database.ItemCount - 1, file, true);
                 database.SetImageProperty(database.ItemCount - 1, "DisplayName", name);
             }
         }

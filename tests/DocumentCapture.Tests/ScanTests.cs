@@ -188,25 +188,27 @@ namespace DocumentCapture.Tests
                     Click(form, "startScanToolStripMenuItem");
                     WaitForLoad(form);
                     Assert.Equal(4, form.GetDatabase().ItemCount);
-                    form.Close();
                 }
             });
         }
 
         [Fact]
-        public void Scan_WithEmptyFeeder_AddsNothing()
+        public void Scan_WithEmptyFeeder_AddsNothingAndKeepsThePages()
         {
             WithFolders(feeder =>
             {
                 UseStandInScanner();
+                Feed(feeder, "a.png", 100);
                 using (MainForm form = new MainForm())
                 {
                     form.Show();
                     Application.DoEvents();
                     Click(form, "scanToolStripButton");
                     WaitForLoad(form);
-                    Assert.Equal(0, form.GetDatabase().ItemCount);
-                    form.Close();
+                    File.Delete(Path.Combine(feeder, "a.png"));
+                    Click(form, "scanToolStripButton");
+                    WaitForLoad(form);
+                    Assert.Equal(1, form.GetDatabase().ItemCount);
                 }
             });
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using DocumentCapture;
 using Xunit;
@@ -33,14 +34,48 @@ namespace DocumentCapture.Tests
             }
         }
 
-        static T Find<T>(Form form, string name) where T : Control
+        /// <summary>
+        /// Creates and shows the main window as Program does, choosing the first scanner whenever
+        /// the device selector shows; gives the number of selectors answered.
+        /// </summary>
+        static MainForm Start(out int selectorsShown)
+        {
+            int shown = 0;
+            MainForm form;
+            // As in a new process, the scanners are enumerated again into the current data folder.
+            typeof(DeviceManager).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form dialog in Application.OpenForms)
+                    {
+                        if (dialog is DeviceSelectorForm && dialog.Visible)
+                        {
+                            shown++;
+                            Find<ListBox>(dialog, "deviceListBox").SelectedIndex = 0;
+                            Find<Button>(dialog, "okButton").PerformClick();
+                            break;
+                        }
+                    }
+                };
+                timer.Start();
+                form = new MainForm();
+            }
+            form.Show();
+            Application.DoEvents();
+            selectorsShown = shown;
+            return form;
+        }
+
+        static T Find<T>(Control form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];
         }
 
-        static ToolStripItem FindItem(Form form, string strip, string name)
+        static void Click(MainForm form, string item)
         {
-            return Find<ToolStrip>(form, strip).Items.Find(name, true)[0];
+            ((ToolStripItem)typeof(MainForm).GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
         }
 
         [Fact]
@@ -48,10 +83,10 @@ namespace DocumentCapture.Tests
         {
             WithEmptyDataFolder(dataDir =>
             {
-                using (MainForm form = new MainForm())
+                int selectors;
+                using (MainForm form = Start(out selectors))
                 {
-                    form.Show();
-                    Application.DoEvents();
+                    Assert.Equal(1, selectors);
                     Assert.True(Find<ToolStrip>(form, "menuStrip1").Visible);
                     Assert.True(Find<ToolStrip>(form, "scanToolStrip").Visible);
                     Assert.True(Find<ToolStrip>(form, "editToolStrip").Visible);
@@ -68,21 +103,19 @@ namespace DocumentCapture.Tests
         {
             WithEmptyDataFolder(dataDir =>
             {
-                using (MainForm form = new MainForm())
+                int selectors;
+                using (MainForm form = Start(out selectors))
                 {
-                    form.Show();
-                    Application.DoEvents();
                     form.Size = new System.Drawing.Size(720, 530);
-                    FindItem(form, "menuStrip1", "showImageToolbarToolStripMenuItem").PerformClick();
-                    FindItem(form, "thumbnailToolStrip", "thumbnailModeButton").PerformClick();
+                    Click(form, "showImageToolbarToolStripMenuItem");
+                    Click(form, "thumbnailModeButton");
                     AppGlobalSettings.Instance.ActionOptions["type"] = new ActionOption { LastSelectedId = "preset", Visible = false, OrderHint = 3 };
                     form.Close();
                 }
 
-                using (MainForm form = new MainForm())
+                using (MainForm form = Start(out selectors))
                 {
-                    form.Show();
-                    Application.DoEvents();
+                    Assert.Equal(0, selectors);
                     Assert.Equal(720, form.Width);
                     Assert.Equal(530, form.Height);
                     Assert.False(Find<ToolStrip>(form, "editToolStrip").Visible);
