@@ -27,7 +27,7 @@ namespace DocumentCapture
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(360, 176);
-            AddLabel(Properties.Resources.FileName_Label, 12, 15);
+            AddLabel(Properties.Resources.FileName_Label, 12, 15, 110);
             nameText.SetBounds(130, 12, 218, 22);
             nameText.Text = "img";
             dateCheck.Text = "Date";
@@ -42,7 +42,7 @@ namespace DocumentCapture
             digitsUpDown.Minimum = 1;
             digitsUpDown.Maximum = 9;
             digitsUpDown.Value = 3;
-            AddLabel("Start", 190, 75);
+            AddLabel("Start", 190, 75, 48);
             startUpDown.SetBounds(240, 72, 108, 22);
             startUpDown.Maximum = 999999999;
             startUpDown.Value = 1;
@@ -119,11 +119,11 @@ namespace DocumentCapture
             }
         }
 
-        void AddLabel(string text, int x, int y)
+        void AddLabel(string text, int x, int y, int width)
         {
             Label label = new Label();
             label.Text = text;
-            label.SetBounds(x, y, 110, 20);
+            label.SetBounds(x, y, width, 20);
             Controls.Add(label);
         }
 

@@ -1807,8 +1807,7 @@ namespace DocumentCapture {
             this.lockViewUpdate = true;
             // Taken before the sort, so the next selection is the first index in the view's
             // selection order, not necessarily the lowest. After removal it points at the item
-            // that moved into that slot. SelectItem ignores -1 only, so this index can be past the
-            // new end.
+            // that moved into that slot, or at the new last item when the end was deleted.
             int nextIndex = deletedItems[0];
             Guid[] itemIdList = new Guid[deletedItems.Count];
             //昇順に並び変えて最後尾から削除していく
@@ -1833,7 +1832,7 @@ namespace DocumentCapture {
             this.lockViewUpdate = false;
             this.UpdateAutoScrollSize();
             this.mainPanel.Invalidate();
-            this.SelectItem(nextIndex);
+            this.SelectItem(Math.Min(nextIndex, this.imageDatabase.ItemCount - 1));
             thumbnailView1.Invalidate();
             UpdateToolBar();
             UpdateImageEditorUI();

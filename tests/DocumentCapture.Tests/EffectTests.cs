@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -29,11 +30,11 @@ namespace DocumentCapture.Tests
         }
 
         /// <summary>
-        /// A 40x30 page of one colour, with an optional rectangle of another.
+        /// A page (40x30 unless given) of one colour, with an optional rectangle of another.
         /// </summary>
-        static Bitmap Page(Color color, Rectangle spot = default(Rectangle), Color spotColor = default(Color))
+        static Bitmap Page(Color color, Rectangle spot = default(Rectangle), Color spotColor = default(Color), int width = 40)
         {
-            Bitmap bmp = new Bitmap(40, 30, PixelFormat.Format24bppRgb);
+            Bitmap bmp = new Bitmap(width, 30, PixelFormat.Format24bppRgb);
             using (Graphics g = Graphics.FromImage(bmp))
             {
                 g.Clear(color);
@@ -46,81 +47,110 @@ namespace DocumentCapture.Tests
         }
 
         /// <summary>
-        /// Opens a main window holding the pages, all selected, and runs the body in it.
+        /// The editor's change for the first page (null once done), and the dialogs answered.
         /// </summary>
-        static void WithPages(Action<MainForm, ImageDatabase> body, params Bitmap[] pages)
+        Action<ImageProcessorForm> change;
+        readonly HashSet<Form> answered = new HashSet<Form>();
+
+        /// <summary>
+        /// Opens a main window holding the pages, all selected, and runs the body in it, every
+        /// modal window answered by Answer.
+        /// </summary>
+        void WithPages(Action<MainForm, ImageDatabase> body, params Bitmap[] pages)
         {
             string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ProjectUtility.GetTempFileName(""));
-            try
+            // Not in the program's temp folder, which every new main window empties.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "effecttest-" + Guid.NewGuid().ToString("N")));
+            // The scanners are listed once a process, into the data folder of that time.
+            typeof(DeviceManager).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            using (Timer timer = new Timer { Interval = 100 })
             {
-                using (MainForm form = new MainForm())
+                timer.Tick += delegate { Answer(); };
+                timer.Start();
+                try
                 {
-                    form.Show();
-                    Application.DoEvents();
-                    ImageDatabase db = form.GetDatabase();
-                    foreach (Bitmap page in pages)
+                    using (MainForm form = new MainForm())
                     {
-                        string file = ProjectUtility.GetTempFileName(".png");
-                        ProjectUtility.SaveAsPng(page, file);
-                        page.Dispose();
-                        db.InsertImage(db.ItemCount - 1, file, true);
+                        form.Show();
+                        Application.DoEvents();
+                        ImageDatabase db = form.GetDatabase();
+                        foreach (Bitmap page in pages)
+                        {
+                            string file = ProjectUtility.GetTempFileName(".png");
+                            ProjectUtility.SaveAsPng(page, file);
+                            page.Dispose();
+                            db.InsertImage(db.ItemCount - 1, file, true);
+                        }
+                        Call(form, "RefreshAllViews");
+                        Call(form, "SelectItems", new object[] { Enumerable.Range(0, pages.Length).ToArray() });
+                        Application.DoEvents();
+                        body(form, db);
+                        form.GetType().GetField("isDirty", Private).SetValue(form, false);
+                        form.Close();
                     }
-                    Call(form, "RefreshAllViews");
-                    Call(form, "SelectItems", new object[] { Enumerable.Range(0, pages.Length).ToArray() });
-                    Application.DoEvents();
-                    body(form, db);
-                    form.GetType().GetField("isDirty", Private).SetValue(form, false);
-                    form.Close();
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
+                }
             }
         }
 
         /// <summary>
-        /// Clicks the menu item; in the editor, waits for each result, lets change act once on
-        /// the first page, then presses OK. Any other dialog is answered with its OK button.
+        /// In the editor, waits for each result, applies change once, then presses OK. Any other
+        /// window is answered with its OK button, or closed when OK is disabled.
         /// </summary>
-        static void Edit(MainForm form, string item, Action<ImageProcessorForm> change = null)
+        void Answer()
         {
-            bool changed = change == null;
-            HashSet<Form> answered = new HashSet<Form>();
-            using (Timer timer = new Timer { Interval = 100 })
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !answered.Contains(f)).ToArray())
             {
-                timer.Tick += delegate
+                ImageProcessorForm editor = dialog as ImageProcessorForm;
+                Button ok = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.Text == "OK");
+                if (dialog is DeviceSelectorForm)
                 {
-                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !answered.Contains(f)).ToArray())
+                    answered.Add(dialog);
+                    ((DeviceSelectorForm)dialog).SelectedDevice = "Document Capture Stand-in Scanner";
+                    ((Button)dialog.AcceptButton).PerformClick();
+                }
+                else if (editor == null)
+                {
+                    answered.Add(dialog);
+                    if (ok != null && ok.Enabled)
                     {
-                        ImageProcessorForm editor = dialog as ImageProcessorForm;
-                        if (editor == null)
-                        {
-                            Button ok = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK);
-                            if (ok != null)
-                            {
-                                answered.Add(dialog);
-                                ok.PerformClick();
-                            }
-                        }
-                        else if (!(bool)editor.GetType().GetProperty("IsBusy", Private).GetValue(editor) && Field<Button>(editor, "okButton").Enabled)
-                        {
-                            if (!changed)
-                            {
-                                changed = true;
-                                change(editor);
-                                continue;
-                            }
-                            answered.Add(dialog);
-                            Field<Button>(editor, "okButton").PerformClick();
-                        }
+                        ok.PerformClick();
                     }
-                };
-                timer.Start();
-                form.MainMenuStrip.Items.Find(item, true)[0].PerformClick();
-                Application.DoEvents();
+                    else
+                    {
+                        dialog.Close();
+                    }
+                }
+                else if (!(bool)editor.GetType().GetProperty("IsBusy", Private).GetValue(editor) && ok.Enabled)
+                {
+                    if (change != null)
+                    {
+                        Action<ImageProcessorForm> todo = change;
+                        change = null;
+                        todo(editor);
+                        continue;
+                    }
+                    answered.Add(dialog);
+                    ok.PerformClick();
+                }
             }
+        }
+
+        /// <summary>
+        /// Clicks the command of the Edit image menu or the edit tool button, change acting in the editor on the first page.
+        /// </summary>
+        void Edit(MainForm form, string item, Action<ImageProcessorForm> change = null)
+        {
+            this.change = change;
+            // The menu is opened first, as its opening enables the commands for the selection.
+            ToolStripItem command = Field<ToolStripItem>(form, item);
+            ((ToolStripDropDownItem)command.OwnerItem).ShowDropDown();
+            command.PerformClick();
+            ((ToolStripDropDownItem)command.OwnerItem).HideDropDown();
+            Application.DoEvents();
         }
 
         static Color Pixel(ImageDatabase db, int index, int x, int y)
@@ -161,14 +191,16 @@ namespace DocumentCapture.Tests
         }
 
         [Fact]
-        public void SoftFocus_BlursAnEdge()
+        public void SoftFocus_BlursAnEdge_AlsoOnTheSeamOfTiles()
         {
             WithPages((form, db) =>
             {
                 Edit(form, "softFocusToolStripMenuItem1");
-                Assert.True(Pixel(db, 0, 19, 15).R > 30, "the black side of the edge takes light from the white side");
-                Assert.Equal(255, Pixel(db, 0, 35, 15).R);
-            }, Page(Color.White, new Rectangle(0, 0, 20, 30), Color.Black));
+                // Blurred tile by tile (1024 wide), the black side would stay black.
+                Assert.True(Pixel(db, 0, 1023, 15).R > 30, "the black side of the edge takes light from the white side");
+                Assert.Equal(255, Pixel(db, 0, 2000, 15).R);
+                Assert.Equal(0, Pixel(db, 0, 500, 15).R);
+            }, Page(Color.White, new Rectangle(0, 0, 1024, 30), Color.Black, 3000));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using BitMiracle.LibTiff.Classic;
@@ -225,25 +226,21 @@ namespace DocumentCapture.Tests
         }
             /// <summary>
         /// Runs the body with the data folder (XDG_CONFIG_HOME under Mono) pointed at a new folder,
-        /// choosing the stand-in scanner and pressing OK (or the first button giving OK) in every
-        /// modal window that opens.
+        /// with the stand-in scanner, pressing OK (or the first button giving OK) in every modal
+        /// window that opens.
         /// </summary>
         static void WithDataFolderPressingOk(Action<string> body)
         {
             string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             string root = NewFolder();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root);
+            ScanTests.UseStandInScanner();
             using (Timer timer = new Timer { Interval = 200 })
             {
                 timer.Tick += delegate
                 {
                     foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                     {
-                        DeviceSelectorForm selector = dialog as DeviceSelectorForm;
-                        if (selector != null)
-                        {
-                            selector.SelectedDevice = "Document Capture Stand-in Scanner";
-                        }
                         Button ok = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.Text == "OK");
                         if (ok != null)
                         {
@@ -259,6 +256,7 @@ namespace DocumentCapture.Tests
                 finally
                 {
                     Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
+                    AppGlobalSettings.LoadFromXmlFile();
                 }
             }
         }
@@ -273,9 +271,14 @@ namespace DocumentCapture.Tests
             {
                 string file = ProjectUtility.GetTempFileName(".png");
                 using (PageReader page = new PageReader(30, 20, 150, 150, Color.Green))
-                using (Bitmap bitmap = page.CreateBitmap())
+                using (IImageWriter writer = new PngFileWriterFactory().CreateFileWriter(file, 30, 20, page.PixelFormat, 150, 150, page.Palette))
                 {
-                    ProjectUtility.SaveAsPng(bitmap, file);
+                    byte[] line = new byte[30 * 3];
+                    for (int y = 0; y < 20; y++)
+                    {
+                        page.ReadLine(line);
+                        writer.WriteLine(line);
+                    }
                 }
                 database.InsertImage(database.ItemCount - 1, file, true);
                 database.SetImageProperty(database.ItemCount - 1, "DisplayName", name);
@@ -284,7 +287,7 @@ namespace DocumentCapture.Tests
 
         static ToolStripItem MenuItem(MainForm form, string name)
         {
-            return ((MenuStrip)form.Controls.Find("menuStrip1", true)[0]).Items.Find(name, true)[0];
+            return (ToolStripItem)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         [Fact]
