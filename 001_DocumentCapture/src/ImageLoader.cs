@@ -68,7 +68,8 @@ namespace DocumentCapture
                     {
                         string page = pages[0];
                         bool temporary = converted || param.IsTemporary;
-                        string name = this.nameProvider.Create(baseName);
+                        // Scanned pages are named by the default naming scheme, files by their own name.
+                        string name = param.IsTemporary ? this.nameProvider.CreateNew(null) : this.nameProvider.Create(baseName);
                         int index;
                         if (replaced < replaceItems.Count)
                         {

@@ -779,7 +779,23 @@ namespace DocumentCapture
 
 			public Bitmap CreateBitmap()
 			{
-				return readerImpl.CreateBitmap();
+				Bitmap bmp = readerImpl.CreateBitmap();
+				// Like ReadLine, hands back no indexed bitmap: the effects lock its rows as 24bpp
+				// for writing, which an indexed bitmap refuses.
+				if ((bmp.PixelFormat & PixelFormat.Indexed) == 0)
+				{
+					return bmp;
+				}
+				using (bmp)
+				{
+					Bitmap bmp24 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format24bppRgb);
+					bmp24.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
+					using (Graphics g = Graphics.FromImage(bmp24))
+					{
+						g.DrawImage(bmp, 0, 0, bmp.Width, bmp.Height);
+					}
+					return bmp24;
+				}
 			}
 
 			public void Dispose()

@@ -289,15 +289,28 @@ namespace DocumentCapture.Tests
             }, RedDisc());
         }
 
+        /// <summary>
+        /// A grey 80x60 page with a red disc 5 across at (40, 30), with a palette as many
+        /// photos stored as PNG have.
+        /// </summary>
         static Bitmap RedDisc()
         {
-            Bitmap bmp = new Bitmap(80, 60, PixelFormat.Format24bppRgb);
-            using (Graphics g = Graphics.FromImage(bmp))
-            using (Brush brush = new SolidBrush(Color.FromArgb(210, 30, 40)))
+            Bitmap bmp = new Bitmap(80, 60, PixelFormat.Format8bppIndexed);
+            ColorPalette palette = bmp.Palette;
+            palette.Entries[0] = Color.FromArgb(128, 128, 128);
+            palette.Entries[1] = Color.FromArgb(210, 30, 40);
+            bmp.Palette = palette;
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, 80, 60), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+            byte[] pixels = new byte[data.Stride * 60];
+            for (int y = 0; y < 60; y++)
             {
-                g.Clear(Color.FromArgb(128, 128, 128));
-                g.FillEllipse(brush, 38, 28, 5, 5);
+                for (int x = 0; x < 80; x++)
+                {
+                    pixels[y * data.Stride + x] = (byte)((x - 40) * (x - 40) + (y - 30) * (y - 30) <= 6 ? 1 : 0);
+                }
             }
+            System.Runtime.InteropServices.Marshal.Copy(pixels, 0, data.Scan0, pixels.Length);
+            bmp.UnlockBits(data);
             return bmp;
         }
 

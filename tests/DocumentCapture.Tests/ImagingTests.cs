@@ -91,6 +91,8 @@ namespace DocumentCapture.Tests
             string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             string root = NewFolder();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root);
+            // The scanners are listed once a process; list them again in the new data folder.
+            typeof(DeviceManager).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             try
             {
                 using (Timer timer = new Timer { Interval = 150 })

@@ -229,7 +229,7 @@ namespace DocumentCapture.Tests
         /// with the stand-in scanner, pressing OK (or the first button giving OK) in every modal
         /// window that opens.
         /// </summary>
-        static void WithDataFolderPressingOk(Action<string> body)
+        static void WithDataFolderPressingOk(Action<string> body, Action<Form> prepare = null)
         {
             string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             string root = NewFolder();
@@ -241,6 +241,10 @@ namespace DocumentCapture.Tests
                 {
                     foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                     {
+                        if (prepare != null)
+                        {
+                            prepare(dialog);
+                        }
                         Button ok = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.Text == "OK");
                         if (ok != null)
                         {
@@ -337,6 +341,61 @@ namespace DocumentCapture.Tests
                     form.Close();
                 }
             });
+        }
+            [Fact]
+        public void DefaultScheme_SetInOptions_IsKeptAcrossStartsAndNamesScannedPages()
+        {
+            string feeder = NewFolder();
+            string oldFeeder = Environment.GetEnvironmentVariable(DeviceRunner.FeederVariable);
+            Environment.SetEnvironmentVariable(DeviceRunner.FeederVariable, feeder);
+            FileNamingScheme trip = new FileNamingScheme();
+            trip.Add(new FixedStringCharacterNamingItem("trip", false));
+            trip.Add(new CounterCharacterNamingItem(2, 1));
+            try
+            {
+                WithDataFolderPressingOk(dataDir =>
+                {
+                    using (MainForm form = new MainForm())
+                    {
+                        form.Show();
+                        MenuItem(form, "applicationOptionToolStripMenuItem").PerformClick();
+                        form.Close();
+                    }
+                    Assert.True(File.Exists(Path.Combine(dataDir, "defaultNameSetting.ini")));
+                    using (MainForm form = new MainForm())
+                    {
+                        form.Show();
+                        for (int i = 0; i < 2; i++)
+                        {
+                            using (Bitmap page = new Bitmap(20, 10))
+                            {
+                                page.Save(Path.Combine(feeder, "p" + i + ".png"), ImageFormat.Png);
+                            }
+                        }
+                        MenuItem(form, "scanToolStripButton").PerformClick();
+                        ImageDatabase database = form.GetDatabase();
+                        for (DateTime end = DateTime.Now.AddSeconds(20); database.ItemCount < 2 && DateTime.Now < end; )
+                        {
+                            Application.DoEvents();
+                        }
+                        Application.DoEvents();
+                        Assert.Equal("trip_01", database.GetImageProperty(0, "DisplayName"));
+                        Assert.Equal("trip_02", database.GetImageProperty(1, "DisplayName"));
+                        typeof(MainForm).GetField("isDirty", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, false);
+                        form.Close();
+                    }
+                }, dialog =>
+                {
+                    if (dialog is FileNameOptionDialogForm)
+                    {
+                        ((FileNameOptionDialogForm)dialog).NameScheme = trip;
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(DeviceRunner.FeederVariable, oldFeeder);
+            }
         }
     }
 }

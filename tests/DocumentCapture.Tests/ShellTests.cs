@@ -73,9 +73,9 @@ namespace DocumentCapture.Tests
             return (T)form.Controls.Find(name, true)[0];
         }
 
-        static void Click(MainForm form, string item)
+        static ToolStripItem Item(MainForm form, string name)
         {
-            ((ToolStripItem)typeof(MainForm).GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+            return (ToolStripItem)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         [Fact]
@@ -107,8 +107,8 @@ namespace DocumentCapture.Tests
                 using (MainForm form = Start(out selectors))
                 {
                     form.Size = new System.Drawing.Size(720, 530);
-                    Click(form, "showImageToolbarToolStripMenuItem");
-                    Click(form, "thumbnailModeButton");
+                    Item(form, "showImageToolbarToolStripMenuItem").PerformClick();
+                    Item(form, "thumbnailModeButton").PerformClick();
                     AppGlobalSettings.Instance.ActionOptions["type"] = new ActionOption { LastSelectedId = "preset", Visible = false, OrderHint = 3 };
                     form.Close();
                 }
@@ -118,8 +118,8 @@ namespace DocumentCapture.Tests
                     Assert.Equal(0, selectors);
                     Assert.Equal(720, form.Width);
                     Assert.Equal(530, form.Height);
-                    Assert.False(Find<ToolStrip>(form, "editToolStrip").Visible);
-                    Assert.True(Find<ToolStrip>(form, "scanToolStrip").Visible);
+                    Assert.False(((ToolStripMenuItem)Item(form, "showImageToolbarToolStripMenuItem")).Checked);
+                    Assert.True(((ToolStripMenuItem)Item(form, "showScanToolStripMenuItem")).Checked);
                     Assert.True(Find<Control>(form, "thumbnailView1").Visible);
                     ActionOption option = AppGlobalSettings.Instance.ActionOptions["type"];
                     Assert.Equal("preset", option.LastSelectedId);
