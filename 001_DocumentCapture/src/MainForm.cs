@@ -2332,7 +2332,7 @@ namespace DocumentCapture {
                 DataObject doo = new DataObject();
                 doo.SetData(data);
                 if (this.GetSelectedItems().Count > 0) {
-                    doo.SetImage(this.imageDatabase.GetImage(this.GetSelectedItems()[0]));
+                    doo.SetImage(new Bitmap(this.imageDatabase.GetImage(this.GetSelectedItems()[0])));
                 }
                 Clipboard.SetDataObject(doo);
             }

@@ -228,7 +228,7 @@ namespace DocumentCapture.Tests
         }
 
         [Fact]
-        public void ManualRetouch_BrightensThenShiftsRed_AndResetClearsTheShifts()
+        public void ManualRetouch_BrightensAndShiftsTheChannels()
         {
             WithPages((form, db) =>
             {

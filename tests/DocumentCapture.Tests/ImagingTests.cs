@@ -219,6 +219,8 @@ namespace DocumentCapture.Tests
         /// <summary>
         /// Picks the files in a file dialog as a user types them into its name box.
         /// </summary>
+        static int fileDialogTicks;
+
         static bool AnswerFileDialog(Form dialog, string[] files)
         {
             // Mono's file dialog window holds its dialog in "owner"; the name box and the Open
@@ -228,6 +230,12 @@ namespace DocumentCapture.Tests
             if (open == null)
             {
                 return false;
+            }
+            // Mono's dialog draws thumbnails of the folder on a thread of its own and can deadlock
+            // when closed while that runs, so the answer waits a few ticks.
+            if (++fileDialogTicks % 8 != 0)
+            {
+                return true;
             }
             Field<ComboBox>(open, "fileNameComboBox").Text = string.Join(" ", files.Select(f => "\"" + f + "\""));
             Field<Button>(open, "openSaveButton").PerformClick();
@@ -375,6 +383,9 @@ namespace DocumentCapture.Tests
                 Assert.True(Field<ToolStripItem>(form, "pasteToolStripMenuItem").Enabled);
                 edit.HideDropDown();
                 Click(form, "pasteToolStripMenuItem");
+                // The page on the clipboard is a copy, so it outlives the cache the paste purged.
+                edit.ShowDropDown();
+                edit.HideDropDown();
                 Assert.Equal(3, db.ItemCount);
                 Assert.Equal(new[] { "a", "b" }, Names(db).Where((n, i) => i != 1));
                 Assert.NotEqual("a", Names(db)[1]);
