@@ -279,7 +279,7 @@ namespace DocumentCapture.Tests
                 Field<HorizontalListView>(form, "horizontalThumbnailView").SelectItem(1);
                 Click(form, "pageFitToolStripButton");
                 Assert.Equal(Color.Blue.ToArgb(), CentreOfPreview(form).ToArgb());
-                Assert.False(panel.AutoScroll);
+                Assert.True(panel.AutoScrollMinSize.Width <= panel.ClientSize.Width && panel.AutoScrollMinSize.Height <= panel.ClientSize.Height, "the page fits");
 
                 Click(form, "actualSizeZoomToolStripMenuItem");
                 for (int i = 0; i < 4; i++)
