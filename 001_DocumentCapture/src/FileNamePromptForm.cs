@@ -21,7 +21,7 @@ namespace DocumentCapture
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(360, 100);
             Label message = new Label();
-            message.Text = Properties.Resources.Message_SameNameExist.Replace(@"\r\n", "\n");
+            message.Text = Properties.Resources.Message_SameNameExist;
             message.SetBounds(12, 12, 336, 40);
             Controls.Add(message);
             AddButton("New name", FileNameCreationMode.New, 12);

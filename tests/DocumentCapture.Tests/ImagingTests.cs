@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BitMiracle.LibTiff.Classic;
 using Mivolix.PhotoScan.IO;
@@ -44,6 +43,16 @@ namespace DocumentCapture.Tests
             return file;
         }
 
+        static string Png(string dir, string name, Color color, int width = 30, int height = 20)
+        {
+            return MakeImage(dir, name + ".png", ImageFormat.Png, color, width, height, 96);
+        }
+
+        static HorizontalListView Strip(MainForm form)
+        {
+            return Field<HorizontalListView>(form, "horizontalThumbnailView");
+        }
+
         /// <summary>
         /// A red 40x30 page and a blue 20x50 page at 200 dpi.
         /// </summary>
@@ -52,26 +61,19 @@ namespace DocumentCapture.Tests
             string file = Path.Combine(dir, "two.tif");
             using (Tiff tiff = Tiff.Open(file, "w"))
             {
-                foreach (var page in new[] { new { W = 40, H = 30, C = Color.Red }, new { W = 20, H = 50, C = Color.Blue } })
+                foreach (Tuple<int, int, Color> page in new[] { Tuple.Create(40, 30, Color.Red), Tuple.Create(20, 50, Color.Blue) })
                 {
-                    tiff.SetField(TiffTag.IMAGEWIDTH, page.W);
-                    tiff.SetField(TiffTag.IMAGELENGTH, page.H);
+                    tiff.SetField(TiffTag.IMAGEWIDTH, page.Item1);
+                    tiff.SetField(TiffTag.IMAGELENGTH, page.Item2);
                     tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
                     tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
                     tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
-                    tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
                     tiff.SetField(TiffTag.XRESOLUTION, 200.0);
                     tiff.SetField(TiffTag.YRESOLUTION, 200.0);
                     tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
-                    tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
-                    byte[] row = new byte[page.W * 3];
-                    for (int x = 0; x < page.W; x++)
-                    {
-                        row[x * 3] = page.C.R;
-                        row[x * 3 + 1] = page.C.G;
-                        row[x * 3 + 2] = page.C.B;
-                    }
-                    for (int y = 0; y < page.H; y++)
+                    byte[] rgb = { page.Item3.R, page.Item3.G, page.Item3.B };
+                    byte[] row = Enumerable.Range(0, page.Item1 * 3).Select(i => rgb[i % 3]).ToArray();
+                    for (int y = 0; y < page.Item2; y++)
                     {
                         tiff.WriteScanline(row, y);
                     }
@@ -85,7 +87,7 @@ namespace DocumentCapture.Tests
         /// Runs the body with a new data folder (XDG_CONFIG_HOME), answering every modal window
         /// with its callback (by default: OK, or close) and keeping the text of each.
         /// </summary>
-        static List<string> WithMainForm(Action<MainForm, string> body, Func<Form, bool> answer = null)
+        static List<string> WithMainForm(Action<MainForm> body, Func<Form, bool> answer = null)
         {
             List<string> dialogs = new List<string>();
             string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -129,7 +131,7 @@ namespace DocumentCapture.Tests
                     {
                         form.Show();
                         Application.DoEvents();
-                        body(form, root);
+                        body(form);
                         form.Close();
                     }
                 }
@@ -197,16 +199,16 @@ namespace DocumentCapture.Tests
             string[] files =
             {
                 MakeImage(dir, "a.jpg", ImageFormat.Jpeg, Color.Red, 30, 20, 300), MakeImage(dir, "b.bmp", ImageFormat.Bmp, Color.Green, 30, 20, 96),
-                MakeTwoPageTiff(dir), MakeImage(dir, "c.png", ImageFormat.Png, Color.Blue, 30, 20, 96), Path.Combine(dir, "notes.txt")
+                MakeTwoPageTiff(dir), Png(dir, "c", Color.Blue), Path.Combine(dir, "notes.txt")
             };
             File.WriteAllText(files[4], "not an image");
-            List<string> dialogs = WithMainForm((form, root) =>
+            List<string> dialogs = WithMainForm(form =>
             {
                 Click(form, "openToolStripMenuItem");
                 WaitForLoad(form);
                 ImageDatabase db = form.GetDatabase();
                 Assert.Equal(new[] { "a", "b", "two", "two_001", "c" }, Names(db));
-                HorizontalListView strip = Field<HorizontalListView>(form, "horizontalThumbnailView");
+                HorizontalListView strip = Strip(form);
                 Assert.Equal(5, Field<ListView>(strip, "thumbnailView").Items.Count);
                 Assert.Equal(new[] { 0 }, strip.SelectedIndexes);
                 Assert.Equal(string.Format(Properties.Resources.String_ItemInfo, "a", "30", "20"), Field<ToolStripItem>(form, "pageInfoToolStripStatusLabel").Text);
@@ -216,15 +218,14 @@ namespace DocumentCapture.Tests
             Assert.Contains(dialogs, text => text.Contains(error));
         }
 
+        static int fileDialogTicks;
+
         /// <summary>
         /// Picks the files in a file dialog as a user types them into its name box.
         /// </summary>
-        static int fileDialogTicks;
-
         static bool AnswerFileDialog(Form dialog, string[] files)
         {
-            // Mono's file dialog window holds its dialog in "owner"; the name box and the Open
-            // button are fields of the dialog.
+            // Mono's file dialog window holds the dialog, whose fields are the name box and Open.
             FieldInfo owner = dialog.GetType().GetField("owner", Private);
             OpenFileDialog open = owner == null ? null : owner.GetValue(dialog) as OpenFileDialog;
             if (open == null)
@@ -246,12 +247,12 @@ namespace DocumentCapture.Tests
         public void Drop_ImageFiles_LoadsThemAndShowsTheFirst()
         {
             string dir = NewFolder();
-            WithMainForm((form, root) =>
+            WithMainForm(form =>
             {
-                Drop(form, MakeImage(dir, "sea.jpg", ImageFormat.Jpeg, Color.Blue, 60, 40, 150), MakeImage(dir, "sky.png", ImageFormat.Png, Color.White, 40, 60, 96));
+                Drop(form, MakeImage(dir, "sea.jpg", ImageFormat.Jpeg, Color.Blue, 60, 40, 150), Png(dir, "sky", Color.White, 40, 60));
                 ImageDatabase db = form.GetDatabase();
                 Assert.Equal(new[] { "sea", "sky" }, Names(db));
-                Assert.Equal(new[] { 0 }, Field<HorizontalListView>(form, "horizontalThumbnailView").SelectedIndexes);
+                Assert.Equal(new[] { 0 }, Strip(form).SelectedIndexes);
                 // The dropped JPEG is held as a PNG of its own; the user's PNG is used as it is.
                 Assert.NotEqual(Path.Combine(dir, "sea.jpg"), db.GetImageProperty(0, "FileName"));
                 Assert.Equal(Path.Combine(dir, "sky.png"), db.GetImageProperty(1, "FileName"));
@@ -272,11 +273,11 @@ namespace DocumentCapture.Tests
         public void View_FitAndZoom_ShowTheSelectedPageAtTheChosenSize()
         {
             string dir = NewFolder();
-            WithMainForm((form, root) =>
+            WithMainForm(form =>
             {
-                Drop(form, MakeImage(dir, "red.png", ImageFormat.Png, Color.Red, 300, 200, 96), MakeImage(dir, "blue.png", ImageFormat.Png, Color.Blue, 300, 200, 96));
+                Drop(form, Png(dir, "red", Color.Red, 300, 200), Png(dir, "blue", Color.Blue, 300, 200));
                 Panel panel = Field<Panel>(form, "mainPanel");
-                Field<HorizontalListView>(form, "horizontalThumbnailView").SelectItem(1);
+                Strip(form).SelectItem(1);
                 Click(form, "pageFitToolStripButton");
                 Assert.Equal(Color.Blue.ToArgb(), CentreOfPreview(form).ToArgb());
                 Assert.True(panel.AutoScrollMinSize.Width <= panel.ClientSize.Width && panel.AutoScrollMinSize.Height <= panel.ClientSize.Height, "the page fits");
@@ -304,9 +305,9 @@ namespace DocumentCapture.Tests
         {
             string dir = NewFolder();
             Size shown = Size.Empty;
-            WithMainForm((form, root) =>
+            WithMainForm(form =>
             {
-                Drop(form, MakeImage(dir, "one.png", ImageFormat.Png, Color.Red, 30, 20, 96), MakeImage(dir, "two.png", ImageFormat.Png, Color.Blue, 50, 40, 96));
+                Drop(form, Png(dir, "one", Color.Red), Png(dir, "two", Color.Blue, 50, 40));
                 Click(form, "thumbnailModeButton");
                 ThumbnailView grid = Field<ThumbnailView>(form, "thumbnailView1");
                 ListView list = Field<ListView>(grid, "thumbnailListView");
@@ -318,7 +319,7 @@ namespace DocumentCapture.Tests
                 Call(Field<ToolStrip>(grid, "thumbnailToolStrip").Items["thumbnailModeButton"], "OnClick", EventArgs.Empty);
                 Application.DoEvents();
                 Assert.False(grid.Visible);
-                Assert.Equal(2, Field<ListView>(Field<HorizontalListView>(form, "horizontalThumbnailView"), "thumbnailView").Items.Count);
+                Assert.Equal(2, Field<ListView>(Strip(form), "thumbnailView").Items.Count);
             }, dialog =>
             {
                 ZoomViewForm zoom = dialog as ZoomViewForm;
@@ -337,13 +338,13 @@ namespace DocumentCapture.Tests
         public void Reorder_ByDraggingInTheStripAndTheGrid_MovesThePagesBeforeTheTarget()
         {
             string dir = NewFolder();
-            WithMainForm((form, root) =>
+            WithMainForm(form =>
             {
-                Drop(form, new[] { "a", "b", "c" }.Select(n => MakeImage(dir, n + ".png", ImageFormat.Png, Color.Gray, 30, 20, 96)).ToArray());
+                Drop(form, new[] { "a", "b", "c" }.Select(n => Png(dir, n, Color.Gray)).ToArray());
                 ImageDatabase db = form.GetDatabase();
-                HorizontalListView strip = Field<HorizontalListView>(form, "horizontalThumbnailView");
+                HorizontalListView strip = Strip(form);
                 ListView stripList = Field<ListView>(strip, "thumbnailView");
-                Point target = stripList.PointToScreen(Center(stripList.Items[0].Bounds));
+                Point target = stripList.PointToScreen(stripList.Items[0].Bounds.Location + new Size(5, 5));
                 Call(strip, "thumbnailView_DragDrop", stripList, new DragEventArgs(new DataObject(new[] { 2 }), 0, target.X, target.Y, DragDropEffects.Move, DragDropEffects.Move));
                 Assert.Equal(new[] { "c", "a", "b" }, Names(db));
 
@@ -352,26 +353,21 @@ namespace DocumentCapture.Tests
                 Click(form, "thumbnailModeButton");
                 ThumbnailView grid = Field<ThumbnailView>(form, "thumbnailView1");
                 ListView gridList = Field<ListView>(grid, "thumbnailListView");
-                target = gridList.PointToScreen(Center(gridList.Items[2].Bounds));
+                target = gridList.PointToScreen(gridList.Items[2].Bounds.Location + new Size(5, 5));
                 Call(grid, "thumbnailListView_DragDrop", gridList, new DragEventArgs(new DataObject(new[] { 0 }), 0, target.X, target.Y, DragDropEffects.Move, DragDropEffects.Move));
                 Assert.Equal(new[] { "a", "c", "b" }, Names(db));
             });
-        }
-
-        static Point Center(Rectangle r)
-        {
-            return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
         }
 
         [Fact]
         public void CopyAndPaste_InsertsACopyAfterTheSelectionWithANewName()
         {
             string dir = NewFolder();
-            WithMainForm((form, root) =>
+            WithMainForm(form =>
             {
-                Drop(form, MakeImage(dir, "a.png", ImageFormat.Png, Color.Red, 30, 20, 96), MakeImage(dir, "b.png", ImageFormat.Png, Color.Blue, 30, 20, 96));
+                Drop(form, Png(dir, "a", Color.Red), Png(dir, "b", Color.Blue));
                 ImageDatabase db = form.GetDatabase();
-                Field<HorizontalListView>(form, "horizontalThumbnailView").SelectItem(0);
+                Strip(form).SelectItem(0);
                 // The Edit menu offers Paste only once there is something to paste.
                 Clipboard.Clear();
                 ToolStripMenuItem edit = Field<ToolStripMenuItem>(form, "editToolStripMenuItem");
@@ -391,7 +387,7 @@ namespace DocumentCapture.Tests
                 Assert.NotEqual("a", Names(db)[1]);
                 Assert.Contains("a", Names(db)[1]);
                 Assert.Equal(Color.Red.ToArgb(), ((Bitmap)db.GetImage(1)).GetPixel(5, 5).ToArgb());
-                Assert.Equal(3, Field<ListView>(Field<HorizontalListView>(form, "horizontalThumbnailView"), "thumbnailView").Items.Count);
+                Assert.Equal(3, Field<ListView>(Strip(form), "thumbnailView").Items.Count);
             });
         }
 
@@ -399,12 +395,12 @@ namespace DocumentCapture.Tests
         public void Delete_FromMenuToolbarAndContextMenu_RemovesTheSelectedPagesAfterConfirmation()
         {
             string dir = NewFolder();
-            WithMainForm((form, root) =>
+            WithMainForm(form =>
             {
                 Drop(form, new[] { "a", "b", "c", "d" }.Select(n => MakeImage(dir, n + ".jpg", ImageFormat.Jpeg, Color.Gray, 30, 20, 96)).ToArray());
                 ImageDatabase db = form.GetDatabase();
                 string owned = (string)db.GetImageProperty(0, "FileName");
-                HorizontalListView strip = Field<HorizontalListView>(form, "horizontalThumbnailView");
+                HorizontalListView strip = Strip(form);
                 strip.SelectItem(0);
                 Click(form, "deleteToolStripMenuItem");
                 Assert.Equal(new[] { "b", "c", "d" }, Names(db));
@@ -423,11 +419,11 @@ namespace DocumentCapture.Tests
         public void Rename_InPlace_SetsTheNameAndRefusesANameInUseOrInvalidCharacters()
         {
             string dir = NewFolder();
-            List<string> dialogs = WithMainForm((form, root) =>
+            List<string> dialogs = WithMainForm(form =>
             {
-                Drop(form, MakeImage(dir, "a.png", ImageFormat.Png, Color.Red, 30, 20, 96), MakeImage(dir, "b.png", ImageFormat.Png, Color.Blue, 30, 20, 96));
+                Drop(form, Png(dir, "a", Color.Red), Png(dir, "b", Color.Blue));
                 ImageDatabase db = form.GetDatabase();
-                HorizontalListView strip = Field<HorizontalListView>(form, "horizontalThumbnailView");
+                HorizontalListView strip = Strip(form);
                 ListView stripList = Field<ListView>(strip, "thumbnailView");
                 Call(strip, "thumbnailView_AfterLabelEdit", stripList, new LabelEditEventArgs(0, "beach"));
                 Call(strip, "thumbnailView_AfterLabelEdit", stripList, new LabelEditEventArgs(1, "beach"));
@@ -502,7 +498,7 @@ namespace DocumentCapture.Tests
         public void Database_InsertMoveRemove_PlaceItemsAtTheAnchorAndDeleteOnlyTheFilesItOwns()
         {
             string dir = NewFolder();
-            string user = MakeImage(dir, "user.png", ImageFormat.Png, Color.Red, 10, 10, 96);
+            string user = Png(dir, "user", Color.Red, 10, 10);
             string[] temp = Enumerable.Range(0, 3).Select(i => MakeImage(dir, "t" + i + ".png", ImageFormat.Png, Color.Blue, 10, 10, 96)).ToArray();
             ImageDatabase db = NewDatabase();
             db.InsertImage(-1, user, false);
