@@ -34,9 +34,9 @@ namespace DocumentCapture
 
         /// <summary>
         /// Pngファイルを出力するストリーム
-        /// ストリームに書き込むデータはBottomUpで、１ライン分
-        /// 書き込むデータはフォーマットがFormat16bppRgb565,Format24bppRgbの場合
-        /// RGBの順番となり
+        /// ストリームに書き込むデータはTopDownで、１ライン分
+        /// 書き込むデータはフォーマットがFormat24bppRgbの場合
+        /// B,G,Rの順番となり
         /// フォーマットがFormat1bppIndexed,Format8bppIndexedの場合は
         /// インデックスのデータになります。
         /// ０バイト目から指定したパレットで使用する配色のインデックスを指定し、

@@ -2,7 +2,9 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
+using Mivolix.PhotoScan.IO;
 
 namespace DocumentCapture
 {
@@ -66,9 +68,31 @@ namespace DocumentCapture
             return DefaultDateFormat;
         }
 
+        /// <summary>
+        /// Saves the bitmap as PNG (24bpp, or 32bpp with alpha) keeping its resolution, which
+        /// System.Drawing under Mono does not write.
+        /// </summary>
         public static void SaveAsPng(Bitmap bmp, string fileName)
         {
-            bmp.Save(fileName, ImageFormat.Png);
+            PixelFormat format = Image.IsAlphaPixelFormat(bmp.PixelFormat) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
+            BitmapData bits = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, format);
+            try
+            {
+                using (PngWriter writer = new PngWriter())
+                {
+                    writer.OpenStream(fileName, bmp.Width, bmp.Height, (int)Math.Round(bmp.HorizontalResolution), format, null);
+                    byte[] line = new byte[Math.Abs(bits.Stride)];
+                    for (int y = 0; y < bmp.Height; y++)
+                    {
+                        Marshal.Copy(new IntPtr(bits.Scan0.ToInt64() + (long)y * bits.Stride), line, 0, line.Length);
+                        writer.WriteLine(line);
+                    }
+                }
+            }
+            finally
+            {
+                bmp.UnlockBits(bits);
+            }
         }
     }
 }

@@ -289,6 +289,21 @@ namespace DocumentCapture.Tests
             }, RedDisc());
         }
 
+        [Fact]
+        public void Effects_KeepThePageResolution()
+        {
+            Bitmap page = Page(Color.FromArgb(128, 128, 128));
+            page.SetResolution(200, 200);
+            WithPages((form, db) =>
+            {
+                Edit(form, "sepiaToolStripMenuItem1");
+                Assert.Equal(200f, db.GetResolutionX(0));
+                // Red-eye works on a bitmap, which the editor stores through ProjectUtility.SaveAsPng.
+                Edit(form, "redEyeCorrectionToolStripMenuItem1");
+                Assert.Equal(200f, db.GetResolutionX(0));
+            }, page);
+        }
+
         /// <summary>
         /// A grey 80x60 page with a red disc 5 across at (40, 30), with a palette as many
         /// photos stored as PNG have.

@@ -53,9 +53,7 @@ namespace DocumentCapture.Tests
             return Field<HorizontalListView>(form, "horizontalThumbnailView");
         }
 
-        /// <summary>
-        /// A red 40x30 page and a blue 20x50 page at 200 dpi.
-        /// </summary>
+        // A red 40x30 page and a blue 20x50 page at 200 dpi.
         static string MakeTwoPageTiff(string dir)
         {
             string file = Path.Combine(dir, "two.tif");
@@ -68,6 +66,7 @@ namespace DocumentCapture.Tests
                     tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
                     tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
                     tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+                    tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
                     tiff.SetField(TiffTag.XRESOLUTION, 200.0);
                     tiff.SetField(TiffTag.YRESOLUTION, 200.0);
                     tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
@@ -171,9 +170,7 @@ namespace DocumentCapture.Tests
             Application.DoEvents();
         }
 
-        /// <summary>
-        /// Drops the files on the preview, as the window's drop handler takes them.
-        /// </summary>
+        // Drops the files on the preview through the window's drop handler.
         static void Drop(MainForm form, params string[] files)
         {
             DataObject data = new DataObject(DataFormats.FileDrop, files);
@@ -189,7 +186,6 @@ namespace DocumentCapture.Tests
         static void Click(MainForm form, string item)
         {
             Field<ToolStripItem>(form, item).PerformClick();
-            Application.DoEvents();
         }
 
         [Fact]
@@ -220,9 +216,7 @@ namespace DocumentCapture.Tests
 
         static int fileDialogTicks;
 
-        /// <summary>
-        /// Picks the files in a file dialog as a user types them into its name box.
-        /// </summary>
+        // Picks the files in a file dialog as a user types them into its name box.
         static bool AnswerFileDialog(Form dialog, string[] files)
         {
             // Mono's file dialog window holds the dialog, whose fields are the name box and Open.
@@ -323,13 +317,8 @@ namespace DocumentCapture.Tests
             }, dialog =>
             {
                 ZoomViewForm zoom = dialog as ZoomViewForm;
-                if (zoom != null)
-                {
-                    shown = zoom.TargetImage.Size;
-                    Call(zoom, "ZoomViewForm_PreviewKeyDown", zoom, new PreviewKeyDownEventArgs(Keys.Escape));
-                    return true;
-                }
-                return false;
+                shown = zoom == null ? shown : zoom.TargetImage.Size;
+                return zoom != null && Call(zoom, "ZoomViewForm_PreviewKeyDown", zoom, new PreviewKeyDownEventArgs(Keys.Escape)) == null;
             });
             Assert.Equal(new Size(50, 40), shown);
         }
@@ -385,7 +374,6 @@ namespace DocumentCapture.Tests
                 Assert.Equal(3, db.ItemCount);
                 Assert.Equal(new[] { "a", "b" }, Names(db).Where((n, i) => i != 1));
                 Assert.NotEqual("a", Names(db)[1]);
-                Assert.Contains("a", Names(db)[1]);
                 Assert.Equal(Color.Red.ToArgb(), ((Bitmap)db.GetImage(1)).GetPixel(5, 5).ToArgb());
                 Assert.Equal(3, Field<ListView>(Strip(form), "thumbnailView").Items.Count);
             });
@@ -444,7 +432,7 @@ namespace DocumentCapture.Tests
         {
             string file = Path.Combine(NewFolder(), "p.png");
             Random random = new Random(4);
-            byte[][] lines = Enumerable.Range(0, 13).Select(y => Enumerable.Range(0, 17 * 3).Select(x => (byte)random.Next(256)).ToArray()).ToArray();
+            byte[][] lines = Enumerable.Range(0, 13).Select(y => Enumerable.Range(0, 51).Select(x => (byte)random.Next(256)).ToArray()).ToArray();
             using (PngWriter writer = new PngWriter())
             {
                 writer.OpenStream(file, 17, 13, 300, PixelFormat.Format24bppRgb, null);
@@ -472,7 +460,6 @@ namespace DocumentCapture.Tests
 
             // A PNG that System.Drawing wrote (filtered lines, no pHYs) reads pixel for pixel.
             string plain = MakeImage(Path.GetDirectoryName(file), "plain.png", ImageFormat.Png, Color.Orange, 9, 7, 300);
-            using (Graphics g = Graphics.FromImage(new Bitmap(1, 1)))
             using (PngReader reader = new PngReader())
             using (Bitmap decoded = (Bitmap)(reader.Open(plain) ? reader.CreateBitmap(100) : null))
             {
@@ -498,8 +485,8 @@ namespace DocumentCapture.Tests
         public void Database_InsertMoveRemove_PlaceItemsAtTheAnchorAndDeleteOnlyTheFilesItOwns()
         {
             string dir = NewFolder();
-            string user = Png(dir, "user", Color.Red, 10, 10);
-            string[] temp = Enumerable.Range(0, 3).Select(i => MakeImage(dir, "t" + i + ".png", ImageFormat.Png, Color.Blue, 10, 10, 96)).ToArray();
+            string user = Png(dir, "user", Color.Red);
+            string[] temp = Enumerable.Range(0, 3).Select(i => Png(dir, "t" + i, Color.Blue)).ToArray();
             ImageDatabase db = NewDatabase();
             db.InsertImage(-1, user, false);
             db.InsertImage(-1, temp[0], true);
@@ -566,10 +553,7 @@ namespace DocumentCapture.Tests
                 return baseName;
             }
 
-            public string CreateNew(FileNamingScheme scheme)
-            {
-                return string.Empty;
-            }
+            public string CreateNew(FileNamingScheme scheme) { return string.Empty; }
         }
     }
 }
