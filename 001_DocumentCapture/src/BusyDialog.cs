@@ -100,7 +100,7 @@ namespace DocumentCapture
             }));
         }
 
-        void Progress_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        protected void Progress_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             if (!IsHandleCreated)
             {

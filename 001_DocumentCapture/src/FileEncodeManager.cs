@@ -11,6 +11,7 @@ using System.Text;
 using BitMiracle.LibTiff.Classic;
 using DocumentCaptureCore;
 using Mivolix.Imaging.IO;
+using Mivolix.PhotoScan.IO;
 
 namespace DocumentCapture
 {
@@ -225,43 +226,6 @@ namespace DocumentCapture
             return new byte[reader.Width * 4 + 8];
         }
 
-        /// <summary>
-        /// Reads the next line as 24bpp B,G,R whatever the reader's format.
-        /// </summary>
-        static void ReadBgrLine(IImageReader reader, byte[] line, byte[] bgr)
-        {
-            reader.ReadLine(line);
-            int width = reader.Width;
-            switch (reader.PixelFormat)
-            {
-                case PixelFormat.Format1bppIndexed:
-                case PixelFormat.Format8bppIndexed:
-                    Color[] palette = reader.Palette;
-                    bool bw = reader.PixelFormat == PixelFormat.Format1bppIndexed;
-                    for (int i = 0; i < width; i++)
-                    {
-                        Color c = palette[bw ? (line[i / 8] >> (7 - i % 8)) & 1 : line[i]];
-                        bgr[i * 3] = c.B;
-                        bgr[i * 3 + 1] = c.G;
-                        bgr[i * 3 + 2] = c.R;
-                    }
-                    break;
-                case PixelFormat.Format32bppRgb:
-                case PixelFormat.Format32bppArgb:
-                case PixelFormat.Format32bppPArgb:
-                    for (int i = 0; i < width; i++)
-                    {
-                        bgr[i * 3] = line[i * 4];
-                        bgr[i * 3 + 1] = line[i * 4 + 1];
-                        bgr[i * 3 + 2] = line[i * 4 + 2];
-                    }
-                    break;
-                default:
-                    Buffer.BlockCopy(line, 0, bgr, 0, width * 3);
-                    break;
-            }
-        }
-
         static Bitmap ReadBitmap(IImageReader reader)
         {
             int width = reader.Width;
@@ -271,13 +235,12 @@ namespace DocumentCapture
             BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
             try
             {
+                IImageReader bgr = CreateBgrReader(reader);
                 byte[] line = CreateLineBuffer(reader);
-                byte[] bgr = new byte[width * 3];
-                reader.SeekToBegin();
                 for (int y = 0; y < height; y++)
                 {
-                    ReadBgrLine(reader, line, bgr);
-                    Marshal.Copy(bgr, 0, new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), bgr.Length);
+                    bgr.ReadLine(line);
+                    Marshal.Copy(line, 0, new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), width * 3);
                 }
             }
             finally
@@ -288,16 +251,27 @@ namespace DocumentCapture
         }
 
         /// <summary>
-        /// Reads the next line as R,G,B, the order TIFF and PDF want.
+        /// The reader rewound, giving its lines as 24bpp B,G,R whatever its format.
         /// </summary>
-        static void ReadRgbLine(IImageReader reader, byte[] line, byte[] rgb)
+        static IImageReader CreateBgrReader(IImageReader reader)
         {
-            ReadBgrLine(reader, line, rgb);
-            for (int i = 0; i < rgb.Length; i += 3)
+            IImageReader bgr = new ImageProcessorForm.ReaderAdapter(reader);
+            bgr.SeekToBegin();
+            return bgr;
+        }
+
+        /// <summary>
+        /// Reads the next line of a B,G,R reader into the first Width * 3 bytes as R,G,B, the
+        /// order TIFF and PDF want.
+        /// </summary>
+        static void ReadRgbLine(IImageReader bgr, byte[] line)
+        {
+            bgr.ReadLine(line);
+            for (int i = 0; i < bgr.Width * 3; i += 3)
             {
-                byte b = rgb[i];
-                rgb[i] = rgb[i + 2];
-                rgb[i + 2] = b;
+                byte b = line[i];
+                line[i] = line[i + 2];
+                line[i + 2] = b;
             }
         }
 
@@ -331,13 +305,12 @@ namespace DocumentCapture
                         tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
                         tiff.SetField(TiffTag.PAGENUMBER, page, pages.Count);
                     }
+                    IImageReader bgr = CreateBgrReader(reader);
                     byte[] line = CreateLineBuffer(reader);
-                    byte[] rgb = new byte[reader.Width * 3];
-                    reader.SeekToBegin();
                     for (int y = 0; y < reader.Height; y++)
                     {
-                        ReadRgbLine(reader, line, rgb);
-                        if (!tiff.WriteScanline(rgb, y))
+                        ReadRgbLine(bgr, line);
+                        if (!tiff.WriteScanline(line, y))
                         {
                             throw new IOException("TIFF write failed") { Source = "Format Error" };
                         }
@@ -418,24 +391,19 @@ namespace DocumentCapture
             {
                 output.WriteByte(0x78);
                 output.WriteByte(0x9C);
-                uint a = 1, b = 0;
+                uint adler = 1;
                 using (DeflateStream deflate = new DeflateStream(output, CompressionMode.Compress, true))
                 {
+                    IImageReader bgr = CreateBgrReader(reader);
                     byte[] line = CreateLineBuffer(reader);
-                    byte[] rgb = new byte[reader.Width * 3];
-                    reader.SeekToBegin();
+                    int length = reader.Width * 3;
                     for (int y = 0; y < reader.Height; y++)
                     {
-                        ReadRgbLine(reader, line, rgb);
-                        deflate.Write(rgb, 0, rgb.Length);
-                        foreach (byte value in rgb)
-                        {
-                            a = (a + value) % 65521;
-                            b = (b + a) % 65521;
-                        }
+                        ReadRgbLine(bgr, line);
+                        deflate.Write(line, 0, length);
+                        adler = PngWriter.Adler32(adler, line, length);
                     }
                 }
-                uint adler = (b << 16) | a;
                 output.WriteByte((byte)(adler >> 24));
                 output.WriteByte((byte)(adler >> 16));
                 output.WriteByte((byte)(adler >> 8));

@@ -262,7 +262,7 @@ namespace DocumentCapture
 
         Image GetDisplayImage(Item item)
         {
-            if (item.Image == null && this.imageFactory != null)
+            if (item.Image == null)
             {
                 item.Image = this.imageFactory.CreateImage(item.FileName);
                 if (item.Image == null)
@@ -294,7 +294,7 @@ namespace DocumentCapture
         /// </summary>
         void ReadFile(Item item)
         {
-            using (IImageReader reader = this.readerFactory == null ? null : this.readerFactory.Create(item))
+            using (IImageReader reader = this.readerFactory.Create(item))
             {
                 if (reader == null)
                 {
@@ -309,7 +309,7 @@ namespace DocumentCapture
             {
                 item.DpiX = item.DpiY = Mivolix.PhotoScan.IO.PngReader.DefaultDpi;
             }
-            using (IDbImage display = this.imageFactory == null ? null : this.imageFactory.CreateImage(item.FileName))
+            using (IDbImage display = this.imageFactory.CreateImage(item.FileName))
             {
                 if (display != null && display.Image != null)
                 {

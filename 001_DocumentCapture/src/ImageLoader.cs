@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Runtime.InteropServices;
 using Mivolix.PhotoScan.IO;
 
 namespace DocumentCapture
@@ -39,8 +38,8 @@ namespace DocumentCapture
             // ReportProgress is handed in bound to the worker, which is the only way to see
             // CancellationPending from here.
             BackgroundWorker worker = progress == null ? null : progress.Target as BackgroundWorker;
-            string[] files = param.Files ?? new string[0];
-            List<int> replaceItems = param.Operation == FileLoadOperation.Replace && param.ReplaceItems != null ? param.ReplaceItems : new List<int>();
+            string[] files = param.Files;
+            List<int> replaceItems = param.Operation == FileLoadOperation.Replace ? param.ReplaceItems : new List<int>();
             int anchor = param.Operation == FileLoadOperation.Insert ? param.InsertPosition - 1 : -2;
             int replaced = 0;
             for (int i = 0; i < files.Length; i++)
@@ -125,8 +124,8 @@ namespace DocumentCapture
         }
 
         /// <summary>
-        /// Writes each page of the image to a temporary PNG (24bpp, or 32bpp with alpha) at the
-        /// image's resolution, 96 dpi when it has none.
+        /// Writes each page of the image to a temporary PNG at the image's resolution; a page
+        /// without one reads back as 96 dpi.
         /// </summary>
         static void ConvertToPng(string file, List<string> pages)
         {
@@ -146,28 +145,9 @@ namespace DocumentCapture
                     {
                         image.SelectActiveFrame(FrameDimension.Page, frame);
                     }
-                    PixelFormat format = Image.IsAlphaPixelFormat(image.PixelFormat) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
-                    int dpi = (int)Math.Round(image.HorizontalResolution);
                     string page = ProjectUtility.GetTempFileName(".png");
                     pages.Add(page);
-                    BitmapData bits = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, format);
-                    try
-                    {
-                        using (PngWriter writer = new PngWriter())
-                        {
-                            writer.OpenStream(page, image.Width, image.Height, dpi > 0 ? dpi : (int)PngReader.DefaultDpi, format, null);
-                            byte[] line = new byte[Math.Abs(bits.Stride)];
-                            for (int y = 0; y < image.Height; y++)
-                            {
-                                Marshal.Copy(new IntPtr(bits.Scan0.ToInt64() + (long)y * bits.Stride), line, 0, line.Length);
-                                writer.WriteLine(line);
-                            }
-                        }
-                    }
-                    finally
-                    {
-                        image.UnlockBits(bits);
-                    }
+                    ProjectUtility.SaveAsPng(image, page);
                 }
             }
         }

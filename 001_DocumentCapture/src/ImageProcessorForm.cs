@@ -655,7 +655,7 @@ namespace DocumentCapture
 			this.targetImageStream = null;
 		}
 
-		private class ReaderAdapter : IImageReader
+		internal class ReaderAdapter : IImageReader
 		{
 			readonly private byte[] innerBuffer;
 			readonly private IImageReader readerImpl;

@@ -13,10 +13,6 @@ namespace DocumentCaptureCore
         public static ProjectResultCode RunProject(IntPtr parentWindowHandle, DeviceInfo device, ProjectInfo project,
             IProjectProgressCallback progressCallback, FileNameRequiredDelegate fileNameRequired, bool showDriverUI)
         {
-            if (device == null)
-            {
-                throw new ArgumentNullException("device");
-            }
             string settingFile = Path.GetTempFileName();
             try
             {

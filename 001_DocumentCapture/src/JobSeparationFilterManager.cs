@@ -9,11 +9,8 @@ namespace DocumentCapture
     /// </summary>
     internal class JobSeparationFilterManager
     {
-        readonly ImageDatabase database;
-
         public JobSeparationFilterManager(ImageDatabase database)
         {
-            this.database = database;
         }
 
         /// <summary>

@@ -21,10 +21,7 @@ namespace ImageIO2
         /// </summary>
         public static void Free(IntPtr ptr)
         {
-            if (ptr != IntPtr.Zero)
-            {
-                Marshal.FreeHGlobal(ptr);
-            }
+            Marshal.FreeHGlobal(ptr);
         }
     }
 }

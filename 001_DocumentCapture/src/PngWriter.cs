@@ -203,7 +203,7 @@ namespace Mivolix.PhotoScan.IO
             return crc;
         }
 
-        static uint Adler32(uint adler, byte[] data, int length)
+        internal static uint Adler32(uint adler, byte[] data, int length)
         {
             uint a = adler & 0xFFFF;
             uint b = adler >> 16;

@@ -22,10 +22,6 @@ namespace RedeyeDetection
         /// </summary>
         private const int SizeDivisor = 10;
 
-        public RedeyeRemover()
-        {
-        }
-
         /// <summary>
         /// Corrects the red eyes found in src in place and returns src.
         /// </summary>

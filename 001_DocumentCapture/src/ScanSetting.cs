@@ -7,7 +7,7 @@ namespace DocumentCaptureCore
     /// </summary>
     internal class ScanSetting
     {
-        internal const string Section = "ScanSetting";
+        private const string Section = "ScanSetting";
 
         /// <summary>
         /// Whether the scanner driver shows its own settings window.

@@ -94,23 +94,19 @@ namespace DocumentCapture.Tests
         }
 
         /// <summary>
-        /// Runs the body with a new data folder and feeder, the stand-in scanner remembered, and
-        /// (if asked) the test plug-in's definition beside the shipped ones.
+        /// Runs the body with ScanTests' new data and feeder folders, the stand-in scanner
+        /// remembered, and (if asked) the test plug-in's definition beside the shipped ones.
         /// </summary>
         static void WithFolders(bool testAction, Action<string> body)
         {
-            string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            string oldFeeder = Environment.GetEnvironmentVariable(DeviceRunner.FeederVariable);
-            string root = Path.Combine(Path.GetTempPath(), "actiontest-" + Guid.NewGuid().ToString("N"));
-            string feeder = Path.Combine(root, "feeder");
-            Directory.CreateDirectory(feeder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root);
-            Environment.SetEnvironmentVariable(DeviceRunner.FeederVariable, feeder);
             string adi = testAction ? WriteTestAdi(ActionsDir) : null;
             try
             {
-                ScanTests.UseStandInScanner();
-                body(feeder);
+                ScanTests.WithFolders(feeder =>
+                {
+                    ScanTests.UseStandInScanner();
+                    body(feeder);
+                });
             }
             finally
             {
@@ -118,10 +114,6 @@ namespace DocumentCapture.Tests
                 {
                     File.Delete(adi);
                 }
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
-                Environment.SetEnvironmentVariable(DeviceRunner.FeederVariable, oldFeeder);
-                AppGlobalSettings.LoadFromXmlFile();
-                try { Directory.Delete(root, true); } catch (IOException) { }
             }
         }
 

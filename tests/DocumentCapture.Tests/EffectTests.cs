@@ -109,7 +109,7 @@ namespace DocumentCapture.Tests
                 if (dialog is DeviceSelectorForm)
                 {
                     answered.Add(dialog);
-                    ((DeviceSelectorForm)dialog).SelectedDevice = "Document Capture Stand-in Scanner";
+                    ((DeviceSelectorForm)dialog).SelectedDevice = DocumentCaptureCore.DeviceRunner.DeviceName;
                     ((Button)dialog.AcceptButton).PerformClick();
                 }
                 else if (editor == null)

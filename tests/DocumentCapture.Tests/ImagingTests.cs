@@ -83,19 +83,15 @@ namespace DocumentCapture.Tests
         }
 
         /// <summary>
-        /// Runs the body with a new data folder (XDG_CONFIG_HOME), answering every modal window
-        /// with its callback (by default: OK, or close) and keeping the text of each.
+        /// Runs the body with a new data folder and the stand-in scanner chosen, answering every
+        /// modal window with its callback (by default: OK, or close) and keeping the text of each.
         /// </summary>
         static List<string> WithMainForm(Action<MainForm> body, Func<Form, bool> answer = null)
         {
             List<string> dialogs = new List<string>();
-            string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            string root = NewFolder();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root);
-            // The scanners are listed once a process; list them again in the new data folder.
-            typeof(DeviceManager).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            try
+            ScanTests.WithFolders(feeder =>
             {
+                ScanTests.UseStandInScanner();
                 using (Timer timer = new Timer { Interval = 150 })
                 {
                     timer.Tick += delegate
@@ -104,13 +100,6 @@ namespace DocumentCapture.Tests
                         {
                             if (answer != null && answer(dialog))
                             {
-                                continue;
-                            }
-                            DeviceSelectorForm selector = dialog as DeviceSelectorForm;
-                            if (selector != null)
-                            {
-                                selector.SelectedDevice = "Document Capture Stand-in Scanner";
-                                ((Button)selector.AcceptButton).PerformClick();
                                 continue;
                             }
                             dialogs.Add(string.Join("|", dialog.GetType().GetFields(Private).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(dialog))));
@@ -134,12 +123,7 @@ namespace DocumentCapture.Tests
                         form.Close();
                     }
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
-                AppGlobalSettings.LoadFromXmlFile();
-            }
+            });
             return dialogs;
         }
 

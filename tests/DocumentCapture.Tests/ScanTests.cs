@@ -45,7 +45,7 @@ namespace DocumentCapture.Tests
         /// Runs the body with a new empty data folder (XDG_CONFIG_HOME) and feeder folder
         /// (DOCUMENTCAPTURE_FEEDER); hands it the feeder folder.
         /// </summary>
-        static void WithFolders(Action<string> body)
+        internal static void WithFolders(Action<string> body)
         {
             string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             string oldFeeder = Environment.GetEnvironmentVariable(DeviceRunner.FeederVariable);
@@ -106,8 +106,12 @@ namespace DocumentCapture.Tests
             button.PerformClick();
         }
 
-        static void WaitForLoad(MainForm form)
+        /// <summary>
+        /// Clicks a scan command and waits until the scanned pages are loaded.
+        /// </summary>
+        static void Scan(MainForm form, string item)
         {
+            Click(form, item);
             BackgroundWorker worker = (BackgroundWorker)typeof(MainForm).GetField("backgroundWorker1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
             DateTime end = DateTime.Now.AddSeconds(20);
             do
@@ -181,12 +185,10 @@ namespace DocumentCapture.Tests
                 {
                     form.Show();
                     Application.DoEvents();
-                    Click(form, "scanToolStripButton");
-                    WaitForLoad(form);
+                    Scan(form, "scanToolStripButton");
                     Assert.Equal(2, form.GetDatabase().ItemCount);
 
-                    Click(form, "startScanToolStripMenuItem");
-                    WaitForLoad(form);
+                    Scan(form, "startScanToolStripMenuItem");
                     Assert.Equal(4, form.GetDatabase().ItemCount);
                 }
             });
@@ -203,11 +205,9 @@ namespace DocumentCapture.Tests
                 {
                     form.Show();
                     Application.DoEvents();
-                    Click(form, "scanToolStripButton");
-                    WaitForLoad(form);
+                    Scan(form, "scanToolStripButton");
                     File.Delete(Path.Combine(feeder, "a.png"));
-                    Click(form, "scanToolStripButton");
-                    WaitForLoad(form);
+                    Scan(form, "scanToolStripButton");
                     Assert.Equal(1, form.GetDatabase().ItemCount);
                 }
             });
