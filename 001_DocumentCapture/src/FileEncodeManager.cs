@@ -109,9 +109,18 @@ namespace DocumentCapture
         {
             FileNamingScheme pageScheme = (FileNamingScheme)scheme.Clone();
             pageScheme.SetPageIndex(index);
-            string name = Path.Combine(folder, pageScheme.ToString());
+            string name;
+            try
+            {
+                name = Path.Combine(folder, pageScheme.ToString());
+                Directory.CreateDirectory(Path.GetDirectoryName(name));
+            }
+            catch (ArgumentException ex)
+            {
+                // A folder that can't be used (empty, or a bad path) is an IO error, not a format error.
+                throw new IOException(ex.Message, ex);
+            }
             string extension = GetExtension(format);
-            Directory.CreateDirectory(Path.GetDirectoryName(name));
             string file = name + extension;
             if (!File.Exists(file))
             {

@@ -531,9 +531,17 @@ namespace DocumentCapture
                 this.thumbnailView.Invalidate();
 
             }
+            // The flag keeps thumbnailView_SelectedIndexChanged from rebuilding the selection
+            // from the visible slots; the change is told once the slots are set.
+            updating = true;
             for (int i = 0; i < thumbnailView.Items.Count; i++)
             {
                 thumbnailView.Items[i].Selected = true;
+            }
+            updating = false;
+            if (SelectedIndexChanged != null)
+            {
+                SelectedIndexChanged.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -700,8 +708,9 @@ namespace DocumentCapture
                 return;
 
             // A cancelled or unchanged edit arrives with a null label, and an empty name is
-            // refused as well.
-            if (string.IsNullOrEmpty(e.Label))
+            // refused as well. Under Mono a label ended with Enter still holds the key's line break.
+            string label = (e.Label ?? string.Empty).TrimEnd('\r', '\n');
+            if (string.IsNullOrEmpty(label))
             {
                 e.CancelEdit = true;
                 return;
@@ -718,7 +727,7 @@ namespace DocumentCapture
                     if (i != index)
                     {
                         string name = (string)database.GetImageProperty(i, "DisplayName");
-                        if (name == e.Label)
+                        if (name == label)
                         {
                             MessageBox.Show(Resources.Message_SameNameExist, Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                             e.CancelEdit = true;
@@ -730,7 +739,7 @@ namespace DocumentCapture
                 char[] invalidNameChars = System.IO.Path.GetInvalidFileNameChars();
                 foreach (char invalidChar in invalidNameChars)
                 {
-                    if (e.Label.IndexOf(invalidChar) >= 0)
+                    if (label.IndexOf(invalidChar) >= 0)
                     {
                         MessageBox.Show(Resources.Message_InvalidFileNameChars.Replace(@"\n", Environment.NewLine), Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         e.CancelEdit = true;
@@ -740,17 +749,17 @@ namespace DocumentCapture
             }
             catch
             { }
-            SetNewName(e, index, database);
+            SetNewName(e, label, index, database);
         }
 
-        private void SetNewName(LabelEditEventArgs e, int index, ImageDatabase database)
+        private void SetNewName(LabelEditEventArgs e, string label, int index, ImageDatabase database)
         {
-            string newName = e.Label;
+            string newName = label;
             try
             {
-                if (e.Label.Length > 100)
+                if (label.Length > 100)
                 {
-                    newName = e.Label.Substring(0, 100);
+                    newName = label.Substring(0, 100);
                     thumbnailView.Items[e.Item].Text = newName;
                     // Cancelling stops the ListView from writing the full typed label over the
                     // slot; the truncated text set just above is shown instead. A 120-character

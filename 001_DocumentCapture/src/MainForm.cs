@@ -476,6 +476,7 @@ namespace DocumentCapture {
                 }
                 else {
                     this.SaveLocalAndTransfer(am);
+                    mainPanel.Invalidate();
                 }
             }
         }
@@ -979,6 +980,9 @@ namespace DocumentCapture {
             this.toolStripProgressBar1.Visible = false;
             if (this.GetSelectedItems().Count == 0) {
                 SelectItem(0);
+                // In Fit Page a selection change keeps the scroll range, which was set above
+                // while nothing was selected.
+                UpdateAutoScrollSize();
             }
             this.UpdateToolBar();
 

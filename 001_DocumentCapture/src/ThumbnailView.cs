@@ -399,8 +399,9 @@ namespace DocumentCapture
 			editing = false;//アイテムの編集完了フラグ
 			
 			// Label is null when the edit ends without a change. An empty name is rejected as
-			// well.
-			if (string.IsNullOrEmpty(e.Label))
+			// well. Under Mono a label ended with Enter still holds the key's line break.
+			string label = (e.Label ?? string.Empty).TrimEnd('\r', '\n');
+			if (string.IsNullOrEmpty(label))
 			{
 				e.CancelEdit = true;
 				return;
@@ -417,7 +418,7 @@ namespace DocumentCapture
 					if (i != e.Item)
 					{
 						// 同名のアイテムが存在していたら
-						if (e.Label == (string)imageDatabase.GetImageProperty(i, "DisplayName"))
+						if (label == (string)imageDatabase.GetImageProperty(i, "DisplayName"))
 						{
 							//キャンセル
 							MessageBox.Show(Properties.Resources.Message_SameNameExist, Properties.Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -429,7 +430,7 @@ namespace DocumentCapture
 
 				foreach (char c in System.IO.Path.GetInvalidFileNameChars())
 				{
-					if (e.Label.IndexOf(c) >= 0)
+					if (label.IndexOf(c) >= 0)
 					{
 						MessageBox.Show(Properties.Resources.Message_InvalidFileNameChars.Replace("\\n", Environment.NewLine), Properties.Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 						e.CancelEdit = true;
@@ -441,25 +442,26 @@ namespace DocumentCapture
 			{
 			}
 
-			SetNewName(e, imageDatabase);
+			SetNewName(e, label, imageDatabase);
 		}
 
 		/// <summary>
 		/// 画像データベースに新名を格納する
 		/// </summary>
 		/// <param name="e">リストビューのイベント</param>
+		/// <param name="label">新名</param>
 		/// <param name="database">登録先</param>
-		private void SetNewName(LabelEditEventArgs e, ImageDatabase database)
+		private void SetNewName(LabelEditEventArgs e, string label, ImageDatabase database)
 		{
 			try
 			{
-				string newLabel = e.Label;
+				string newLabel = label;
 				// Labels over 100 characters are cut to the first 100. The edit is cancelled so
 				// the list view does not apply the long text, and the cut text is set on the item
 				// directly.
-				if (e.Label.Length > 100)
+				if (label.Length > 100)
 				{
-					newLabel = e.Label.Substring(0, 100);
+					newLabel = label.Substring(0, 100);
 					thumbnailListView.Items[e.Item].Text = newLabel;
 					e.CancelEdit = true;
 				}

@@ -258,6 +258,10 @@ namespace DocumentCapture.Tests
                     ToolStripItem button = Field<List<ToolStripItem>>(form, "actionButtons").Single();
                     Assert.True(button.Enabled);
                     AppDomain.CurrentDomain.FirstChanceException += watch;
+                    // The preview skips the page while the form is busy, so all of it is drawn again after.
+                    bool pageShown = false;
+                    Panel panel = Field<Panel>(form, "mainPanel");
+                    panel.Paint += (s, e) => pageShown |= !Field<bool>(form, "isProcessingImage") && e.ClipRectangle.Contains(panel.ClientRectangle);
                     try
                     {
                         List<Form> shown = Answer(f => { if (f is DetailSaveDialog) f.DialogResult = DialogResult.OK; }, () => button.PerformClick());
@@ -267,6 +271,8 @@ namespace DocumentCapture.Tests
                     {
                         AppDomain.CurrentDomain.FirstChanceException -= watch;
                     }
+                    Application.DoEvents();
+                    Assert.True(pageShown, "the preview is drawn again after the action");
                     form.Close();
                 }
                 Assert.Equal(2, Directory.GetFiles(target, "*.png").Length);

@@ -191,10 +191,14 @@ namespace DocumentCapture.Tests
                 HorizontalListView strip = Strip(form);
                 Assert.Equal(5, Field<ListView>(strip, "thumbnailView").Items.Count);
                 Assert.Equal(new[] { 0 }, strip.SelectedIndexes);
-                Assert.Equal(string.Format(Properties.Resources.String_ItemInfo, "a", "30", "20"), Field<ToolStripItem>(form, "pageInfoToolStripStatusLabel").Text);
+                string info = Field<ToolStripItem>(form, "pageInfoToolStripStatusLabel").Text;
+                Assert.Equal(string.Format(Properties.Resources.String_ItemInfo, "a", "30", "20"), info);
+                Assert.Contains("30", info);
+                Assert.Contains("20", info);
             }, dialog => AnswerFileDialog(dialog, files));
             // The load error lists the one file that failed.
             string error = string.Format(Properties.Resources.String_FileLoad2_Error.Replace(@"\n", Environment.NewLine), 1, Environment.NewLine + "notes.txt");
+            Assert.Contains("notes.txt", error);
             Assert.Contains(dialogs, text => text.Contains(error));
         }
 
@@ -255,6 +259,9 @@ namespace DocumentCapture.Tests
             {
                 Drop(form, Png(dir, "red", Color.Red, 300, 200), Png(dir, "blue", Color.Blue, 300, 200));
                 Panel panel = Field<Panel>(form, "mainPanel");
+                // The load ends in Fit Page with the first page selected; the scroll range is
+                // that page's, not that of both pages stacked.
+                Assert.True(panel.AutoScrollMinSize.Width <= panel.ClientSize.Width && panel.AutoScrollMinSize.Height <= panel.ClientSize.Height, "the loaded page fits");
                 Strip(form).SelectItem(1);
                 Click(form, "pageFitToolStripButton");
                 Assert.Equal(Color.Blue.ToArgb(), CentreOfPreview(form).ToArgb());
@@ -333,6 +340,22 @@ namespace DocumentCapture.Tests
         }
 
         [Fact]
+        public void SelectAll_InTheStrip_SelectsThePagesOutOfViewToo()
+        {
+            string dir = NewFolder();
+            WithMainForm(form =>
+            {
+                Drop(form, Enumerable.Range(0, 20).Select(i => Png(dir, "p" + i, Color.Gray)).ToArray());
+                HorizontalListView strip = Strip(form);
+                Assert.True(Field<int>(strip, "rowVisibleItemCount") < 20, "some pages are out of view");
+                Click(form, "selectAllToolStripMenuItem");
+                Assert.Equal(Enumerable.Range(0, 20), strip.SelectedIndexes);
+                Click(form, "thumbnailModeButton");
+                Assert.Equal(Enumerable.Range(0, 20), Field<ThumbnailView>(form, "thumbnailView1").SelectedIndices);
+            });
+        }
+
+        [Fact]
         public void CopyAndPaste_InsertsACopyAfterTheSelectionWithANewName()
         {
             string dir = NewFolder();
@@ -388,7 +411,7 @@ namespace DocumentCapture.Tests
         }
 
         [Fact]
-        public void Rename_InPlace_SetsTheNameAndRefusesANameInUseOrInvalidCharacters()
+        public void Rename_InPlace_SetsTheNameAndRefusesANameInUseOrInvalidCharacters_AlsoWhenEndedWithEnter()
         {
             string dir = NewFolder();
             List<string> dialogs = WithMainForm(form =>
@@ -400,15 +423,28 @@ namespace DocumentCapture.Tests
                 Call(strip, "thumbnailView_AfterLabelEdit", stripList, new LabelEditEventArgs(0, "beach"));
                 Call(strip, "thumbnailView_AfterLabelEdit", stripList, new LabelEditEventArgs(1, "beach"));
                 Assert.Equal(new[] { "beach", "b" }, Names(db));
+                // Under Mono a label ended with Enter still holds the key's line break.
+                LabelEditEventArgs inUse = new LabelEditEventArgs(1, "beach\n"), empty = new LabelEditEventArgs(1, "\n");
+                Call(strip, "thumbnailView_AfterLabelEdit", stripList, inUse);
+                Call(strip, "thumbnailView_AfterLabelEdit", stripList, empty);
+                Call(strip, "thumbnailView_AfterLabelEdit", stripList, new LabelEditEventArgs(0, "Front cover\n"));
+                Assert.True(inUse.CancelEdit && empty.CancelEdit);
+                Assert.Equal(new[] { "Front cover", "b" }, Names(db));
 
                 Click(form, "thumbnailModeButton");
                 ThumbnailView grid = Field<ThumbnailView>(form, "thumbnailView1");
                 ListView gridList = Field<ListView>(grid, "thumbnailListView");
                 Call(grid, "thumbnailListView_AfterLabelEdit", gridList, new LabelEditEventArgs(1, "hill"));
                 Call(grid, "thumbnailListView_AfterLabelEdit", gridList, new LabelEditEventArgs(0, "x/y"));
-                Assert.Equal(new[] { "beach", "hill" }, Names(db));
+                inUse = new LabelEditEventArgs(0, "hill\n");
+                empty = new LabelEditEventArgs(0, "\n");
+                Call(grid, "thumbnailListView_AfterLabelEdit", gridList, inUse);
+                Call(grid, "thumbnailListView_AfterLabelEdit", gridList, empty);
+                Call(grid, "thumbnailListView_AfterLabelEdit", gridList, new LabelEditEventArgs(1, "Back cover\n"));
+                Assert.True(inUse.CancelEdit && empty.CancelEdit);
+                Assert.Equal(new[] { "Front cover", "Back cover" }, Names(db));
             });
-            Assert.Equal(2, dialogs.Count(d => d.Length > 0));
+            Assert.Equal(4, dialogs.Count(d => d.Length > 0));
         }
 
         [Fact]

@@ -185,7 +185,7 @@ namespace DocumentCapture.Tests
         }
 
         [Fact]
-        public void Save_ImageTheFormatCannotHold_ReportsFormatError()
+        public void Save_ImageTheFormatCannotHold_ReportsFormatError_AndAFolderThatCannotBeUsedAnIoError()
         {
             PngFactoryManager.Instance.Factory = new PngFileWriterFactory();
             FileEncodeManager encoder = new FileEncodeManager(new FileNamingScheme());
@@ -195,6 +195,9 @@ namespace DocumentCapture.Tests
 
             IOException error = Assert.Throws<IOException>(() => encoder.Save(setting, null));
             Assert.Equal("Format Error", error.Source);
+            // "Other" with an empty folder: SaveProc shows the unknown-error message.
+            error = Assert.Throws<IOException>(() => SavePages(SaveFormat.Png, string.Empty, null));
+            Assert.NotEqual("Format Error", error.Source);
         }
 
         [Fact]

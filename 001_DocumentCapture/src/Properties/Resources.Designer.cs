@@ -991,7 +991,7 @@ namespace DocumentCapture.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to There is a problem with the file . For more information, please see the driver manual..
+        ///   Looks up a localized string similar to There is a problem with the file ({0}):{1}\r\nFor more information, please see the driver manual..
         /// </summary>
         internal static string String_FileLoad2_Error {
             get {
@@ -1027,7 +1027,7 @@ namespace DocumentCapture.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Properties.
+        ///   Looks up a localized string similar to Properties: {0} ({1} x {2}).
         /// </summary>
         internal static string String_ItemInfo {
             get {
