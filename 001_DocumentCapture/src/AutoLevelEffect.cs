@@ -13,51 +13,39 @@ namespace DocumentCapture
 
         public Bitmap Process(Bitmap bmp)
         {
-            try
-            {
-                byte[] buf = new byte[bmp.Width * 3 + 16];
-                long[] hist = CreateHistgram(bmp, buf);
+            byte[] buf = new byte[bmp.Width * 3 + 16];
+            long[] hist = CreateHistgram(bmp, buf);
 
-                
-                // 3% of the pixels are clipped at each end; for example, a 100×100 image gives 300
-                // pixels.
-                int edgePixels = (int)(bmp.Width * bmp.Height * 0.03);
-                // This finds the median luminance bucket, the first value where the running count
-                // reaches half the pixels.
-                long nHalfCount = GetMidPoint(hist, bmp.Width * bmp.Height / 2);
-                int nMin = GetMinValue(hist, edgePixels);
-                int nMax = GetMaxValue(hist, edgePixels);
-                byte[] lut = CreateLut(nHalfCount, nMin, nMax);
-                ApplyAutoLevelize(bmp, buf, lut);
-            }
-            catch
-            {
-            }
+            
+            // 3% of the pixels are clipped at each end; for example, a 100×100 image gives 300
+            // pixels.
+            int edgePixels = (int)(bmp.Width * bmp.Height * 0.03);
+            // This finds the median luminance bucket, the first value where the running count
+            // reaches half the pixels.
+            long nHalfCount = GetMidPoint(hist, bmp.Width * bmp.Height / 2);
+            int nMin = GetMinValue(hist, edgePixels);
+            int nMax = GetMaxValue(hist, edgePixels);
+            byte[] lut = CreateLut(nHalfCount, nMin, nMax);
+            ApplyAutoLevelize(bmp, buf, lut);
             return bmp;
         }
 
         public void Process(IImageReader reader, IImageWriterFactory writerFactory)
         {
-            try
-            {
-                byte[] buf = new byte[reader.Width * 3 + 16];
-                long[] hist = CreateHistgram(reader, buf);
+            byte[] buf = new byte[reader.Width * 3 + 16];
+            long[] hist = CreateHistgram(reader, buf);
 
-                int edgePixels = (int)(reader.Width * reader.Height * 0.03);
-                long nHalfCount = GetMidPoint(hist, reader.Width * reader.Height / 2);
-                int nMin = GetMinValue(hist, edgePixels);
-                int nMax = GetMaxValue(hist, edgePixels);
-                byte[] lut = CreateLut(nHalfCount, nMin, nMax);
-                using (IImageWriter writer = writerFactory.CreateFileWriter(String.Empty, reader.Width, reader.Height, PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
-                {
-                    // The histogram pass read the whole image, so the reader is rewound before the
-                    // second pass.
-                    reader.SeekToBegin();
-                    ApplyAutoLevelize(reader, writer, buf, lut);
-                }
-            }
-            catch
+            int edgePixels = (int)(reader.Width * reader.Height * 0.03);
+            long nHalfCount = GetMidPoint(hist, reader.Width * reader.Height / 2);
+            int nMin = GetMinValue(hist, edgePixels);
+            int nMax = GetMaxValue(hist, edgePixels);
+            byte[] lut = CreateLut(nHalfCount, nMin, nMax);
+            using (IImageWriter writer = writerFactory.CreateFileWriter(String.Empty, reader.Width, reader.Height, PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
             {
+                // The histogram pass read the whole image, so the reader is rewound before the
+                // second pass.
+                reader.SeekToBegin();
+                ApplyAutoLevelize(reader, writer, buf, lut);
             }
         }
 

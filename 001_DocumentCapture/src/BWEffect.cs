@@ -12,90 +12,77 @@ namespace DocumentCapture
     {
         public Bitmap Process(Bitmap bmp)
         {
-            try
-            {
-                // The extra 16 bytes leave room for the row padding, since a whole Stride is
-                // copied in and out and Stride can exceed Width * 3 by up to three bytes.
-                byte[] drow = new byte[bmp.Width * 3 + 16];
+            // The extra 16 bytes leave room for the row padding, since a whole Stride is
+            // copied in and out and Stride can exceed Width * 3 by up to three bytes.
+            byte[] drow = new byte[bmp.Width * 3 + 16];
 
-                int height = bmp.Height;
-                for (int y = 0; ; y++)
+            int height = bmp.Height;
+            for (int y = 0; ; y++)
+            {
+                if (y >= height)
                 {
-                    if (y >= height)
-                    {
-                        break;
-                    }
-                    // Only one row is locked at a time, so the memory held stays at one line
-                    // however tall the image is.
-                    BitmapData bitmapData = bmp.LockBits(new Rectangle(0, y, bmp.Width, 1), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-                    Marshal.Copy(bitmapData.Scan0, drow, 0, bitmapData.Stride);
-                    int len = bitmapData.Width * 3;
-                    for (int x = 0; x < len; x += 3)
-                    {
-                        // A plain mean of the three channels, with no luminance weights; for
-                        // example (30, 60, 90) becomes 60 in every channel.
-                        byte ave = (byte)((drow[x] + drow[x + 1] + drow[x + 2]) / 3);
-                        drow[x] = drow[x + 1] = drow[x + 2] = ave;
-                    }
-                    Marshal.Copy(drow, 0, bitmapData.Scan0, bitmapData.Stride);
-
-                    if (ProgressChanged != null)
-                    {
-                        // Progress runs from 0 to just under 100, since y never reaches height;
-                        // for a 200-line image the last report is 99.
-                        ProgressChanged(this, new ProgressChangedEventArgs(y * 100 / height, null));
-                    }
-
-                    // The row is copied back before the lock is released, so the greyed bytes end
-                    // up in the bitmap.
-                    bmp.UnlockBits(bitmapData);
+                    break;
                 }
+                // Only one row is locked at a time, so the memory held stays at one line
+                // however tall the image is.
+                BitmapData bitmapData = bmp.LockBits(new Rectangle(0, y, bmp.Width, 1), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                Marshal.Copy(bitmapData.Scan0, drow, 0, bitmapData.Stride);
+                int len = bitmapData.Width * 3;
+                for (int x = 0; x < len; x += 3)
+                {
+                    // A plain mean of the three channels, with no luminance weights; for
+                    // example (30, 60, 90) becomes 60 in every channel.
+                    byte ave = (byte)((drow[x] + drow[x + 1] + drow[x + 2]) / 3);
+                    drow[x] = drow[x + 1] = drow[x + 2] = ave;
+                }
+                Marshal.Copy(drow, 0, bitmapData.Scan0, bitmapData.Stride);
+
+                if (ProgressChanged != null)
+                {
+                    // Progress runs from 0 to just under 100, since y never reaches height;
+                    // for a 200-line image the last report is 99.
+                    ProgressChanged(this, new ProgressChangedEventArgs(y * 100 / height, null));
+                }
+
+                // The row is copied back before the lock is released, so the greyed bytes end
+                // up in the bitmap.
+                bmp.UnlockBits(bitmapData);
             }
-            catch
-            {
-            }
-            // The same bitmap is returned and changed in place; if any row fails, the rows before
-            // it stay grey and the rest stay untouched.
+            // The same bitmap is returned, changed in place; a row that fails throws to the caller.
             return bmp;
         }
 
         public void Process(IImageReader reader, IImageWriterFactory writerFactory)
         {
-            try
-            {
-                reader.SeekToBegin();
+            reader.SeekToBegin();
 
-                // The output is always 24bpp with the reader's resolution and palette, so the
-                // writer's line layout matches the three-byte steps of the loop below.
-                using (IImageWriter writer = writerFactory.CreateFileWriter(string.Empty, reader.Width, reader.Height, PixelFormat.Format24bppRgb,
-                                                                           reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
+            // The output is always 24bpp with the reader's resolution and palette, so the
+            // writer's line layout matches the three-byte steps of the loop below.
+            using (IImageWriter writer = writerFactory.CreateFileWriter(string.Empty, reader.Width, reader.Height, PixelFormat.Format24bppRgb,
+                                                                       reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
+            {
+                byte[] drow = new byte[reader.Width * 3 + 16];
+
+                int height = reader.Height;
+                int len = reader.Width * 3;
+
+                // Buffer Size を大きくするとメモリ使用料が増えるため、ライン単位で処理するようにすげ変える
+                for (int i = 0; i < height; i++)
                 {
-                    byte[] drow = new byte[reader.Width * 3 + 16];
-
-                    int height = reader.Height;
-                    int len = reader.Width * 3;
-
-                    // Buffer Size を大きくするとメモリ使用料が増えるため、ライン単位で処理するようにすげ変える
-                    for (int i = 0; i < height; i++)
+                    reader.ReadLine(drow);
+                    for (int x = 0; x < len; x += 3)
                     {
-                        reader.ReadLine(drow);
-                        for (int x = 0; x < len; x += 3)
-                        {
-                            byte ave = (byte)((drow[x] + drow[x + 1] + drow[x + 2]) / 3);
-                            drow[x] = drow[x + 1] = drow[x + 2] = ave;
-                        }
-
-                        if (ProgressChanged != null)
-                        {
-                            ProgressChanged(this, new ProgressChangedEventArgs(i * 100 / height, null));
-                        }
-
-                        writer.WriteLine(drow);
+                        byte ave = (byte)((drow[x] + drow[x + 1] + drow[x + 2]) / 3);
+                        drow[x] = drow[x + 1] = drow[x + 2] = ave;
                     }
+
+                    if (ProgressChanged != null)
+                    {
+                        ProgressChanged(this, new ProgressChangedEventArgs(i * 100 / height, null));
+                    }
+
+                    writer.WriteLine(drow);
                 }
-            }
-            catch
-            {
             }
         }
 

@@ -433,10 +433,12 @@ namespace DocumentCapture {
 				}
 			}
 
-			// A press outside the corners and the area starts a new selection.
+			// A press outside the corners and the area starts a new selection, which has no size
+			// until the mouse moves.
 			if (!isResetCroppingRectangle && !this.isMoveMode)
 			{
 				this.clickBeginPoint = new Point(Math.Max(e.Location.X, 0), Math.Max(e.Location.Y, 0));
+				this.clickEndPoint = this.clickBeginPoint;
 			}
 
 			base.OnBeforeImageMouseDown (e, canvasSize, imageSize);

@@ -13,7 +13,7 @@ namespace DocumentCapture
     internal class CroppingEffect : IBitmapEffect
     {
         /// <summary>
-        /// This is set only by CreateControl; until then both Process methods leave the image
+        /// This is set only by CreateControl; until then both Process methods pass the image on
         /// untouched.
         /// </summary>
         private CroppingControl croppingControl;
@@ -71,30 +71,29 @@ namespace DocumentCapture
 
         public void Process(IImageReader reader, IImageWriterFactory writerFactory)
         {
-            try
+            reader.SeekToBegin();
+
+            if (croppingControl != null)
             {
-                reader.SeekToBegin();
+                currentImageSize = new Size(reader.Width, reader.Height);
+                Rectangle rect = croppingControl.CroppingRect;
 
-                if (croppingControl != null)
+                if (rect.Width <= 0 || rect.Height <= 0)
                 {
-                    currentImageSize = new Size(reader.Width, reader.Height);
-                    Rectangle rect = croppingControl.CroppingRect;
+                    // With nothing chosen, or an area of no size such as a click without a drag,
+                    // the whole image is copied through the crop path, so the writer still
+                    // produces an output.
+                    rect = new Rectangle(0, 0, reader.Width, reader.Height);
+                }
 
-                    if (rect.Equals(Rectangle.Empty))
-                    {
-                        // With nothing chosen, the whole image is copied through the crop path, so
-                        // the writer still produces an output.
-                        rect = new Rectangle(0, 0, reader.Width, reader.Height);
-                    }
-
-                    if (!rect.Equals(Rectangle.Empty))
-                    {
-                        rect = CropImage(reader, writerFactory, rect);
-                    }
+                if (!rect.Equals(Rectangle.Empty))
+                {
+                    rect = CropImage(reader, writerFactory, rect);
                 }
             }
-            catch
+            else
             {
+                CropImage(reader, writerFactory, new Rectangle(0, 0, reader.Width, reader.Height));
             }
         }
 

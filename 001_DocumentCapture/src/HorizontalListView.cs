@@ -581,10 +581,11 @@ namespace DocumentCapture
         private void EnsureVisible(int itemIndex)
         {
             // Brings the item to the left edge when it is at or before the first visible slot or
-            // past the last one, clamped so the strip does not scroll past its end.
+            // past the last one, clamped to the largest reachable Value so the strip does not
+            // scroll past its end.
             if (hScrollBar1.Value >= itemIndex || itemIndex >= hScrollBar1.Value + rowVisibleItemCount)
             {
-                hScrollBar1.Value = Math.Min(itemIndex, hScrollBar1.Maximum - hScrollBar1.LargeChange);
+                hScrollBar1.Value = Math.Min(itemIndex, hScrollBar1.Maximum - hScrollBar1.LargeChange + 1);
                 UpdateItems();
                 UpdateSelectionState();
             }
@@ -748,7 +749,11 @@ namespace DocumentCapture
                 }
             }
             catch
-            { }
+            {
+                // A name that could not be checked is not stored.
+                e.CancelEdit = true;
+                return;
+            }
             SetNewName(e, label, index, database);
         }
 

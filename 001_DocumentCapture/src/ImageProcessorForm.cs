@@ -227,9 +227,12 @@ namespace DocumentCapture
 			}
 			catch
 			{
+				// A partly written output is no result.
+				imageStore.Remove(currentImageIndex);
 			}
 			// A null result means the output has gone to imageStore through the write factory, or
-			// that processing failed. EndCallback2 then builds the preview from the store.
+			// that processing failed and the store has none. EndCallback2 then builds the preview
+			// from the store.
 			return null;
 		}
 
@@ -449,6 +452,25 @@ namespace DocumentCapture
 			}
 			catch
 			{
+				// The effect failed: the form is usable again, with no result for this image, and
+				// SetResultBitmap2 shows the error.
+				processProc = null;
+				imageStore.Remove(currentImageIndex);
+				try
+				{
+					this.WaitCreated();
+					if (this.InvokeRequired)
+					{
+						this.BeginInvoke(new SetBitmap2Delegate(this.SetResultBitmap2));
+					}
+					else
+					{
+						this.SetResultBitmap2();
+					}
+				}
+				catch
+				{
+				}
 			}
 		}
 

@@ -72,6 +72,14 @@ namespace DocumentCapture
         }
 
         /// <summary>
+        /// Drops the result of the image at index and deletes its file.
+        /// </summary>
+        public void Remove(int index)
+        {
+            SetFile(index, null);
+        }
+
+        /// <summary>
         /// Hands the result file of the image at index to the caller; the store no longer deletes it.
         /// </summary>
         public void DetachFile(int index)

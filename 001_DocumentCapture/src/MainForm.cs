@@ -369,6 +369,7 @@ namespace DocumentCapture {
                 }
             }
             catch (Exception) {
+                MessageBox.Show(Properties.Resources.Message_UnknownError, Properties.Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -2014,7 +2015,7 @@ namespace DocumentCapture {
 #region Form position control
         void SetToEndPosition() {
             if (!IsPageScrollMode()) {
-                this.AutoScrollPosition = new Point(this.AutoScrollMinSize.Height, 0);
+                this.AutoScrollPosition = new Point(0, this.AutoScrollMinSize.Height);
             }
         }
 
@@ -2195,6 +2196,11 @@ namespace DocumentCapture {
                     if (am2.Enabled)
                     {
                         ToolStripItem button = CreateActionToolButton(am2, file);
+                        // An action whose icon cannot be read gets no button.
+                        if (button == null)
+                        {
+                            continue;
+                        }
                         button.Visible = am2.Enabled;
                         this.actionButtons.Add(button);
                         // Index 15 is the slot in front of the last two designer items
@@ -2456,10 +2462,11 @@ namespace DocumentCapture {
             try {
                 for (int i = reverseList.Count - 1; i >= 0; i--) {
                     Guid file = reverseList[i];
-                    IImageReader reader = imageDatabase.CreateImageReader(imageDatabase.FindIndex(file));
-                    string itemName = GetItemName(file);
-                    if (reader != null) {
-                        this.PasteImage(itemIndex, reader, itemName);
+                    using (IImageReader reader = imageDatabase.CreateImageReader(imageDatabase.FindIndex(file))) {
+                        string itemName = GetItemName(file);
+                        if (reader != null) {
+                            this.PasteImage(itemIndex, reader, itemName);
+                        }
                     }
                 }
             }

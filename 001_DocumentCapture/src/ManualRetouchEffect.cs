@@ -19,114 +19,103 @@ namespace DocumentCapture
         public Bitmap Process(Bitmap bmp)
         {
 
-            try
+            // The brightness value V is mapped to V*a + b with a = (1+Contrast)², which
+            // keeps the midpoint 0.5 fixed. For example Contrast 0.2 gives a=1.44 and
+            // b=-0.22.
+            float a = 1 + Contrast;
+            a *= a;
+            float b = (0.5f * (1 - a)); ;
+            byte[] drow = new byte[bmp.Width * 3 + 16];
+
+            int height = bmp.Height;
+
+            int red, green, blue;
+
+            byte[] limitTable = CreateLimitTable();
+
+            int len = bmp.Width * 3;
+
+            for (int y = 0; y < height; y++)
             {
+                BitmapData d = bmp.LockBits(new Rectangle(0, y, bmp.Width, 1), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
                 try
                 {
-                    // The brightness value V is mapped to V*a + b with a = (1+Contrast)², which
-                    // keeps the midpoint 0.5 fixed. For example Contrast 0.2 gives a=1.44 and
-                    // b=-0.22.
-                    float a = 1 + Contrast;
-                    a *= a;
-                    float b = (0.5f * (1 - a)); ;
-                    byte[] drow = new byte[bmp.Width * 3 + 16];
-
-                    int height = bmp.Height;
-
-                    int red, green, blue;
-
-                    byte[] limitTable = CreateLimitTable();
-
-                    int len = bmp.Width * 3;
-
-                    for (int y = 0; y < height; y++)
+                    Marshal.Copy(d.Scan0, drow, 0, d.Stride);
+                    for (int x = 0; x < len; x += 3)
                     {
-                        BitmapData d = bmp.LockBits(new Rectangle(0, y, bmp.Width, 1), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-                        Marshal.Copy(d.Scan0, drow, 0, d.Stride);
-                        for (int x = 0; x < len; x += 3)
-                        {
-                            HsvColor c = HsvColor.FromRgb(drow[x + 2], drow[x + 1], drow[x]);
-                            // Brightness adds straight onto V, and the result is clamped to 0..1
-                            // before converting back to RGB.
-                            c.Brightness = (float)Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
+                        HsvColor c = HsvColor.FromRgb(drow[x + 2], drow[x + 1], drow[x]);
+                        // Brightness adds straight onto V, and the result is clamped to 0..1
+                        // before converting back to RGB.
+                        c.Brightness = (float)Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
 
-                            c.ToRgb(out red, out green, out blue);
-                            // The offset of 255 turns a channel sum from -255..509 into a table
-                            // index; in the table, values at or below 0 give 0 and values above
-                            // 255 give 255.
-                            drow[x] = limitTable[blue + Blue + 255];
-                            drow[x + 1] = limitTable[green + Green + 255];
-                            drow[x + 2] = limitTable[red + Red + 255];
-                        }
-
-                        if (ProgressChanged != null)
-                        {
-                            ProgressChanged(this, new ProgressChangedEventArgs(y * 100 / height, null));
-                        }
-
-                        Marshal.Copy(drow, 0, d.Scan0, d.Stride);
-                        bmp.UnlockBits(d);
+                        c.ToRgb(out red, out green, out blue);
+                        // The offset of 255 turns a channel sum from -255..509 into a table
+                        // index; in the table, values at or below 0 give 0 and values above
+                        // 255 give 255.
+                        drow[x] = limitTable[blue + Blue + 255];
+                        drow[x + 1] = limitTable[green + Green + 255];
+                        drow[x + 2] = limitTable[red + Red + 255];
                     }
 
+                    if (ProgressChanged != null)
+                    {
+                        ProgressChanged(this, new ProgressChangedEventArgs(y * 100 / height, null));
+                    }
+
+                    Marshal.Copy(drow, 0, d.Scan0, d.Stride);
                 }
-                catch
+                finally
                 {
+                    // A row that fails is unlocked before the error goes on to the caller.
+                    bmp.UnlockBits(d);
                 }
             }
-            catch
-            {
-            }
+
             return bmp;
         }
 
         public void Process(IImageReader reader, IImageWriterFactory writerFactory)
         {
-            try
-            {
-                reader.SeekToBegin();
+            reader.SeekToBegin();
 
-                using (IImageWriter writer = writerFactory.CreateFileWriter(string.Empty, reader.Width, reader.Height, PixelFormat.Format24bppRgb,
-                                                                           reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
+            using (IImageWriter writer = writerFactory.CreateFileWriter(string.Empty, reader.Width, reader.Height, PixelFormat.Format24bppRgb,
+                                                                       reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
+            {
+                float a = 1 + Contrast;
+                a *= a;
+                float b = (0.5f * (1 - a)); ;
+                byte[] drow = new byte[reader.Width * 3 + 16];
+
+                int height = reader.Height;
+
+                int red, green, blue;
+
+                byte[] limitTable = CreateLimitTable();
+
+                int len = reader.Width * 3;
+
+                // Buffer Size を大きくするとメモリ使用料が増えるため、ライン単位で処理するようにすげ変える
+                for (int i = 0; i < height; i++)
                 {
-                    float a = 1 + Contrast;
-                    a *= a;
-                    float b = (0.5f * (1 - a)); ;
-                    byte[] drow = new byte[reader.Width * 3 + 16];
-
-                    int height = reader.Height;
-
-                    int red, green, blue;
-
-                    byte[] limitTable = CreateLimitTable();
-
-                    int len = reader.Width * 3;
-
-                    // Buffer Size を大きくするとメモリ使用料が増えるため、ライン単位で処理するようにすげ変える
-                    for (int i = 0; i < height; i++)
+                    reader.ReadLine(drow);
+                    for (int x = 0; x < len; x += 3)
                     {
-                        reader.ReadLine(drow);
-                        for (int x = 0; x < len; x += 3)
-                        {
-                            HsvColor c = HsvColor.FromRgb(drow[x + 2], drow[x + 1], drow[x]);
-                            c.Brightness = (float)Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
-                            c.ToRgb(out red, out green, out blue);
-                            
-                            drow[x] = limitTable[blue + Blue + 255];
-                            drow[x + 1] = limitTable[green + Green + 255];
-                            drow[x + 2] = limitTable[red + Red + 255];
-                        }
-
-                        if (ProgressChanged != null)
-                        {
-                            ProgressChanged(this, new ProgressChangedEventArgs(i * 100 / height, null));
-                        }
-
-                        writer.WriteLine(drow);
+                        HsvColor c = HsvColor.FromRgb(drow[x + 2], drow[x + 1], drow[x]);
+                        c.Brightness = (float)Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
+                        c.ToRgb(out red, out green, out blue);
+                        
+                        drow[x] = limitTable[blue + Blue + 255];
+                        drow[x + 1] = limitTable[green + Green + 255];
+                        drow[x + 2] = limitTable[red + Red + 255];
                     }
+
+                    if (ProgressChanged != null)
+                    {
+                        ProgressChanged(this, new ProgressChangedEventArgs(i * 100 / height, null));
+                    }
+
+                    writer.WriteLine(drow);
                 }
-            }
-            catch
-            {
             }
         }
 

@@ -72,8 +72,8 @@ namespace DocumentCapture
         public Double GetZoomRatio(ImageInfo screenInfo, ImageInfo imageInfo, PageViewStyle pageViewStyle)
         {
             // This is the drawn width at zoom 1, so the ratio of the fitted width to it is the
-            // zoom; it divides by the image's DpiX, which is not checked here.
-            Double newScale = screenInfo.DpiX * imageInfo.Size.Width / imageInfo.DpiX;
+            // zoom; an image without a resolution is drawn at its pixel size, as in ActualSizeZoom.
+            Double newScale = imageInfo.DpiX > 0 ? screenInfo.DpiX * imageInfo.Size.Width / imageInfo.DpiX : imageInfo.Size.Width;
 
             Size drawSize = CalcDrawSize(screenInfo, imageInfo, pageViewStyle);
             Double newZoom = drawSize.Width / newScale;
@@ -134,7 +134,7 @@ namespace DocumentCapture
 
         public Double GetZoomRatio(ImageInfo screenInfo, ImageInfo imageInfo, PageViewStyle pageViewStyle)
         {
-            Double newScale = screenInfo.DpiX * imageInfo.Size.Width / imageInfo.DpiX;
+            Double newScale = imageInfo.DpiX > 0 ? screenInfo.DpiX * imageInfo.Size.Width / imageInfo.DpiX : imageInfo.Size.Width;
 
             Size drawSize = CalcDrawSize(screenInfo, imageInfo, pageViewStyle);
             Double newZoom = drawSize.Width / newScale;
@@ -178,7 +178,7 @@ namespace DocumentCapture
 
         public Double GetZoomRatio(ImageInfo screenInfo, ImageInfo imageInfo, PageViewStyle pageViewStyle)
         {
-            Double newScale = screenInfo.DpiX * imageInfo.Size.Width / imageInfo.DpiX;
+            Double newScale = imageInfo.DpiX > 0 ? screenInfo.DpiX * imageInfo.Size.Width / imageInfo.DpiX : imageInfo.Size.Width;
 
             Size drawSize = CalcDrawSize(screenInfo, imageInfo, pageViewStyle);
             Double newZoom = drawSize.Width / newScale;

@@ -27,7 +27,15 @@ namespace DocumentCapture
             // The writer is returned already open, so the caller owns it and must dispose it to
             // release the underlying PngWriter.
             PngFileWriterImpl writer = new PngFileWriterImpl();
-            writer.Open(fileName, width, height, horizontalDPI, verticalDPI, format, palette);
+            try
+            {
+                writer.Open(fileName, width, height, horizontalDPI, verticalDPI, format, palette);
+            }
+            catch
+            {
+                writer.Dispose();
+                throw;
+            }
             return writer;
         }
 
@@ -36,7 +44,7 @@ namespace DocumentCapture
         /// Pngファイルを出力するストリーム
         /// ストリームに書き込むデータはTopDownで、１ライン分
         /// 書き込むデータはフォーマットがFormat24bppRgbの場合
-        /// B,G,Rの順番となり
+        /// B,G,Rの順番、Format16bppRgb565の場合は１ピクセル２バイト(GDI+と同じ並び)となり
         /// フォーマットがFormat1bppIndexed,Format8bppIndexedの場合は
         /// インデックスのデータになります。
         /// ０バイト目から指定したパレットで使用する配色のインデックスを指定し、
@@ -86,6 +94,12 @@ namespace DocumentCapture
                     // Three bytes per pixel, padded to 4; for example, width 10 needs 30 bytes,
                     // which pads to a stride of 32.
                     Stride = (width * 3 + 3) / 4 * 4;
+                }
+                else if (format == PixelFormat.Format16bppRgb565)
+                {
+                    // Two bytes per pixel, padded to 4; for example, width 11 needs 22 bytes,
+                    // which pads to a stride of 24.
+                    Stride = (width * 2 + 3) / 4 * 4;
                 }
 
                 writer.OpenStream(fileName, width, height, horizontalDPI, format, palette);

@@ -7,9 +7,10 @@ using System.IO.Compression;
 namespace Mivolix.PhotoScan.IO
 {
     /// <summary>
-    /// Writes a PNG file line by line. Lines are top-down in GDI+ layout (24bpp B, G, R; 32bpp
-    /// B, G, R, A; indexed formats as palette indices) and are stored as PNG's R, G, B. The
-    /// resolution goes into a pHYs chunk, which System.Drawing under Mono does not write.
+    /// Writes a PNG file line by line. Lines are top-down in GDI+ layout (24bpp B, G, R; 16bpp
+    /// RGB 565 words; 32bpp B, G, R, A; indexed formats as palette indices) and are stored as PNG's
+    /// R, G, B. The resolution goes into a pHYs chunk, which System.Drawing under Mono does not
+    /// write.
     /// </summary>
     public class PngWriter : IDisposable
     {
@@ -34,6 +35,7 @@ namespace Mivolix.PhotoScan.IO
             bool indexed = palette != null && palette.Length > 0;
             switch (format)
             {
+                case PixelFormat.Format16bppRgb565:
                 case PixelFormat.Format24bppRgb:
                 case PixelFormat.Format32bppRgb:
                     colorType = 2;
@@ -113,6 +115,16 @@ namespace Mivolix.PhotoScan.IO
                         this.row[1 + x * 3] = buffer[x * step + 2];
                         this.row[2 + x * 3] = buffer[x * step + 1];
                         this.row[3 + x * 3] = buffer[x * step];
+                    }
+                    break;
+                case PixelFormat.Format16bppRgb565:
+                    // Each 5 or 6 bit channel is widened to 8 bits.
+                    for (int x = 0; x < width; x++)
+                    {
+                        int pixel = buffer[x * 2] | (buffer[x * 2 + 1] << 8);
+                        this.row[1 + x * 3] = (byte)((pixel >> 11) * 255 / 31);
+                        this.row[2 + x * 3] = (byte)(((pixel >> 5) & 63) * 255 / 63);
+                        this.row[3 + x * 3] = (byte)((pixel & 31) * 255 / 31);
                     }
                     break;
                 case PixelFormat.Format32bppArgb:

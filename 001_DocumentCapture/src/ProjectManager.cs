@@ -138,12 +138,13 @@ namespace DocumentCapture
             IniDocument iniDocument = new IniDocument();
             string flagFile = Path.Combine(SpecialPath.PhotoScanDataFolder, DeployFlagFile);
             iniDocument.Load(flagFile);
-            // This key is formatted without InvariantCulture, unlike IsProjectDeployed. The
-            // deployed argument is not read; the flag is only ever set to 0.
+            // This key is formatted without InvariantCulture, unlike IsProjectDeployed. FirstRun is
+            // 0 once deployed and 1 when not, and the file is written only when that changes.
             var modelKey = "Model" + deviceInfo.ModelId.ToString("X4");
-            if (iniDocument.GetValueAsInt(modelKey, DeployFlagKey, 1) == 1)
+            int firstRun = deployed ? 0 : 1;
+            if (iniDocument.GetValueAsInt(modelKey, DeployFlagKey, 1) != firstRun)
             {
-                iniDocument.SetValueAsInt(modelKey, DeployFlagKey, 0);
+                iniDocument.SetValueAsInt(modelKey, DeployFlagKey, firstRun);
                 iniDocument.Save(flagFile);
             }
         }
@@ -155,12 +156,19 @@ namespace DocumentCapture
             {
                 foreach (string str in Directory.GetFiles(SpecialPath.AppInfoFolder, "*.plg"))
                 {
-                    ProjectInfo item = new ProjectInfo(str, true);
-                    // Built-in profiles whose action is not valid are skipped; custom profiles are
-                    // added without this check.
-                    if (item.IsActionValid)
+                    // A profile that cannot be read is skipped, and the others are still loaded.
+                    try
                     {
-                        this.projects.Add(item);
+                        ProjectInfo item = new ProjectInfo(str, true);
+                        // Built-in profiles whose action is not valid are skipped; custom profiles
+                        // are added without this check.
+                        if (item.IsActionValid)
+                        {
+                            this.projects.Add(item);
+                        }
+                    }
+                    catch (Exception)
+                    {
                     }
                 }
             }

@@ -57,7 +57,7 @@ namespace DocumentCapture
                                     ValueChaged(this, EventArgs.Empty);
                                 }
                             }
-                            infoLabel.Visible = fc.AutoCorrectionEnabled;
+                            infoLabel.Visible = effect.Params.EnableAutoRedeyeRemoval;
                         }
                     }
                     // Frees the bitmap the dialog holds at the end, which edits may have replaced

@@ -51,8 +51,8 @@ namespace DocumentCapture
 
         private static void ProcessLine(Rectangle ellipseRect, Region ellipseRgn, float brightnessOffset, float hueOffset, int y, byte[] line)
         {
-            // The pixel offset x * 3 treats x as a bitmap column, so the ellipse must lie within
-            // the bitmap width or the index overruns the line.
+            // The pixel offset x * 3 treats x as a bitmap column; DrawEllipse passes the ellipse's
+            // bounds clipped to the bitmap.
             for (int x = ellipseRect.Left; x < ellipseRect.Right; x++)
             {
                 if (ellipseRgn.IsVisible(x, y))
@@ -85,12 +85,15 @@ namespace DocumentCapture
             {
                 GraphicsPath ellipsePath = new GraphicsPath();
                 ellipsePath.AddEllipse(ellipseRect);
+                using (ellipsePath)
                 using (Region ellipseRgn = new Region(ellipsePath))
                 {
+                    // Only the part of the ellipse that lies on the bitmap is corrected.
+                    Rectangle drawRect = Rectangle.Intersect(ellipseRect, new Rectangle(0, 0, bmp.Width, bmp.Height));
                     // The buffer is 4 bytes per pixel so it can hold a full 24bpp row including
                     // its stride padding.
                     byte[] pixels = new byte[bmp.Width * 4];
-                    for (int y = ellipseRect.Top; y < ellipseRect.Bottom; y++)
+                    for (int y = drawRect.Top; y < drawRect.Bottom; y++)
                     {
                         BitmapData bmpData = null;
                         try
@@ -99,7 +102,7 @@ namespace DocumentCapture
                             // assume a BGR byte order.
                             bmpData = bmp.LockBits(new Rectangle(0, y, bmp.Width, 1), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
                             Marshal.Copy(bmpData.Scan0, pixels, 0, bmpData.Stride);
-                            ProcessLine(ellipseRect, ellipseRgn, brightnessOffset, hueOffset, y, pixels);
+                            ProcessLine(drawRect, ellipseRgn, brightnessOffset, hueOffset, y, pixels);
                             Marshal.Copy(pixels, 0, bmpData.Scan0, bmpData.Stride);
                         }
                         finally

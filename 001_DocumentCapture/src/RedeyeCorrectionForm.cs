@@ -239,6 +239,9 @@ namespace DocumentCapture
                 this.zoomPicture.Capture = false;
                 return;
             }
+            // Point.Empty stands for "no point". It is checked on the canvas points, before they
+            // become image pixels, so a corner at image pixel (0,0) still adds an area.
+            bool hasPoints = this.ptDown != Point.Empty && this.ptUp != Point.Empty;
             // Same conversion as CanvasToPicture, applied to both drag corners.
             int mode = this.zoomCombo.SelectedIndex;
             switch (mode)
@@ -273,10 +276,8 @@ namespace DocumentCapture
                     this.ptUp.Y = this.ptUp.Y / 4;
                     break;
             }
-            // Point.Empty stands for "no point", so a corner that converts to image pixel (0,0)
-            // also skips adding an area. A click without movement still adds an area of zero width
-            // and height.
-            if (this.ptDown != Point.Empty && this.ptUp != Point.Empty)
+            // A click without movement still adds an area of zero width and height.
+            if (hasPoints)
             {
                 try
                 {

@@ -21,7 +21,7 @@ namespace DocumentCapture
             set
             {
                 this.renameText.Text = value;
-                this.okButton.Enabled = this.renameText.Text.Length > 0;
+                this.okButton.Enabled = this.renameText.Text.Trim().Length > 0;
             }
         }
 

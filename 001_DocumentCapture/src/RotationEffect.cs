@@ -75,41 +75,35 @@ namespace DocumentCapture
 
 		public void Process(Mivolix.Imaging.IO.IImageReader reader, IImageWriterFactory writerFactory)
 		{
-			try
+			// Every path reads rows from the top, one after another, so the reader must start
+			// at the first line.
+			reader.SeekToBegin();
+
+			switch (Angle)
 			{
-				// Every path reads rows from the top, one after another, so the reader must start
-				// at the first line.
-				reader.SeekToBegin();
+				case RotationEffectAngle.Clockwise:							// 時計回りに90度回転
+					{
+						RotateClockwise(reader, writerFactory);
+						break;
+					}
 
-				switch (Angle)
-				{
-					case RotationEffectAngle.Clockwise:							// 時計回りに90度回転
-						{
-							RotateClockwise(reader, writerFactory);
-							break;
-						}
+				case RotationEffectAngle.Rot180:							// 180度回転
+					{
+						Rotate180(reader, writerFactory);
+						break;
+					}
 
-					case RotationEffectAngle.Rot180:							// 180度回転
-						{
-							Rotate180(reader, writerFactory);
-							break;
-						}
+				case RotationEffectAngle.None:							// 回転せず
+					{
+						CopySourceToDst(reader, writerFactory);
+						break;
+					}
 
-					case RotationEffectAngle.None:							// 回転せず
-						{
-							CopySourceToDst(reader, writerFactory);
-							break;
-						}
-
-					case RotationEffectAngle.CounterClockwise:						// 反時計回りに90度回転
-						{
-							RotateCCW(reader, writerFactory);
-							break;
-						}
-				}
-			}
-			catch
-			{
+				case RotationEffectAngle.CounterClockwise:						// 反時計回りに90度回転
+					{
+						RotateCCW(reader, writerFactory);
+						break;
+					}
 			}
 		}
 
@@ -154,16 +148,20 @@ namespace DocumentCapture
 					int xTile = (int)((reader.Height + 1024 - 1) / 1024);
 					Bitmap[] bitmaps = new Bitmap[xTile];
 
-					WriteCCWTile(reader, tileInfo, writer, xTile, bitmaps);
-
-					DeleteBitmap(xTile, bitmaps);
+					try
+					{
+						WriteCCWTile(reader, tileInfo, writer, xTile, bitmaps);
+					}
+					finally
+					{
+						DeleteBitmap(xTile, bitmaps);
+					}
 				}
 			}
-			catch
+			finally
 			{
+				DeleteFiles(tileInfo);
 			}
-
-			DeleteFiles(tileInfo);
 		}
 
 		void WriteCCWTile(Mivolix.Imaging.IO.IImageReader reader, Dictionary<int, string> tileInfo, Mivolix.Imaging.IO.IImageWriter writer, int xTile, Bitmap[] bitmaps)
@@ -425,16 +423,20 @@ namespace DocumentCapture
 					int xTile = (int)((reader.Height + 1024 - 1) / 1024);
 					Bitmap[] bitmaps = new Bitmap[xTile];
 
-					WriteClockwiseTile(reader, tileInfo, writer, xTile, bitmaps);
-
-					DeleteBitmap(xTile, bitmaps);
+					try
+					{
+						WriteClockwiseTile(reader, tileInfo, writer, xTile, bitmaps);
+					}
+					finally
+					{
+						DeleteBitmap(xTile, bitmaps);
+					}
 				}
 			}
-			catch
+			finally
 			{
+				DeleteFiles(tileInfo);
 			}
-
-			DeleteFiles(tileInfo);
 		}
 
 		void WriteClockwiseTile(Mivolix.Imaging.IO.IImageReader reader, Dictionary<int, string> tileInfo, Mivolix.Imaging.IO.IImageWriter writer, int xTile, Bitmap[] bitmaps)
@@ -536,6 +538,11 @@ namespace DocumentCapture
 
 		static void DeleteFiles(Dictionary<int, string> tileInfo)
 		{
+			// No tiles were made when making them failed.
+			if (tileInfo == null)
+			{
+				return;
+			}
 			// Each delete failure is ignored so that the other tile files are still tried.
 			foreach (var item in tileInfo.Values)
 			{
@@ -552,29 +559,22 @@ namespace DocumentCapture
 
 		void Rotate180(Mivolix.Imaging.IO.IImageReader reader, IImageWriterFactory writerFactory)
 		{
+			bool rotated = false;
+
+			// できたらメモリで回転する
 			try
 			{
-				bool rotated = false;
-
-				// できたらメモリで回転する
-				try
-				{
-					rotated = Process180InMemory(reader, writerFactory);
-				}
-				catch (OutOfMemoryException)
-				{
-
-				}
-
-				// 出来なかったらファイルで回転する
-				if (!rotated)
-				{
-					Process180InFile(reader, writerFactory);
-				}
+				rotated = Process180InMemory(reader, writerFactory);
 			}
-			catch
+			catch (OutOfMemoryException)
 			{
 
+			}
+
+			// 出来なかったらファイルで回転する
+			if (!rotated)
+			{
+				Process180InFile(reader, writerFactory);
 			}
 		}
 

@@ -46,6 +46,14 @@ namespace DocumentCapture
 			}
 			catch (Exception)
 			{
+				// On failure the caller gets an empty list and Cancel.
+				resultFiles = new List<string>();
+				this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+				this.Close();
+			}
+			finally
+			{
+				// The settings file is removed after every scan, whether it worked or not.
 				try
 				{
 					if (File.Exists(pvsFile))
@@ -57,11 +65,6 @@ namespace DocumentCapture
 				{
 
 				}
-
-				// On failure the caller gets an empty list and Cancel.
-				resultFiles = new List<string>();
-				this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-				this.Close();
 			}
 		}
 

@@ -162,6 +162,9 @@ namespace DocumentCapture
             finally
             {
                 DeleteTileFiles(tiles);
+                // A later image blurred whole reports over the full range again.
+                progressPercentage = 100;
+                progressOffset = 0;
             }
         }
 
@@ -245,6 +248,11 @@ namespace DocumentCapture
 
         private static void DeleteTileFiles(Dictionary<Int32, String> tiles)
         {
+            // No tiles were made when making them failed.
+            if (tiles == null)
+            {
+                return;
+            }
             foreach (String tile in tiles.Values)
             {
                 try

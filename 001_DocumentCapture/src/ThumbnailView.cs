@@ -440,6 +440,9 @@ namespace DocumentCapture
 			}
 			catch
 			{
+				// A name that could not be checked is not stored.
+				e.CancelEdit = true;
+				return;
 			}
 
 			SetNewName(e, label, imageDatabase);

@@ -293,6 +293,7 @@ namespace DocumentCapture
             }
             catch
             {
+                MessageBox.Show(Properties.Resources.Message_UnknownError, Properties.Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -358,6 +359,7 @@ namespace DocumentCapture
             }
             catch (Exception)
             {
+                MessageBox.Show(Properties.Resources.Message_UnknownError, Properties.Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             updating = false;
         }
@@ -403,6 +405,7 @@ namespace DocumentCapture
             }
             catch
             {
+                MessageBox.Show(Properties.Resources.Message_UnknownError, Properties.Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             updating = false;
         }
@@ -432,6 +435,7 @@ namespace DocumentCapture
             }
             catch
             {
+                MessageBox.Show(Properties.Resources.Message_UnknownError, Properties.Resources.String_AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -67,6 +67,11 @@ namespace DocumentCapture
             // final odd item gets a page of its own.
             bool completesPage = (addCount % 2 == 1) || isLastPage;
             this.addCount++;
+            if ((this.addCount % 2) == 1)
+            {
+                // The first item of a page has no earlier item on it.
+                this.prevSize = Size.Empty;
+            }
             if (completesPage)
             {
                 // The page height is the sum of both item heights plus 32 of margin, but never

@@ -84,12 +84,12 @@ namespace DocumentCapture.Tests
             get { return Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "Actions"); }
         }
 
-        static string WriteTestAdi(string folder)
+        static string WriteTestAdi(string folder, string icon32File = "SaveToFolder32.png")
         {
             string adi = Path.Combine(folder, "ActionTests.adi");
             File.WriteAllText(adi, "[Action]\r\nName=Test upload\r\nAssembly=DocumentCapture.Tests.dll\r\n"
                 + "Factory=DocumentCapture.Tests.ActionTests+TestFactory\r\nSettingUIFactory2=DocumentCapture.Tests.ActionTests+TestFactory\r\n"
-                + "IconFile=SaveToFolder16.png\r\nIcon32File=SaveToFolder32.png\r\nSaveRequired=1\r\nSupportedFileFormat=Png\r\nOrderHint=5\r\n");
+                + "IconFile=SaveToFolder16.png\r\nIcon32File=" + icon32File + "\r\nSaveRequired=1\r\nSupportedFileFormat=Png\r\nOrderHint=5\r\n");
             return adi;
         }
 
@@ -196,6 +196,24 @@ namespace DocumentCapture.Tests
                     ActionManager save = Field<ActionStore>(form, "actionDataStore").Item.Single();
                     Assert.True(save.IsSaveReuired && save.DestinationSelectionToolDisabled);
                     form.Close();
+                }
+
+                // A plug-in whose toolbar icon cannot be read gets no button, only its Send item.
+                string adi = WriteTestAdi(ActionsDir, "Missing32.png");
+                try
+                {
+                    using (MainForm form = new MainForm())
+                    {
+                        form.Show();
+                        Application.DoEvents();
+                        Assert.Equal(new[] { SaveTypeId }, ButtonIds(form));
+                        Assert.Equal(new[] { SaveTypeId, TestFactory.TypeId }, MenuIds(form));
+                        form.Close();
+                    }
+                }
+                finally
+                {
+                    File.Delete(adi);
                 }
             });
         }

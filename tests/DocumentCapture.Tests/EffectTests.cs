@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Mivolix.Imaging;
+using Mivolix.Imaging.IO;
 using RedeyeDetection;
 using Xunit;
 
@@ -239,22 +241,34 @@ namespace DocumentCapture.Tests
             }, Page(Color.FromArgb(100, 100, 100)));
         }
 
+        /// <summary>
+        /// Presses at image pixel (x1, y1) of the editor's 40x30 preview, zoomed and centred, and
+        /// releases at (x2, y2), moving there first unless the two are the same.
+        /// </summary>
+        static void Drag(ImageProcessorForm editor, int x1, int y1, int x2, int y2)
+        {
+            Control canvas = Field<Control>(editor, "beforeImage");
+            float scale = Math.Max(40f / canvas.ClientSize.Width, 30f / canvas.ClientSize.Height);
+            Func<int, int, MouseEventArgs> at = (x, y) => new MouseEventArgs(MouseButtons.Left, 1,
+                (int)Math.Round(x / scale + (canvas.ClientSize.Width - 40 / scale) / 2), (int)Math.Round(y / scale + (canvas.ClientSize.Height - 30 / scale) / 2), 0);
+            Call(editor, "beforeImage_MouseDown", canvas, at(x1, y1));
+            if (x1 != x2 || y1 != y2)
+            {
+                Call(editor, "beforeImage_MouseMove", canvas, at(x2, y2));
+            }
+            Call(editor, "beforeImage_MouseUp", canvas, at(x2, y2));
+        }
+
         [Fact]
         public void Crop_ByDraggingOnTheBeforeImage_KeepsTheDraggedArea()
         {
             WithPages((form, db) =>
             {
-                Edit(form, "trimmingToolStripMenuItem1", editor =>
-                {
-                    // Canvas points of image pixels (10, 5) and (30, 20), the preview zoomed and centred.
-                    Control canvas = Field<Control>(editor, "beforeImage");
-                    float scale = Math.Max(40f / canvas.ClientSize.Width, 30f / canvas.ClientSize.Height);
-                    Func<int, int, MouseEventArgs> at = (x, y) => new MouseEventArgs(MouseButtons.Left, 1,
-                        (int)Math.Round(x / scale + (canvas.ClientSize.Width - 40 / scale) / 2), (int)Math.Round(y / scale + (canvas.ClientSize.Height - 30 / scale) / 2), 0);
-                    Call(editor, "beforeImage_MouseDown", canvas, at(10, 5));
-                    Call(editor, "beforeImage_MouseMove", canvas, at(30, 20));
-                    Call(editor, "beforeImage_MouseUp", canvas, at(30, 20));
-                });
+                // A click with no drag selects no area, and the page stays whole.
+                Edit(form, "trimmingToolStripMenuItem1", editor => Drag(editor, 30, 20, 30, 20));
+                Assert.Equal(new Size(40, 30), db.GetImage(0).Size);
+
+                Edit(form, "trimmingToolStripMenuItem1", editor => Drag(editor, 10, 5, 30, 20));
                 Bitmap result = (Bitmap)db.GetImage(0);
                 Assert.InRange(result.Width, 19, 21);
                 Assert.InRange(result.Height, 14, 16);
@@ -302,6 +316,135 @@ namespace DocumentCapture.Tests
                 Edit(form, "redEyeCorrectionToolStripMenuItem1");
                 Assert.Equal(200f, db.GetResolutionX(0));
             }, page);
+        }
+
+        /// <summary>
+        /// A grey 40x30 page whose fourth line cannot be read, as from a damaged disk.
+        /// </summary>
+        class DamagedPageReader : IImageReader
+        {
+            int line;
+
+            public int Width { get { return 40; } }
+            public int Height { get { return 30; } }
+            public int HorizontalResolution { get { return 96; } }
+            public int VerticalResolution { get { return 96; } }
+            public PixelFormat PixelFormat { get { return PixelFormat.Format24bppRgb; } }
+            public Color[] Palette { get { return new Color[0]; } }
+            public int Stride { get { return 120; } }
+            public string FileName { get { return string.Empty; } }
+
+            public bool ReadLine(byte[] buffer)
+            {
+                if (line++ == 3)
+                {
+                    throw new IOException("damaged");
+                }
+                for (int i = 0; i < 120; i++)
+                {
+                    buffer[i] = 128;
+                }
+                return true;
+            }
+
+            public void SeekToBegin() { line = 0; }
+            public Bitmap CreateBitmap() { throw new IOException("damaged"); }
+            public object GetProperty(string keyword) { return null; }
+            public void Dispose() { }
+        }
+
+        /// <summary>
+        /// One grey page whose reader fails part way, or with noReader cannot be made, so the
+        /// editor works on the preview bitmap.
+        /// </summary>
+        class DamagedDatabase : IImageDatabase
+        {
+            readonly bool noReader;
+
+            public DamagedDatabase(bool noReader) { this.noReader = noReader; }
+
+            public IImageReader CreateImageReader(int index)
+            {
+                if (noReader)
+                {
+                    throw new IOException("damaged");
+                }
+                return new DamagedPageReader();
+            }
+
+            public Image GetImage(int index) { return Page(Color.Gray); }
+            public object GetImageProperty(int index, string key) { return key == "Id" ? (object)Guid.Empty : "page"; }
+        }
+
+        /// <summary>
+        /// An effect whose every run fails.
+        /// </summary>
+        class FailingEffect : IBitmapEffect
+        {
+            public string Name { get { return "Failing"; } }
+            public void OnBeginProcess(Guid imageId, EffectControl control) { }
+            public Bitmap Process(Bitmap bmp) { throw new IOException("failed"); }
+            public void Process(IImageReader reader, IImageWriterFactory factory) { throw new IOException("failed"); }
+            public void OnEndProcess(Guid imageId, EffectControl control) { }
+            public EffectControl CreateControl() { return null; }
+            public event EventHandler Update { add { } remove { } }
+            public event System.ComponentModel.ProgressChangedEventHandler ProgressChanged { add { } remove { } }
+            public bool IsCompletetionRequired { get { return true; } }
+            public void Dispose() { }
+        }
+
+        /// <summary>
+        /// Shows the editor for the damaged page and waits until its run has ended and is shown.
+        /// </summary>
+        static void RunEditor(ImageProcessorForm editor, IBitmapEffect effect, bool noReader)
+        {
+            editor.Effect = effect;
+            editor.SetTarget(new DamagedDatabase(noReader), new[] { 0 });
+            editor.Show();
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!Field<bool>(editor, "isFinished") && DateTime.Now < end)
+            {
+                Application.DoEvents();
+            }
+            Assert.True(Field<bool>(editor, "isFinished"), "the run ended");
+            Assert.False((bool)editor.GetType().GetProperty("IsBusy", Private).GetValue(editor));
+        }
+
+        [Fact]
+        public void Effects_AReadErrorPartWay_IsShownAndLeavesNoResult()
+        {
+            // Every effect that works line by line passes the error on.
+            CroppingEffect crop = new CroppingEffect();
+            crop.CreateControl();
+            IBitmapEffect[] effects =
+            {
+                new AutoLevelEffect(), new BWEffect(), new ManualRetouchEffect(), new SepiaEffect(), crop,
+                new RotationEffect { Angle = RotationEffectAngle.Clockwise }, new RotationEffect { Angle = RotationEffectAngle.Rot180 }
+            };
+            foreach (IBitmapEffect effect in effects)
+            {
+                using (ImageStore store = new ImageStore())
+                {
+                    Assert.Throws<IOException>(() => effect.Process(new DamagedPageReader(), store.CreateWriteFactory(0)));
+                }
+            }
+
+            // The editor shows the error, keeps no part of a page, and can be used again, also
+            // when it works on the preview bitmap.
+            WithPages((form, db) =>
+            {
+                using (ImageProcessorForm editor = new ImageProcessorForm())
+                {
+                    RunEditor(editor, new SepiaEffect(), false);
+                    Assert.Null(editor.GetResultFile(0));
+                }
+                using (ImageProcessorForm editor = new ImageProcessorForm())
+                {
+                    RunEditor(editor, new FailingEffect(), true);
+                    Assert.True(Field<Button>(editor, "okButton").Enabled);
+                }
+            }, Page(Color.Gray));
+            Assert.Equal(2, answered.Count(f => !(f is DeviceSelectorForm)));
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BitMiracle.LibTiff.Classic;
+using Mivolix.Imaging.IO;
 using Mivolix.PhotoScan.IO;
 using Xunit;
 
@@ -283,6 +284,26 @@ namespace DocumentCapture.Tests
                 Call(form, "mainPanel_MouseUp", panel, new MouseEventArgs(MouseButtons.Left, 1, 150, 170, 0));
                 Assert.NotEqual(Point.Empty, panel.AutoScrollPosition);
             });
+
+            // A page without a resolution is fitted from its pixel size.
+            ImageInfo screen = new ImageInfo(new Size(600, 400), 96, 96), page = new ImageInfo(new Size(300, 200), 0, 0);
+            IPageZoom fit = new PageFitZoom();
+            Assert.Equal(fit.CalcDrawSize(screen, page, PageViewStyle.SinglePage).Width / 300.0, fit.GetZoomRatio(screen, page, PageViewStyle.SinglePage), 3);
+
+            // Two to a page, one above the other: a last page with one item is sized by that item.
+            VerticalTwoUpPageLayout layout = new VerticalTwoUpPageLayout(new Canvas());
+            layout.AddPageItem(new Size(100, 200), false);
+            layout.AddPageItem(new Size(150, 250), false);
+            layout.AddPageItem(new Size(50, 60), true);
+            Assert.Equal(16 + (200 + 250 + 32) + 300, layout.TotalSize.Height);
+            Assert.Equal((400 - 50) / 2, layout.GetItemRectangle(2).X);
+        }
+
+        class Canvas : ICanvasInfo
+        {
+            public Size CanvasSize { get { return new Size(400, 300); } }
+            public int HorizontalScrollPosition { get { return 0; } }
+            public int VerticalScrollPosition { get { return 0; } }
         }
 
         [Fact]
@@ -352,6 +373,12 @@ namespace DocumentCapture.Tests
                 Assert.Equal(Enumerable.Range(0, 20), strip.SelectedIndexes);
                 Click(form, "thumbnailModeButton");
                 Assert.Equal(Enumerable.Range(0, 20), Field<ThumbnailView>(form, "thumbnailView1").SelectedIndices);
+
+                // Renaming the last page from the left end scrolls it into the last slot.
+                Click(form, "thumbnailModeButton");
+                strip.SelectItem(19);
+                strip.EnterEdit();
+                Assert.Equal(20, Field<ScrollBar>(strip, "hScrollBar1").Value + Field<int>(strip, "rowVisibleItemCount"));
             });
         }
 
@@ -485,6 +512,18 @@ namespace DocumentCapture.Tests
             {
                 Assert.Equal(PngReader.DefaultDpi, reader.Dpi);
                 Assert.Equal(Color.Orange.ToArgb(), decoded.GetPixel(8, 6).ToArgb());
+            }
+
+            // 16bpp RGB 565 lines, two bytes a pixel, are written as R, G, B.
+            string rgb565 = Path.Combine(Path.GetDirectoryName(file), "565.png");
+            using (IImageWriter writer = new PngFileWriterFactory().CreateFileWriter(rgb565, 11, 1, PixelFormat.Format16bppRgb565, 96, 96, null))
+            {
+                Assert.Equal(24, writer.Stride);
+                writer.WriteLine(Enumerable.Repeat(new byte[] { 0x1F, 0xF8 }, 12).SelectMany(b => b).ToArray());
+            }
+            using (Bitmap decoded = new Bitmap(rgb565))
+            {
+                Assert.Equal(Color.FromArgb(255, 0, 255).ToArgb(), decoded.GetPixel(10, 0).ToArgb());
             }
         }
 
