@@ -69,6 +69,22 @@ public class PluginsTests
             Assert.Equal("", token);
             Assert.Equal(XmlNodeType.Comment, r.NodeType);
         }
+
+        // A root with no children, empty or self-closing, ends at itself and leaves what follows.
+        foreach (string empty in new[] { "<doc></doc>", "<doc/>" })
+        {
+            using (XmlReader r = XmlReader.Create(new StringReader("<list>" + empty + "<name>next</name></list>")))
+            {
+                r.MoveToContent();
+                r.Read();
+                List<string> names = new List<string>();
+                var table = new Dictionary<string, XmlElementFoundEventHandler>();
+                table.Add("name", () => names.Add(r.ReadElementContentAsString()));
+                SerializationUtility.ParseTree(r, table, "doc");
+                Assert.Empty(names);
+                Assert.Equal("name", r.Name);
+            }
+        }
     }
 
     [Fact]

@@ -29,8 +29,15 @@ namespace Mivolix.Action
         public static void ParseTree(XmlReader reader, Dictionary<string, XmlElementFoundEventHandler> nodeTable,string rootName)
         {
             int startDepth = reader.Depth;
+            // An empty root such as <root/> has no end tag, and reading past it ends the parse.
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
             reader.Read();
-            do
+            // Checked first, so a root with no children ends at its own end tag.
+            while (startDepth != reader.Depth || reader.NodeType != XmlNodeType.EndElement || !reader.Name.Equals(rootName))
             {
                 if (nodeTable.ContainsKey(reader.Name))
                 {
@@ -46,7 +53,7 @@ namespace Mivolix.Action
                 {
                     return;
                 }
-            }while(startDepth != reader.Depth || reader.NodeType != XmlNodeType.EndElement || !reader.Name.Equals(rootName));
+            }
             reader.ReadEndElement();
         }
     }

@@ -82,7 +82,7 @@ namespace Mivolix.DocumentCapture.Action
             string beforeData = GetBeforeData(fileName, boundary);
             byte[] delimiterBytes = System.Text.Encoding.UTF8.GetBytes(beforeData);
             byte[] trailerLine = System.Text.Encoding.UTF8.GetBytes(StringTable.aa(2041195730) + boundary + StringTable.aa(2041195741));
-            using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+            using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 long dataLen = fileStream.Length;
                 // ContentLength must equal exactly the bytes written below, since write buffering
@@ -347,10 +347,14 @@ namespace Mivolix.DocumentCapture.Action
                     catch
                     {
                     }
+                    // The login thread swallows a cancelled or failed sign-in, so the token is
+                    // checked again before anything is sent.
+                    if (!CanLogin())
+                    {
+                        throw new Mivolix.Action.ActionException(Resources.canceled());
+                    }
                 }
  
-                // Runs even if sign-in failed or was cancelled, since the login thread swallows
-                // those errors; the network calls then fail or return empty.
                 CreateTargetAlbum();
 
                 int index = 0;
@@ -363,9 +367,9 @@ namespace Mivolix.DocumentCapture.Action
 
                     if (ProgressChanged != null)
                     {
-                        // The value is the percentage completed before this file. With 4 files it
-                        // reports 0, 25, 50 and 75, and never 100.
-                        ProgressChanged.Invoke(this, new ProgressChangedEventArgs(100 * index / m_FileList.Count, null));
+                        // The value is the percentage completed with this file. With 4 files it
+                        // reports 25, 50, 75 and 100.
+                        ProgressChanged.Invoke(this, new ProgressChangedEventArgs(100 * (index + 1) / m_FileList.Count, null));
                     }
                     index++;
                     Thread.Sleep(50);
@@ -402,6 +406,8 @@ namespace Mivolix.DocumentCapture.Action
             //have name create or find
             if (!string.IsNullOrEmpty(AlbumName))
             {
+                // The stored id is gone from the server, so it is found again by name.
+                AlbumId = string.Empty;
 
                 foreach (AlbumInfo info in albums)
                 {
@@ -413,8 +419,6 @@ namespace Mivolix.DocumentCapture.Action
                 }
 
 
-                // If the old id no longer exists and no album matches the name, this check sees
-                // the stale id and creates nothing.
                 if (string.IsNullOrEmpty(AlbumId))
                 {
                     AlbumId = createAlbum(AlbumName);
