@@ -121,6 +121,7 @@ namespace Mivolix.DocumentCapture.Action
 			this.AlbumName = action.AlbumName;
 			this.ImageSize = action.ImageSize;
 			this.PageToken = action.PageToken;
+			this.Folder = action.Folder;
 		}
 
 
@@ -552,7 +553,6 @@ namespace Mivolix.DocumentCapture.Action
 					var buffer = Encoding.UTF8.GetBytes(responseString);
 					response.ContentLength64 = buffer.Length;
 					var responseOutput = response.OutputStream;
-					responseOutput.Write(buffer, 0, buffer.Length);
 					IAsyncResult responseResult = responseOutput.BeginWrite(buffer, 0, buffer.Length, new AsyncCallback(
 							(writeIar) =>
 							{
@@ -573,7 +573,8 @@ namespace Mivolix.DocumentCapture.Action
 						catch { }
 					}
 					AuthenticateEventArgs e = new AuthenticateEventArgs();
-					e.AuthResult = Authenticate(code, redirectURI, code_verifier);
+					// Only a reply that carries this sign-in's state is exchanged for a token.
+					e.AuthResult = context.Request.QueryString.Get("state") == state ? Authenticate(code, redirectURI, code_verifier) : AuthenticateResult.Failure;
 					if (AuthenticateEvent != null)
 					{
 						AuthenticateEvent(e);
@@ -782,7 +783,24 @@ namespace Mivolix.DocumentCapture.Action
 		{
 			try
 			{
-				ShowAuthentificationWebBrowser();
+				// The sign-in ends when the browser comes back to the listener, so this waits for
+				// that, or for the action to be cancelled.
+				using (ManualResetEvent signedIn = new ManualResetEvent(false))
+				{
+					AuthentificateEventHandler handler = delegate { signedIn.Set(); };
+					AuthenticateEvent += handler;
+					try
+					{
+						ShowAuthentificationWebBrowser();
+						while (!signedIn.WaitOne(500) && !isCancel_)
+						{
+						}
+					}
+					finally
+					{
+						AuthenticateEvent -= handler;
+					}
+				}
 			}
 			catch (Exception)
 			{
@@ -809,6 +827,11 @@ namespace Mivolix.DocumentCapture.Action
 					catch
 					{
 						// do nothing
+					}
+					// A sign-in that failed or was cancelled leaves no token, and nothing is sent.
+					if (string.IsNullOrEmpty(AccessToken))
+					{
+						throw new ActionException(PicasaAction.Properties.Resources.Failed());
 					}
 				}
 
@@ -868,7 +891,7 @@ namespace Mivolix.DocumentCapture.Action
 
 						if (this.ProgressChanged != null)
 						{
-							this.ProgressChanged(this, new ProgressChangedEventArgs(100 * i / files_.Count, null));
+							this.ProgressChanged(this, new ProgressChangedEventArgs(100 * (i + 1) / files_.Count, null));
 						}
 						i++;
 					}
@@ -908,6 +931,8 @@ namespace Mivolix.DocumentCapture.Action
 
 			if (!String.IsNullOrEmpty(this.AlbumName))
 			{
+				// The stored id is gone from the server, so it is found again by name.
+				this.AlbumId = string.Empty;
 				foreach (var albumInfo in albumInfoList)
 				{
 					if (albumInfo.Name == this.AlbumName)
@@ -949,7 +974,7 @@ namespace Mivolix.DocumentCapture.Action
 					if (!strResult.Equals(string.Empty))
 					{
 						JsonData jd = JsonMapper.ToObject(strResult);
-						return jd[StringTable.Get(1299739985)].ToString();
+						return jd[StringTable.Get(1299739981)].ToString();
 					}
 				}
 			}

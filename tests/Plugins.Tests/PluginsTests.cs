@@ -143,6 +143,7 @@ public class PluginsTests
             given.ImageSize = ImageSize.Size_1024;
             given.AccessToken = "at";
             given.RefreshToken = "rt";
+            given.Folder = "Scans";
             runner.SelectedAction = given;
 
             PicasaSettingControl control = Field<PicasaSettingControl>(runner, "picasaSettingControl1");
@@ -158,6 +159,7 @@ public class PluginsTests
             Assert.Equal("Trip", back.AlbumName);
             Assert.Equal(ImageSize.Size_800, back.ImageSize);
             Assert.Equal("rt", back.RefreshToken);
+            Assert.Equal("Scans", back.Folder);
         }
     }
 
