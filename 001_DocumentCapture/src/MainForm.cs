@@ -92,7 +92,7 @@ namespace DocumentCapture {
 
             this.UpdateProjects();
 
-            this.InisitalizeUIStatus();
+            this.InitializeUIStatus();
 
             ScreenManager.Create(this);
         }
@@ -161,7 +161,7 @@ namespace DocumentCapture {
             this.DeleteSelectedItem();
         }
 
-        void InisitalizeUIStatus() {
+        void InitializeUIStatus() {
             SuspendLayout();
             //ツールボタンの状態を初期化する。
             ShowActionToolbar(AppGlobalSettings.Instance.ActionToolbarVisible);
@@ -199,9 +199,9 @@ namespace DocumentCapture {
             try
             {
                 AppGlobalSettings.SaveToXmlFile();
-                if (this.defaultNameSeting != null)
+                if (this.defaultNameSetting != null)
                 {
-                    this.defaultNameSeting.Save(GetDefaultNameSettingPath());
+                    this.defaultNameSetting.Save(GetDefaultNameSettingPath());
                 }
 
             }
@@ -1463,7 +1463,7 @@ namespace DocumentCapture {
             return Path.Combine(settingFolder, "defaultSave.ini");
         }
 
-        private static string GetToolSetttingPath(Guid id) {
+        private static string GetToolSettingPath(Guid id) {
             string settingFolder = Path.Combine(SpecialPath.PhotoScanDataFolder, "settings"); ;
             Directory.CreateDirectory(settingFolder);
             return Path.Combine(settingFolder, "Tool" + id.ToString() + ".xml");
@@ -2733,7 +2733,7 @@ namespace DocumentCapture {
             using (FileNameOptionDialogForm dlg = new FileNameOptionDialogForm()) {
                 dlg.NameScheme = new FileNamingScheme(this.GetDefaultScheme());
                 if (dlg.ShowDialog(this) == DialogResult.OK) {
-                    this.defaultNameSeting = dlg.NameScheme;
+                    this.defaultNameSetting = dlg.NameScheme;
                 }
             }
         }
@@ -2767,7 +2767,7 @@ namespace DocumentCapture {
             this.viewToolStripMenuItem.Visible = (AppGlobalSettings.Instance.AppUIMode == (int)(AppUIMode.EasyUI));
         }
 
-        delegate DialogResult ShowConfirmationDelegate(IWin32Window window, IImageFilterSetting setting, IImageDatabase databse, bool isSeparator);
+        delegate DialogResult ShowConfirmationDelegate(IWin32Window window, IImageFilterSetting setting, IImageDatabase database, bool isSeparator);
 
         public DialogResult ShowConfirmation(IImageFilterSetting setting, IImageDatabase database, bool isSeparator) {
             if (this.InvokeRequired) {
@@ -3174,30 +3174,30 @@ namespace DocumentCapture {
         }
 
         private FileNamingScheme GetDefaultScheme() {
-            if (this.defaultNameSeting == null) {
-                this.defaultNameSeting = new FileNamingScheme();
+            if (this.defaultNameSetting == null) {
+                this.defaultNameSetting = new FileNamingScheme();
                 string path = MainForm.GetDefaultNameSettingPath();
                 try {
                     if (File.Exists(path)) {
-                        this.defaultNameSeting.Load(path);
+                        this.defaultNameSetting.Load(path);
                     }
                     else {
                         // Default scheme: fixed "img", the current date and time, then a 3-digit
                         // counter starting at 1. The same default is used when the file fails to
                         // load.
-                        this.defaultNameSeting.Add(new FixedStringCharacterNamingItem("img", false));
-                        this.defaultNameSeting.Add(GetDefaultDateTimeNameFormat());
-                        this.defaultNameSeting.Add(new CounterCharacterNamingItem(3, 1));
+                        this.defaultNameSetting.Add(new FixedStringCharacterNamingItem("img", false));
+                        this.defaultNameSetting.Add(GetDefaultDateTimeNameFormat());
+                        this.defaultNameSetting.Add(new CounterCharacterNamingItem(3, 1));
                     }
                 }
                 catch {
-                    this.defaultNameSeting = new FileNamingScheme();
-                    this.defaultNameSeting.Add(new FixedStringCharacterNamingItem("img", false));
-                    this.defaultNameSeting.Add(GetDefaultDateTimeNameFormat());
-                    this.defaultNameSeting.Add(new CounterCharacterNamingItem(3, 1));
+                    this.defaultNameSetting = new FileNamingScheme();
+                    this.defaultNameSetting.Add(new FixedStringCharacterNamingItem("img", false));
+                    this.defaultNameSetting.Add(GetDefaultDateTimeNameFormat());
+                    this.defaultNameSetting.Add(new CounterCharacterNamingItem(3, 1));
                 }
             }
-            return this.defaultNameSeting;
+            return this.defaultNameSetting;
         }
 
         private void editToolStripButton_Click(object sender, EventArgs e) {
@@ -3287,27 +3287,27 @@ namespace DocumentCapture {
             /// <summary>
             /// Holds the DPI of the last Create call and is null until Create runs.
             /// </summary>
-            static ScreenManager instannce = null;
+            static ScreenManager instance = null;
             public static void Create(Control control) {
-                instannce = new ScreenManager();
+                instance = new ScreenManager();
                 // The DPI comes from the control's Graphics. PngReaderFactory reads Instance, so
                 // Create has to run before any image is decoded.
                 using (Graphics g = control.CreateGraphics()) {
-                    instannce = new ScreenManager();
-                    instannce.DpiX = g.DpiX;
-                    instannce.DpiY = g.DpiY;
+                    instance = new ScreenManager();
+                    instance.DpiX = g.DpiX;
+                    instance.DpiY = g.DpiY;
                 }
             }
             public static void Create(Graphics g) {
-                instannce = new ScreenManager();
-                instannce.DpiX = g.DpiX;
-                instannce.DpiY = g.DpiY;
+                instance = new ScreenManager();
+                instance.DpiX = g.DpiX;
+                instance.DpiY = g.DpiY;
                  
             }
 
             public static ScreenManager Instance {
                 get {
-                    return instannce;
+                    return instance;
                 }
             }
 
@@ -3615,7 +3615,7 @@ namespace DocumentCapture {
         }
         #endregion
 
-        private FileNamingScheme defaultNameSeting = null;
+        private FileNamingScheme defaultNameSetting = null;
 
         internal class AutoRotateTransform : IImageTransform {
             #region IImageTransform メンバ
@@ -3630,7 +3630,7 @@ namespace DocumentCapture {
 
         }
 
-        internal class AutDeskewTransform : IImageTransform {
+        internal class AutoDeskewTransform : IImageTransform {
             #region IImageTransform メンバ
             public event EventHandler RequestMemory;
 

@@ -1,5 +1,5 @@
 // STAND-IN: this file stands for the image library's automatic rotate and deskew filter, which
-// cannot be had. Its only callers are MainForm.AutoRotateTransform and AutDeskewTransform, which
+// cannot be had. Its only callers are MainForm.AutoRotateTransform and AutoDeskewTransform, which
 // nothing creates; a real filter (text-orientation and skew detection) would outgrow them. It
 // hands back an unchanged copy of the image.
 using System.Drawing;
