@@ -378,13 +378,13 @@ namespace DocumentCapture {
             List<IImageReader> files = new List<IImageReader>();
             try {
                 using (new BusyLock(this)) {
-                    FileNamingScheme2 files2 = new FileNamingScheme2();
-                    FileEncodeManager encoder = new FileEncodeManager(files2);
+                    DisplayNameNamingScheme namingScheme = new DisplayNameNamingScheme();
+                    FileEncodeManager encoder = new FileEncodeManager(namingScheme);
                     encoder.SaveRegistryRoot = SaveRegistryRoot;
                     for (int i = 0; i < this.imageDatabase.ItemCount; i++) {
                         IImageReader reader = this.imageDatabase.CreateImageReader(i);
                         encoder.AddSourceFile(reader);
-                        files2.AddFile(reader);
+                        namingScheme.AddFile(reader);
                         files.Add(reader);
                     }
                     // The cache is purged before and after the save, and locked while it runs, so
@@ -409,8 +409,8 @@ namespace DocumentCapture {
                     return result;
                 }
             }finally {
-                // The readers are disposed even when the save throws. The encoder and files2 share
-                // these same readers.
+                // The readers are disposed even when the save throws. The encoder and namingScheme
+                // share these same readers.
                 foreach (IImageReader reader in files) {
                     reader.Dispose();
                 }
@@ -3120,7 +3120,7 @@ namespace DocumentCapture {
         /// Naming scheme used while saving that names each page from its own DisplayName instead of
         /// scheme items.
         /// </summary>
-        class FileNamingScheme2 : FileNamingScheme {
+        class DisplayNameNamingScheme : FileNamingScheme {
             int index = 0;
             readonly List<IImageReader> files = new List<IImageReader>();
             CounterCharacterNamingItem counter;
@@ -3164,7 +3164,7 @@ namespace DocumentCapture {
             /// item, which is looked up again on first use.
             /// </summary>
             public override Object Clone() {
-                FileNamingScheme2 scheme = new FileNamingScheme2();
+                DisplayNameNamingScheme scheme = new DisplayNameNamingScheme();
                 scheme.index = this.index;
                 foreach (IImageReader file in this.files) {
                     scheme.AddFile(file);
