@@ -1046,16 +1046,16 @@ namespace DocumentCapture {
                 bool hasPdfError = false;
                 string message = Properties.Resources.String_FileLoad2_Error.Replace(@"\n", Environment.NewLine);
                 string files = string.Empty;
-                int debugCount = 0;
+                int listedCount = 0;
                 foreach (string errorFile in completionResult.ErrorFiles)
                 {
-                    if(debugCount >= 10)
+                    if(listedCount >= 10)
                     {
                         break;
                     }
                     hasPdfError |= String.Compare(Path.GetExtension(errorFile), ".PDF", StringComparison.OrdinalIgnoreCase) == 0;
                     files += Environment.NewLine + Path.GetFileName(errorFile);
-                    debugCount++;
+                    listedCount++;
                 }
                 if(completionResult.ErrorFiles.Count > 10)
                 {
@@ -1670,9 +1670,9 @@ namespace DocumentCapture {
             bool exists = HasImageSelection;
 
             //※クリップボード参照は動作が重いので必要な時以外は参照しない。
-            IDataObject doo = Clipboard.GetDataObject();
+            IDataObject dataObject = Clipboard.GetDataObject();
             // The clipboard is read only when the menu opens, because reading it is slow.
-            pasteToolStripMenuItem.Enabled = doo != null && doo.GetDataPresent(typeof(ImageFileIndices))
+            pasteToolStripMenuItem.Enabled = dataObject != null && dataObject.GetDataPresent(typeof(ImageFileIndices))
                 && !this.backgroundWorker1.IsBusy;
 
             if (this.backgroundWorker1.IsBusy) {
@@ -1845,10 +1845,10 @@ namespace DocumentCapture {
         }
 
         void UpdateClipboard(Guid[] itemList) {
-            IDataObject doo = Clipboard.GetDataObject();
+            IDataObject dataObject = Clipboard.GetDataObject();
             bool found = false;
-            if (doo != null && doo.GetDataPresent(typeof(ImageFileIndices))) {
-                ImageFileIndices data0 = (ImageFileIndices)doo.GetData(typeof(ImageFileIndices));
+            if (dataObject != null && dataObject.GetDataPresent(typeof(ImageFileIndices))) {
+                ImageFileIndices data = (ImageFileIndices)dataObject.GetData(typeof(ImageFileIndices));
                 
                 this.imageDatabase.PurgeCache();
 
@@ -1856,8 +1856,8 @@ namespace DocumentCapture {
                 // The clipboard holds item Ids only, which mean something only inside this
                 // process. It is cleared when any of its Ids was just deleted, so a later paste
                 // cannot refer to a removed item.
-                if (data0.ProcessId == curProcessId) {
-                    List<Guid> files = data0.Items;
+                if (data.ProcessId == curProcessId) {
+                    List<Guid> files = data.Items;
                     foreach (Guid item in files) {
                         if (Array.FindIndex<Guid>(itemList, delegate(Guid id) {
                             return (id == item);
@@ -2053,12 +2053,12 @@ namespace DocumentCapture {
                     ShowActionToolbar(AppGlobalSettings.Instance.ActionToolbarVisible);
                     this.scanToolStrip.ResumeLayout();
 
-                    foreach (ToolStripMenuItem itemx in this.actionMenus) {
-                        Guid typeId = (Guid)itemx.Tag;
+                    foreach (ToolStripMenuItem menuItem in this.actionMenus) {
+                        Guid typeId = (Guid)menuItem.Tag;
                         ActionManager am = this.actionDataStore.GetAcionManager(typeId);
                         if (am != null)
                         {
-                            itemx.Visible = am.Enabled;
+                            menuItem.Visible = am.Enabled;
                         }
                     }
                     UpdateToolBar();
@@ -2070,28 +2070,28 @@ namespace DocumentCapture {
         {
             foreach (ToolStripButton item in this.actionButtons)
             {
-                Guid typeId0 = (Guid)item.Tag;
-                ActionManager am0 = this.actionDataStore.GetAcionManager(typeId0);
-                if (am0 != null)
+                Guid typeId = (Guid)item.Tag;
+                ActionManager am = this.actionDataStore.GetAcionManager(typeId);
+                if (am != null)
                 {
-                    item.Visible = am0.Enabled;
+                    item.Visible = am.Enabled;
                 }
             }
 
             // The dictionary is rebuilt from the current store, so options for actions no longer
             // installed are dropped while existing options keep their other fields.
             SerializableDictionary<string, ActionOption> newTypeIdList = new SerializableDictionary<string, ActionOption>();
-            foreach (ActionManager am3 in this.actionDataStore.Item)
+            foreach (ActionManager am in this.actionDataStore.Item)
             {
                 ActionOption option = new ActionOption();
-                if (AppGlobalSettings.Instance.ActionOptions.ContainsKey(am3.TypeId.ToString()))
+                if (AppGlobalSettings.Instance.ActionOptions.ContainsKey(am.TypeId.ToString()))
                 {
-                    option = AppGlobalSettings.Instance.ActionOptions[am3.TypeId.ToString()];
+                    option = AppGlobalSettings.Instance.ActionOptions[am.TypeId.ToString()];
                 }
-                option.Visible = am3.Enabled;
-                option.OrderHint = am3.OrderHint;
+                option.Visible = am.Enabled;
+                option.OrderHint = am.OrderHint;
 
-                newTypeIdList.Add(am3.TypeId.ToString(), option);
+                newTypeIdList.Add(am.TypeId.ToString(), option);
             }
             AppGlobalSettings.Instance.ActionOptions = newTypeIdList;
 
@@ -2162,15 +2162,15 @@ namespace DocumentCapture {
 
         private void CreateActionMenu(List<ActionManager> sortList)
         {
-            foreach (ActionManager am2 in sortList)
+            foreach (ActionManager am in sortList)
             {
-                string file = am2.Icon32File;
-                if (am2.IsOnetimeActionSupported && am2.Enabled)
+                string file = am.Icon32File;
+                if (am.IsOnetimeActionSupported && am.Enabled)
                 {
                     try
                     {
-                        ToolStripMenuItem item = CreateActionToolMenuItem(am2, file);
-                        item.Visible = am2.Enabled;
+                        ToolStripMenuItem item = CreateActionToolMenuItem(am, file);
+                        item.Visible = am.Enabled;
                         this.actionMenus.Add(item);
                         this.sendToolStripMenuItem.DropDownItems.Add(item);
                     }
@@ -2184,24 +2184,24 @@ namespace DocumentCapture {
         private void CreateActionButton(List<ActionManager> sortList)
         {
             this.scanToolStrip.SuspendLayout();
-            foreach (ActionManager am2 in sortList)
+            foreach (ActionManager am in sortList)
             {
-                if (am2.TypeId == Guid.Empty || !am2.IsOnetimeActionSupported)
+                if (am.TypeId == Guid.Empty || !am.IsOnetimeActionSupported)
                 {
                     continue;
                 }
-                string file = am2.Icon32File;
+                string file = am.Icon32File;
                 try
                 {
-                    if (am2.Enabled)
+                    if (am.Enabled)
                     {
-                        ToolStripItem button = CreateActionToolButton(am2, file);
+                        ToolStripItem button = CreateActionToolButton(am, file);
                         // An action whose icon cannot be read gets no button.
                         if (button == null)
                         {
                             continue;
                         }
-                        button.Visible = am2.Enabled;
+                        button.Visible = am.Enabled;
                         this.actionButtons.Add(button);
                         // Index 15 is the slot in front of the last two designer items
                         // (jobToolStripSeparator and actionToolEnd) in the 17-item scanToolStrip.
@@ -2283,8 +2283,8 @@ namespace DocumentCapture {
             fileFilter[".PNG"] = "";
 
             foreach (string file in files) {
-                string filename = Path.GetExtension(file).ToUpperInvariant();
-                if (fileFilter.ContainsKey(filename)) {
+                string extension = Path.GetExtension(file).ToUpperInvariant();
+                if (fileFilter.ContainsKey(extension)) {
                     return true;
                 }
             }
@@ -2339,12 +2339,12 @@ namespace DocumentCapture {
                     ids.Add((Guid)this.imageDatabase.GetImageProperty(item, "Id"));
                 }
                 ImageFileIndices data = new ImageFileIndices(ids.ToArray(), Process.GetCurrentProcess().Id, sourceMode);
-                DataObject doo = new DataObject();
-                doo.SetData(data);
+                DataObject dataObject = new DataObject();
+                dataObject.SetData(data);
                 if (this.GetSelectedItems().Count > 0) {
-                    doo.SetImage(new Bitmap(this.imageDatabase.GetImage(this.GetSelectedItems()[0])));
+                    dataObject.SetImage(new Bitmap(this.imageDatabase.GetImage(this.GetSelectedItems()[0])));
                 }
-                Clipboard.SetDataObject(doo);
+                Clipboard.SetDataObject(dataObject);
             }
             catch (Exception) {
                 //do nothing
@@ -2364,29 +2364,29 @@ namespace DocumentCapture {
         }
 
         void pasteToolStripMenuItem_Click(object sender, EventArgs e) {
-            IDataObject doo = Clipboard.GetDataObject();
-            if (doo == null) {
+            IDataObject dataObject = Clipboard.GetDataObject();
+            if (dataObject == null) {
                 return;
             }
-            Cursor oldC = this.Cursor;
+            Cursor oldCursor = this.Cursor;
             try {
                 this.Cursor = Cursors.WaitCursor;
-                this.DoPaste(doo);
+                this.DoPaste(dataObject);
             }
             catch (Exception) {
                 //do nothing
             }
             finally {
-                this.Cursor = oldC;
+                this.Cursor = oldCursor;
             }
             this.isDirty = true;
         }
 
 
 
-        private void DoPaste(IDataObject doo) {
-            if (doo.GetDataPresent(typeof(ImageFileIndices))) {
-                ImageFileIndices data = (ImageFileIndices)doo.GetData(typeof(ImageFileIndices));
+        private void DoPaste(IDataObject dataObject) {
+            if (dataObject.GetDataPresent(typeof(ImageFileIndices))) {
+                ImageFileIndices data = (ImageFileIndices)dataObject.GetData(typeof(ImageFileIndices));
                 this.imageDatabase.PurgeCache();
                 int currentProcessId = Process.GetCurrentProcess().Id;
 
@@ -2414,8 +2414,8 @@ namespace DocumentCapture {
                 itemIndex = selectedItemIndexes[selectedItemIndexes.Count - 1];
             }
             List<Guid> reverseList = new List<Guid>();
-            foreach (Guid file1 in files.Items) {
-                reverseList.Add(file1);
+            foreach (Guid file in files.Items) {
+                reverseList.Add(file);
             }
             // Items are moved or pasted in reverse clipboard order, each at the same anchor index.
             // This leaves them in their original order after the anchor.
@@ -2456,8 +2456,8 @@ namespace DocumentCapture {
                 itemIndex = selectedItemIndexes[selectedItemIndexes.Count - 1];
             }
             List<Guid> reverseList = new List<Guid>();
-            foreach (Guid file1 in files.Items) {
-                reverseList.Add(file1);
+            foreach (Guid file in files.Items) {
+                reverseList.Add(file);
             }
             try {
                 for (int i = reverseList.Count - 1; i >= 0; i--) {
@@ -3544,11 +3544,11 @@ namespace DocumentCapture {
                 // The decode target scales the longer side by screen DPI over image DPI, times 4.
                 // For example, a 3000-pixel side at 300 dpi on a 96-dpi screen gives 4 × 3000 × 96
                 // / 300 = 3840.
-                float ssize = (4 * pixels * ScreenManager.Instance.DpiX / reader.Dpi);
-                float totalSize = (4 * pixels * ScreenManager.Instance.DpiY / reader.Dpi);
+                float sizeForDpiX = (4 * pixels * ScreenManager.Instance.DpiX / reader.Dpi);
+                float sizeForDpiY = (4 * pixels * ScreenManager.Instance.DpiY / reader.Dpi);
                 // The requested size is at least 2048, then scaled by pow. Each retry in
                 // CreateImage halves pow, so the sizes run ×1, ×0.5, ×0.25, ×0.125 and ×0.0625.
-                int defaultSize = (int)(Math.Max(2048, Math.Max(ssize, totalSize)) * pow);
+                int defaultSize = (int)(Math.Max(2048, Math.Max(sizeForDpiX, sizeForDpiY)) * pow);
                 image.Image = reader.CreateBitmap(defaultSize);
 
                 return image;
