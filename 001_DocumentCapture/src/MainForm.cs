@@ -539,8 +539,7 @@ namespace DocumentCapture {
                 dialog.SetImageDatabase(this.imageDatabase);
                 string defaultSaveSettingPath = GetDefaultSaveSettingPath();
                 if (File.Exists(defaultSaveSettingPath)) {
-                    SaveSetting saveSetting = new SaveSetting(defaultSaveSettingPath);
-                    dialog.SaveSetting = saveSetting;
+                    dialog.SaveSetting = new SaveSetting(defaultSaveSettingPath);
                 }
                 if (!dialog.SetActionManager(this.actionDataStore, am)) {
                     return null;
@@ -1746,11 +1745,10 @@ namespace DocumentCapture {
             if (itemIndex >= 0 && itemIndex < imageDatabase.ItemCount) {
                 try {
                     Size size = imageDatabase.GetImageSize(itemIndex);
-                    string info = string.Format(CultureInfo.CurrentCulture, Properties.Resources.String_ItemInfo,
+                    pageInfoToolStripStatusLabel.Text = string.Format(CultureInfo.CurrentCulture, Properties.Resources.String_ItemInfo,
                         GetItemName(itemIndex),
                         size.Width.ToString(CultureInfo.CurrentCulture),
                         size.Height.ToString(CultureInfo.CurrentCulture));
-                    pageInfoToolStripStatusLabel.Text = info;
                 }
                 catch {
                 }
@@ -1857,8 +1855,7 @@ namespace DocumentCapture {
                 // process. It is cleared when any of its Ids was just deleted, so a later paste
                 // cannot refer to a removed item.
                 if (data.ProcessId == curProcessId) {
-                    List<Guid> files = data.Items;
-                    foreach (Guid item in files) {
+                    foreach (Guid item in data.Items) {
                         if (Array.FindIndex<Guid>(itemList, delegate(Guid id) {
                             return (id == item);
                         }) >= 0) {
@@ -3622,9 +3619,7 @@ namespace DocumentCapture {
             public event EventHandler RequestMemory;
 
             public Image DoCommand(Image img) {
-                Bitmap newImage = new TransformFilter().AutoRotateImage((Bitmap)img);
-
-                return newImage;
+                return new TransformFilter().AutoRotateImage((Bitmap)img);
             }
             #endregion
 
@@ -3635,9 +3630,7 @@ namespace DocumentCapture {
             public event EventHandler RequestMemory;
 
             public Image DoCommand(Image img) {
-                Bitmap newImage = new TransformFilter().AutoDeskewImage((Bitmap)img);
-
-                return newImage;
+                return new TransformFilter().AutoDeskewImage((Bitmap)img);
             }
             #endregion
         }
