@@ -2350,13 +2350,13 @@ namespace DocumentCapture {
 
         void copyToolStripMenuItem_Click(object sender, EventArgs e) {
             if (this.GetSelectedItems().Count > 0) {
-                this.SetClipboardData(0);
+                this.SetClipboardData(CopyOperation);
             }
         }
 
         void cutToolStripMenuItem_Click(object sender, EventArgs e) {
             if (this.GetSelectedItems().Count > 0) {
-                this.SetClipboardData(1);
+                this.SetClipboardData(CutOperation);
             }
         }
 
