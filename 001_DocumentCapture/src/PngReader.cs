@@ -120,9 +120,9 @@ namespace Mivolix.PhotoScan.IO
             int rowBytes = (this.Width * this.samples * this.bitDepth + 7) / 8;
             this.current = new byte[rowBytes + 1];
             this.previous = new byte[rowBytes + 1];
-            Stream data2 = new IdatStream(this.file);
-            ReadBytes(data2, 2);
-            this.inflate = new DeflateStream(data2, CompressionMode.Decompress);
+            Stream idat = new IdatStream(this.file);
+            ReadBytes(idat, 2);
+            this.inflate = new DeflateStream(idat, CompressionMode.Decompress);
             return true;
         }
 
