@@ -216,7 +216,7 @@ namespace DocumentCapture
 			{
 				if (Effect != null && reader != null)
 				{
-					Effect.Process(reader, imageStore.CreateWriteFactory(currentImageIndex));
+					Effect.Process(reader, imageStore.CreateWriterFactory(currentImageIndex));
 				}
 			}
 			catch (NotSupportedException)

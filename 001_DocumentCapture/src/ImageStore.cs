@@ -20,7 +20,7 @@ namespace DocumentCapture
         /// Creates a writer factory whose writers store the result of the image at index. The
         /// previous result of that image is dropped.
         /// </summary>
-        public IImageWriterFactory CreateWriteFactory(int index)
+        public IImageWriterFactory CreateWriterFactory(int index)
         {
             SetFile(index, null);
             return new StoreWriterFactory(this, index);

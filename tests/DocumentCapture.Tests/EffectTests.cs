@@ -425,7 +425,7 @@ namespace DocumentCapture.Tests
             {
                 using (ImageStore store = new ImageStore())
                 {
-                    Assert.Throws<IOException>(() => effect.Process(new DamagedPageReader(), store.CreateWriteFactory(0)));
+                    Assert.Throws<IOException>(() => effect.Process(new DamagedPageReader(), store.CreateWriterFactory(0)));
                 }
             }
 
