@@ -151,14 +151,14 @@ namespace FacebookAction
         /// </summary>
         private void DetectAccessToken(Uri url)
         {
-            string QueryString = url.ToString().ToLowerInvariant();
-            if (QueryString.Contains(StringTable.aa(2041195338)))
+            string lowerUrl = url.ToString().ToLowerInvariant();
+            if (lowerUrl.Contains(StringTable.aa(2041195338)))
             {
                 string startString = url.ToString().Substring(StringTable.aa(2041195338).Length);                
                 startString = ParseQueryString(startString)[StringTable.aa(2041195397)];
                 AccessToken = startString;
 
-                m_isLogined = true;
+                m_isLoggedIn = true;
             }  
         }
 
@@ -170,7 +170,7 @@ namespace FacebookAction
         private void wb_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
             DetectAccessToken(e.Url);
-            if (m_isLogined)
+            if (m_isLoggedIn)
             {
                 // Pumps messages for about 50 × 10 ms = 0.5 s before closing, so pending browser
                 // events are handled first.
@@ -205,6 +205,6 @@ namespace FacebookAction
         }
 
         private string m_accessToken;
-        private bool m_isLogined;
+        private bool m_isLoggedIn;
     }
 }

@@ -14,7 +14,7 @@ namespace Mivolix.Action
         /// IV bytes follow them. Reordering the two calls would change both values and old data
         /// would no longer decrypt.
         /// </summary>
-        private static void getKeyIV(string password, int keySize, out byte[] key, int keyBlockSize, out byte[] iv)
+        private static void getKeyIV(string password, int keySize, out byte[] key, int blockSize, out byte[] iv)
         {
             byte[] salt = Encoding.UTF8.GetBytes(StringTable.aa(2041195060));
 
@@ -26,7 +26,7 @@ namespace Mivolix.Action
             // Sizes are in bits; with the RijndaelManaged defaults of 256 and 128 this takes 32
             // key bytes, then 16 IV bytes.
             key = deriveBytes.GetBytes(keySize / 8);
-            iv = deriveBytes.GetBytes(keyBlockSize / 8);
+            iv = deriveBytes.GetBytes(blockSize / 8);
         }
 
         /// <summary>

@@ -196,7 +196,7 @@ namespace Mivolix.DocumentCapture.Action
         /// Returns an empty string when the token is missing, invalid or the request fails;
         /// CanLogin uses this as its check.
         /// </summary>
-        private string getLoginedUsername()
+        private string getLoggedInUserId()
         {
             string url = StringTable.aa(2041193205) + AccessToken;
             HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(url);
@@ -270,7 +270,7 @@ namespace Mivolix.DocumentCapture.Action
                         return false;
                     }
 
-                    if (String.IsNullOrEmpty(getLoginedUsername()))
+                    if (String.IsNullOrEmpty(getLoggedInUserId()))
                     {
                         return false;
                     }
@@ -281,7 +281,7 @@ namespace Mivolix.DocumentCapture.Action
             return false;
         }
 
-        public string ShowAuthentificationDialog(System.Windows.Forms.IWin32Window window)
+        public string ShowAuthenticationDialog(System.Windows.Forms.IWin32Window window)
         {
             using (AuthenticationForm form = new AuthenticationForm())
             {
