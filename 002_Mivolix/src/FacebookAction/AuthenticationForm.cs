@@ -104,8 +104,7 @@ namespace FacebookAction
         private void AuthenticationForm_Shown(object sender, EventArgs e)
         {
             wb.Show();            
-            Uri testUri = new Uri(StringTable.aa(2041195144));
-            wb.Url = testUri;
+            wb.Url = new Uri(StringTable.aa(2041195144));
         }
 
         private void wb_Navigated(object sender, WebBrowserNavigatedEventArgs e)

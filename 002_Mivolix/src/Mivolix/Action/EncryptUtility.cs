@@ -116,8 +116,7 @@ namespace Mivolix.Action
                     CryptoStream cryptoStream = new CryptoStream(msInput, decryptor, CryptoStreamMode.Read);
                     using (StreamReader sr = new StreamReader(cryptoStream, Encoding.UTF8))
                     {
-                        string result = sr.ReadToEnd();
-                        return result;
+                        return sr.ReadToEnd();
                     }
                 }
             }
@@ -155,8 +154,7 @@ namespace Mivolix.Action
                     // Reads the buffer only after the CryptoStream is disposed, because only then
                     // has the final padded block been written. ToArray still works on a closed
                     // MemoryStream.
-                    byte[] result = msCrypt.ToArray();
-                    return Convert.ToBase64String(result);
+                    return Convert.ToBase64String(msCrypt.ToArray());
                 }
             }
         }
@@ -175,8 +173,7 @@ namespace Mivolix.Action
             {
                 try
                 {
-                    string result = EncryptString(text, password);
-                    writer.WriteElementString(element, result);
+                    writer.WriteElementString(element, EncryptString(text, password));
                 }
                 catch (CryptographicException)
                 {

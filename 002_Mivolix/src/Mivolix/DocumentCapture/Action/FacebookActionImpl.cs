@@ -124,10 +124,8 @@ namespace Mivolix.DocumentCapture.Action
         {
             var builder = new StringBuilder();
 
-            string format = StringTable.aa(2041195720);
-            builder.AppendFormat(format, boundary, StringTable.aa(2041195397),Uri.EscapeUriString( AccessToken));
-            string format2 = StringTable.aa(2041195785);
-            builder.AppendFormat( format2 , boundary, StringTable.aa(2041195944) , Path.GetFileName(fileName ),StringTable.aa(2041195925));
+            builder.AppendFormat(StringTable.aa(2041195720), boundary, StringTable.aa(2041195397),Uri.EscapeUriString( AccessToken));
+            builder.AppendFormat(StringTable.aa(2041195785), boundary, StringTable.aa(2041195944) , Path.GetFileName(fileName ),StringTable.aa(2041195925));
 
             return builder.ToString();
         }
@@ -244,8 +242,7 @@ namespace Mivolix.DocumentCapture.Action
                         {                            
                             string name = (string)albums[0][i][StringTable.aa(2041193265)];
                             string albumid = (string)albums[0][i][StringTable.aa(2041193100)];
-                            AlbumInfo info = new AlbumInfo(name, albumid);
-                            results.Add(info);
+                            results.Add(new AlbumInfo(name, albumid));
                         }
                     }
                 }
