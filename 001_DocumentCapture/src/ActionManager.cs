@@ -39,7 +39,7 @@ namespace Mivolix.Action
             this.Name = doc.GetValueAsString(Section, "Name", Path.GetFileNameWithoutExtension(adiFile));
             this.IconFile = Path.Combine(adiDir, doc.GetValueAsString(Section, "IconFile", string.Empty));
             this.Icon32File = Path.Combine(adiDir, doc.GetValueAsString(Section, "Icon32File", string.Empty));
-            this.IsSaveReuired = doc.GetValueAsInt(Section, "SaveRequired", 0) != 0;
+            this.IsSaveRequired = doc.GetValueAsInt(Section, "SaveRequired", 0) != 0;
             this.DestinationSelectionToolDisabled = doc.GetValueAsInt(Section, "DestinationSelectionToolDisabled", 0) != 0;
             this.IsOnetimeActionSupported = doc.GetValueAsInt(Section, "OnetimeActionSupported", 1) != 0;
             this.Enabled = doc.GetValueAsInt(Section, "Enabled", 1) != 0;
@@ -81,7 +81,7 @@ namespace Mivolix.Action
         /// <summary>
         /// The pages are saved to files before the action runs.
         /// </summary>
-        public bool IsSaveReuired { get; private set; }
+        public bool IsSaveRequired { get; private set; }
 
         /// <summary>
         /// No transfer dialog (save settings with the action's settings panel) is shown.

@@ -45,7 +45,7 @@ namespace Mivolix.Action
         /// <summary>
         /// Null when no loaded type has the id.
         /// </summary>
-        public ActionManager GetAcionManager(Guid typeId)
+        public ActionManager GetActionManager(Guid typeId)
         {
             foreach (ActionManager am in this.managers)
             {
@@ -86,7 +86,7 @@ namespace Mivolix.Action
         /// </summary>
         public IAction CreateAction(Guid typeId, Guid uid)
         {
-            ActionManager am = GetAcionManager(typeId);
+            ActionManager am = GetActionManager(typeId);
             string file = GetActionFile(typeId, uid);
             if (am == null || !File.Exists(file))
             {
@@ -107,7 +107,7 @@ namespace Mivolix.Action
         /// </summary>
         public void Update(Guid typeId, IAction[] actions)
         {
-            ActionManager am = GetAcionManager(typeId);
+            ActionManager am = GetActionManager(typeId);
             if (am == null)
             {
                 return;

@@ -462,15 +462,15 @@ namespace DocumentCapture {
         }
 
         void DoAction(Guid typeId) {
-            ActionManager am = this.actionDataStore.GetAcionManager(typeId);
+            ActionManager am = this.actionDataStore.GetActionManager(typeId);
             if (am == null) {
                 return;
             }
             using (new BusyLock(this)) {
-                ActionManager manager = this.actionDataStore.GetAcionManager(typeId);
+                ActionManager manager = this.actionDataStore.GetActionManager(typeId);
                 // Actions that need a save and allow destination selection go through the transfer
                 // dialog. All others save locally, or pass the loaded files, and then run.
-                if (manager != null && manager.IsSaveReuired && !manager.DestinationSelectionToolDisabled) {
+                if (manager != null && manager.IsSaveRequired && !manager.DestinationSelectionToolDisabled) {
                     Guid targetActionId = GetLastSelectedActionId(typeId);
                     TransferWithTool(typeId, targetActionId);
                     mainPanel.Invalidate();
@@ -524,8 +524,8 @@ namespace DocumentCapture {
             Guid targetActionId = GetLastSelectedActionId(typeId);
             createLocalCopy = false;
 
-            ActionManager am = this.actionDataStore.GetAcionManager(typeId);
-            if (am == null || !am.IsSaveReuired || am.DestinationSelectionToolDisabled) {
+            ActionManager am = this.actionDataStore.GetActionManager(typeId);
+            if (am == null || !am.IsSaveRequired || am.DestinationSelectionToolDisabled) {
                 return null;
             }
 
@@ -581,8 +581,8 @@ namespace DocumentCapture {
         }
 
         void TransferWithTool(Guid typeId, Guid actionUid) {
-            ActionManager am = this.actionDataStore.GetAcionManager(typeId);
-            if (am != null && am.IsSaveReuired && !am.DestinationSelectionToolDisabled) {
+            ActionManager am = this.actionDataStore.GetActionManager(typeId);
+            if (am != null && am.IsSaveRequired && !am.DestinationSelectionToolDisabled) {
 
                 bool createLocalCopy = false;
                 ActionFactory factory = ShowTransferDialog(typeId, false, out createLocalCopy);
@@ -830,7 +830,7 @@ namespace DocumentCapture {
         private List<TargetFileInfo> PrepareLocalSavedFiles(ActionManager am)
         {
             List<TargetFileInfo> files = new List<TargetFileInfo>();
-            if (am.IsSaveReuired)
+            if (am.IsSaveRequired)
             {
                 if (this.ShowSaveDialog(am.GetSupportedFileFormat()) != DialogResult.OK)
                 {
@@ -2052,7 +2052,7 @@ namespace DocumentCapture {
 
                     foreach (ToolStripMenuItem menuItem in this.actionMenus) {
                         Guid typeId = (Guid)menuItem.Tag;
-                        ActionManager am = this.actionDataStore.GetAcionManager(typeId);
+                        ActionManager am = this.actionDataStore.GetActionManager(typeId);
                         if (am != null)
                         {
                             menuItem.Visible = am.Enabled;
@@ -2068,7 +2068,7 @@ namespace DocumentCapture {
             foreach (ToolStripButton item in this.actionButtons)
             {
                 Guid typeId = (Guid)item.Tag;
-                ActionManager am = this.actionDataStore.GetAcionManager(typeId);
+                ActionManager am = this.actionDataStore.GetActionManager(typeId);
                 if (am != null)
                 {
                     item.Visible = am.Enabled;

@@ -194,7 +194,7 @@ namespace DocumentCapture.Tests
                     Assert.Equal(new[] { SaveTypeId }, MenuIds(form));
                     Assert.False(Field<List<ToolStripItem>>(form, "actionButtons")[0].Enabled);
                     ActionManager save = Field<ActionStore>(form, "actionDataStore").Item.Single();
-                    Assert.True(save.IsSaveReuired && save.DestinationSelectionToolDisabled);
+                    Assert.True(save.IsSaveRequired && save.DestinationSelectionToolDisabled);
                     form.Close();
                 }
 
@@ -338,11 +338,11 @@ namespace DocumentCapture.Tests
 
             ActionStore reloaded = new ActionStore(new[] { Path.Combine(folder, "ActionTests.adi") }) { Location = folder };
             reloaded.Load();
-            ActionManager am = reloaded.GetAcionManager(TestFactory.TypeId);
+            ActionManager am = reloaded.GetActionManager(TestFactory.TypeId);
             Assert.Equal(new[] { c.Id, a.Id }, am.Actions.Select(p => p.Uid));
             Assert.Equal("a", reloaded.CreateAction(TestFactory.TypeId, a.Id).Name);
             Assert.Null(reloaded.CreateAction(TestFactory.TypeId, b.Id));
-            Assert.Throws<NotSupportedException>(() => new ActionStore(Directory.GetFiles(ActionsDir, "*.adi")).GetAcionManager(SaveTypeId).CreateSettingControl());
+            Assert.Throws<NotSupportedException>(() => new ActionStore(Directory.GetFiles(ActionsDir, "*.adi")).GetActionManager(SaveTypeId).CreateSettingControl());
         }
 
         class FailingAction : TestAction
