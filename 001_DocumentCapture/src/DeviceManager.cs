@@ -29,7 +29,7 @@ namespace DocumentCapture
         }
 
         [Conditional("DEBUG")]
-        private static void DebugConfirmPoitnerSize()
+        private static void DebugConfirmPointerSize()
         {
             if (IntPtr.Size != 4)
             {
@@ -248,7 +248,7 @@ namespace DocumentCapture
 
         // DeviceRunner.exe で デバイスの機能情報を取得
         [PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
-        private static bool EnumerateCapabiritiesWithRunner(string deviceName)
+        private static bool EnumerateCapabilitiesWithRunner(string deviceName)
         {
             int iTimeS = Environment.TickCount;
 
@@ -277,10 +277,10 @@ namespace DocumentCapture
                 return scannerCaps[deviceName];
             }
 
-            if (EnumerateCapabiritiesWithRunner(deviceName) == false)
+            if (EnumerateCapabilitiesWithRunner(deviceName) == false)
             {
                 // コマンド失敗の場合は内容を調べる
-                HasCapability(deviceName);
+                EnsureCapabilityReport(deviceName);
             }
 
             ScannerCapability cap = new ScannerCapability(SpecialPath.ScannerCapabilityFile, deviceName);
@@ -288,7 +288,7 @@ namespace DocumentCapture
             return cap;
         }
 
-        static void HasCapability(string deviceName)
+        static void EnsureCapabilityReport(string deviceName)
         {
             // failがfalseでもデバイス毎のレポートが存在するかどうかの確認
             IniDocument doc = new IniDocument();
