@@ -57,12 +57,12 @@ namespace DocumentCapture
 			foreach (EventInfo current in this.eventInfoList)
 			{
 				string key = current.Id.ToString(CultureInfo.InvariantCulture);
-				int valueAsInt = iniDocument.GetValueAsInt(DocumentCaptureEvent + driverName, key, -1);
+				int projectId = iniDocument.GetValueAsInt(DocumentCaptureEvent + driverName, key, -1);
 				// A missing key or negative value means no mapping, so GetMappedProjectId returns
 				// DefaultProjectId.
-				if (valueAsInt >= 0)
+				if (projectId >= 0)
 				{
-					this.eventMappingTable[current.Id] = valueAsInt;
+					this.eventMappingTable[current.Id] = projectId;
 				}
 			}
 		}
@@ -94,53 +94,51 @@ namespace DocumentCapture
 		private void LoadEvents(ScannerEventType eventType, EventIdTable table, int modelId)
 		{
 			this.eventInfoList.Clear();
-			int[] array = table.CreateTable();
-			if (array == null)
+			int[] eventIds = table.CreateTable();
+			if (eventIds == null)
 			{
 				throw new InvalidDataException();
 			}
 			string[] files = Directory.GetFiles(SpecialPath.EventInfoDir, "*.plg");
-			EventInfo eventInfo = null;
-			string[] array2 = files;
-			for (int i = 0; i < array2.Length; i++)
+			EventInfo templateEvent = null;
+			for (int i = 0; i < files.Length; i++)
 			{
-				string filePath = array2[i];
-				EventInfo eventInfo2 = new EventInfo(filePath, modelId);
+				string filePath = files[i];
+				EventInfo fileEvent = new EventInfo(filePath, modelId);
 				// For the default job event id the lambda ignores n, so its file matches whenever
 				// the table is non-empty, even if the table lacks that id.
-				if (Array.FindIndex<int>(array, (int n) => n == eventInfo2.Id || eventInfo2.Id == table.DefaultJobEventId) >= 0)
+				if (Array.FindIndex<int>(eventIds, (int n) => n == fileEvent.Id || fileEvent.Id == table.DefaultJobEventId) >= 0)
 				{
-					if (eventInfo2.Id == table.DefaultJobEventId)
+					if (fileEvent.Id == table.DefaultJobEventId)
 					{
-						eventInfo = eventInfo2;
+						templateEvent = fileEvent;
 					}
 					else
 					{
-						this.AddEvent(eventInfo2);
+						this.AddEvent(fileEvent);
 					}
 				}
 			}
 			if (eventType == ScannerEventType.Job)
 			{
-				if (eventInfo == null)
+				if (templateEvent == null)
 				{
 					// With no default job file, the first loaded event (in file enumeration order,
 					// before sorting) is the template; this throws if no file matched.
-					eventInfo = this.eventInfoList[0];
+					templateEvent = this.eventInfoList[0];
 				}
 				// Table ids with no matching .plg file get a clone of the template. The default
 				// job event itself is only listed if the table holds its id.
-				this.BuildJobEventInfo(eventInfo, array);
+				this.BuildJobEventInfo(templateEvent, eventIds);
 			}
 			// Ascending Id order, applied after the clones are added.
 			this.eventInfoList.Sort((EventInfo e0, EventInfo e1) => (e0.Id != e1.Id) ? ((e0.Id < e1.Id) ? -1 : 1) : 0);
 		}
 		private void BuildJobEventInfo(EventInfo templateEvent, int[] eventIdTable)
 		{
-			int[] array = eventIdTable;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < eventIdTable.Length; i++)
 			{
-				int eventId = array[i];
+				int eventId = eventIdTable[i];
 				if (this.eventInfoList.FindIndex((EventInfo ei) => ei.Id == eventId) < 0)
 				{
 					EventInfo ei = new EventInfo(templateEvent, eventId);

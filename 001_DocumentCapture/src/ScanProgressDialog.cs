@@ -23,23 +23,23 @@ namespace DocumentCapture
 
 		internal void ScanProc(ProjectManager projectManager)
 		{
-			string pvsFile = Path.GetTempFileName();
+			string settingFile = Path.GetTempFileName();
 
 			try
 			{
-				ScanSetting pvs = new ScanSetting();
-				pvs.DriverUIVisible = true;
-				pvs.Save(pvsFile);
+				ScanSetting setting = new ScanSetting();
+				setting.DriverUIVisible = true;
+				setting.Save(settingFile);
 
 				ScanResult scanResult;
 				// Parents the driver's UI to the owner if there is one, so it appears above the
 				// calling window.
 				IntPtr hWnd = Owner != null ? Owner.Handle : Handle;
-				var lst = DeviceRunner.DoScan(hWnd, projectManager.Device.DriverInfo.Name, pvsFile, false, false, false, out scanResult);
+				var pages = DeviceRunner.DoScan(hWnd, projectManager.Device.DriverInfo.Name, settingFile, false, false, false, out scanResult);
 				// Brings the dialog back to the front after the driver UI closes.
 				this.Activate();
 
-				this.resultFiles = lst;
+				this.resultFiles = pages;
 				// Closing here ends ShowDialog in StartStan, which then returns resultFiles.
 				this.DialogResult = System.Windows.Forms.DialogResult.OK;
 				this.Close();
@@ -56,9 +56,9 @@ namespace DocumentCapture
 				// The settings file is removed after every scan, whether it worked or not.
 				try
 				{
-					if (File.Exists(pvsFile))
+					if (File.Exists(settingFile))
 					{
-						File.Delete(pvsFile);
+						File.Delete(settingFile);
 					}
 				}
 				catch
