@@ -3,5 +3,5 @@ namespace DocumentCapture
     /// <summary>
     /// Saves through the encode manager using the given save settings.
     /// </summary>
-    internal delegate void FileSaveDelegate(FileEncodeManager param, SaveSetting saveSetting);
+    internal delegate void FileSaveDelegate(FileEncodeManager encoder, SaveSetting saveSetting);
 }
