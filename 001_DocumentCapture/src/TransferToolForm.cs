@@ -220,8 +220,7 @@ namespace DocumentCapture
             {
                 return;
             }
-            ActionManager am = actionManager;
-            BuildActionList(am, true);
+            BuildActionList(actionManager, true);
             settingListCombo.Enabled = (settingListCombo.Items.Count > 0);
         }
 
