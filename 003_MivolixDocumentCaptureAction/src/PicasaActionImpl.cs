@@ -35,13 +35,13 @@ namespace Mivolix.DocumentCapture.Action
 		string albumName_;
 		string albumId_;
 		string grantedScopes_;
-		string access_token_;
-		string refresh_token_;
-		string token_type_;
+		string accessToken_;
+		string refreshToken_;
+		string tokenType_;
 		string pageToken_;
-		string Folder_;
-		Guid Id_;
-		string Name_;
+		string folder_;
+		Guid id_;
+		string name_;
 
 		public string AlbumName
 		{
@@ -63,20 +63,20 @@ namespace Mivolix.DocumentCapture.Action
 
 		public string AccessToken
 		{
-			get { return access_token_; }
-			set { access_token_ = value;}
+			get { return accessToken_; }
+			set { accessToken_ = value;}
 		}
 
 		public string RefreshToken
 		{
-			get { return refresh_token_; }
-			set { refresh_token_ = value; }
+			get { return refreshToken_; }
+			set { refreshToken_ = value; }
 		}
 
 		public string TokenType
 		{
-			get { return token_type_; }
-			set { token_type_ = value; }
+			get { return tokenType_; }
+			set { tokenType_ = value; }
 		}
 
 		public string PageToken
@@ -87,8 +87,8 @@ namespace Mivolix.DocumentCapture.Action
 
 		public string Folder
 		{
-			get { return Folder_; }
-			set { Folder_ = value; }
+			get { return folder_; }
+			set { folder_ = value; }
 		}
 
 		#endregion Properity
@@ -1087,16 +1087,16 @@ namespace Mivolix.DocumentCapture.Action
 
 		public Guid Id
 		{
-			get { return this.Id_; }
+			get { return this.id_; }
 
-			set { this.Id_ = value; }
+			set { this.id_ = value; }
 		}
 
 		public String Name
 		{
-			get { return this.Name_; }
+			get { return this.name_; }
 
-			set { this.Name_ = value; }
+			set { this.name_ = value; }
 		}
 		public event ProgressChangedEventHandler ProgressChanged;
 
