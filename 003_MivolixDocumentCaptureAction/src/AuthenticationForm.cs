@@ -5,7 +5,7 @@ namespace PicasaAction
 {
     /// <summary>
     /// Sign-in dialog where the user pastes the authorization code the browser shows; OK closes it
-    /// with the code in AuthentificationCode.
+    /// with the code in AuthenticationCode.
     /// </summary>
     public class AuthenticationForm : Form
     {
@@ -71,7 +71,7 @@ namespace PicasaAction
             this.PerformLayout();
         }
 
-        public string AuthentificationCode
+        public string AuthenticationCode
         {
             get { return codeText.Text.Trim(); }
         }

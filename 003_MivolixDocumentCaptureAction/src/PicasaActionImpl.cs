@@ -501,27 +501,27 @@ namespace Mivolix.DocumentCapture.Action
 			catch { }
 			return false;
 		}
-		public string ShowAuthentificationDialog(IWin32Window window)
+		public string ShowAuthenticationDialog(IWin32Window window)
 		{
 			using (PicasaAction.AuthenticationForm dlg = new PicasaAction.AuthenticationForm())
 			{
 				if (dlg.ShowDialog(window) == System.Windows.Forms.DialogResult.OK)
 				{
-					return dlg.AuthentificationCode;
+					return dlg.AuthenticationCode;
 				}
 			}
 			return string.Empty;
 		}
 
-		public delegate void AuthentificateEventHandler(AuthenticateEventArgs e);
-		public event AuthentificateEventHandler AuthenticateEvent;
+		public delegate void AuthenticateEventHandler(AuthenticateEventArgs e);
+		public event AuthenticateEventHandler AuthenticateEvent;
 
 		public class AuthenticateEventArgs
 		{
 			public AuthenticateResult AuthResult;
 		}
 
-		public void ShowAuthentificationWebBrowser()
+		public void ShowAuthenticationWebBrowser()
 		{
 			AccessToken = string.Empty;
 			RefreshToken = string.Empty;
@@ -787,11 +787,11 @@ namespace Mivolix.DocumentCapture.Action
 				// that, or for the action to be cancelled.
 				using (ManualResetEvent signedIn = new ManualResetEvent(false))
 				{
-					AuthentificateEventHandler handler = delegate { signedIn.Set(); };
+					AuthenticateEventHandler handler = delegate { signedIn.Set(); };
 					AuthenticateEvent += handler;
 					try
 					{
-						ShowAuthentificationWebBrowser();
+						ShowAuthenticationWebBrowser();
 						while (!signedIn.WaitOne(500) && !isCancel_)
 						{
 						}

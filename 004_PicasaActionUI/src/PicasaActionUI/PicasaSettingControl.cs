@@ -91,7 +91,7 @@ namespace PicasaActionUI
             // The handler is removed again in InvokeAuthenticateEvent, so each login attempt
             // leaves at most one subscription.
             Action.AuthenticateEvent += Action_AuthenticateEvent;
-            Action.ShowAuthentificationWebBrowser();
+            Action.ShowAuthenticationWebBrowser();
             if (SettingsValueChanged != null)
                 SettingsValueChanged(this, System.EventArgs.Empty);
         }
