@@ -228,10 +228,10 @@ namespace Mivolix.DocumentCapture.Action
 				}
 
 				// 现access token是否还有效
-				if (!GetToken(AccessToken))
+				if (!IsTokenValid(AccessToken))
 				{
 					RefreshAccessToken(RefreshToken);
-					if (!GetToken(AccessToken))
+					if (!IsTokenValid(AccessToken))
 					{
 						return false;
 					}
@@ -388,7 +388,7 @@ namespace Mivolix.DocumentCapture.Action
 			return nlist;
 		}
 
-		private static bool GetToken(string access_token)
+		private static bool IsTokenValid(string access_token)
 		{
 			try
 			{
@@ -617,7 +617,7 @@ namespace Mivolix.DocumentCapture.Action
 
 						if (!drawAsBitmap)
 						{
-							ResizeImageManaully(img, nWidth, nHeight, bmpResized, fs1, fs2);
+							ResizeImageManually(img, nWidth, nHeight, bmpResized, fs1, fs2);
 						}
 					}
 				}
@@ -642,7 +642,7 @@ namespace Mivolix.DocumentCapture.Action
 			return null;
 		}
 
-		private static void ResizeImageManaully(Image img, int nWidth, int nHeight, Bitmap bmpResized, float fs1, float fs2)
+		private static void ResizeImageManually(Image img, int nWidth, int nHeight, Bitmap bmpResized, float fs1, float fs2)
 		{
 			Bitmap bmpSource = (Bitmap)img;
 
@@ -707,10 +707,10 @@ namespace Mivolix.DocumentCapture.Action
 			return false;
 		}
 
-		private static bool CheckScope(string[] strs, string[] strs2)
+		private static bool CheckScope(string[] grantedScopes, string[] requiredScopes)
 		{
 			Hashtable hashtable = new Hashtable();
-			foreach (string key in strs)
+			foreach (string key in grantedScopes)
 			{
 				if (!hashtable.ContainsKey(key))
 				{
@@ -718,7 +718,7 @@ namespace Mivolix.DocumentCapture.Action
 				}
 			}
 
-			foreach (string key in strs2)
+			foreach (string key in requiredScopes)
 			{
 				if (!hashtable.ContainsKey(key))
 				{
@@ -835,7 +835,7 @@ namespace Mivolix.DocumentCapture.Action
 					}
 				}
 
-				isExistSameAlbum();
+				FindOrCreateAlbum();
 
 				int i = 0;
 				foreach (var fileInfo in files_)
@@ -856,11 +856,11 @@ namespace Mivolix.DocumentCapture.Action
 							// コピーできない画像は通常ファイルとして扱う
 						}
 
-						if (!GetToken(AccessToken))
+						if (!IsTokenValid(AccessToken))
 						{
 							if (RefreshAccessToken(RefreshToken))
 							{
-								if (!GetToken(AccessToken))
+								if (!IsTokenValid(AccessToken))
 								{
 									throw new ActionException(PicasaAction.Properties.Resources.Failed());
 								}
@@ -914,7 +914,7 @@ namespace Mivolix.DocumentCapture.Action
 			}
 		}
 
-		private void isExistSameAlbum()
+		private void FindOrCreateAlbum()
 		{
 			AlbumInfo[] albumInfoList = this.GetAlbumList();
 
@@ -984,7 +984,7 @@ namespace Mivolix.DocumentCapture.Action
 			return (string.Empty);
 		}
 
-		private string ResizeBeforeUpload(string tempFilePath, string sourceFilePath)
+		private string ResizeBeforeUpload(string tempDir, string sourceFilePath)
 		{
 			if (this.ImageSize == ImageSize.Size_1024
 				|| this.ImageSize == ImageSize.Size_1600
@@ -996,9 +996,9 @@ namespace Mivolix.DocumentCapture.Action
 				{
 					if (this.IsNecessaryResizeBeforeUpload(bm.Size))
 					{
-						if (!Directory.Exists(tempFilePath))
+						if (!Directory.Exists(tempDir))
 						{
-							Directory.CreateDirectory(tempFilePath);
+							Directory.CreateDirectory(tempDir);
 						}
 
 
@@ -1008,22 +1008,22 @@ namespace Mivolix.DocumentCapture.Action
 						{
 							try
 							{
-								string distFileName = Path.Combine(tempFilePath, Path.GetFileName(sourceFilePath));
+								string destFileName = Path.Combine(tempDir, Path.GetFileName(sourceFilePath));
 								if (bm.RawFormat.Equals(ImageFormat.Jpeg))
 								{
 									// 保存する画像フォーマットを指定する
-									resizedBm.Save(distFileName, ImageFormat.Jpeg);
+									resizedBm.Save(destFileName, ImageFormat.Jpeg);
 								}
 								else if (bm.RawFormat.Equals(ImageFormat.Png))
 								{
-									resizedBm.Save(distFileName, ImageFormat.Png);
+									resizedBm.Save(destFileName, ImageFormat.Png);
 								}
 								else
 								{
-									resizedBm.Save(distFileName);
+									resizedBm.Save(destFileName);
 								}
 
-								sourceFilePath = distFileName;
+								sourceFilePath = destFileName;
 							}
 							catch
 							{
