@@ -475,7 +475,6 @@ namespace Mivolix.DocumentCapture.Action
 				request.Method = StringTable.Get(1299741202);
 				request.ContentType = StringTable.Get(1299740401);
 
-				string access_token = string.Empty;
 				string strContent = string.Concat(StringTable.Get(1299740487), refresh_token, StringTable.Get(1299738838));
 
 				byte[] postData = System.Text.Encoding.UTF8.GetBytes(strContent);
@@ -492,8 +491,7 @@ namespace Mivolix.DocumentCapture.Action
 					JsonData jd = JsonMapper.ToObject(streamReader.ReadToEnd());
 					TokenType = jd[StringTable.Get(1299740559)].ToString();
 
-					access_token = jd[StringTable.Get(1299740584)].ToString();
-					AccessToken = access_token;
+					AccessToken = jd[StringTable.Get(1299740584)].ToString();
 				}
 				// LOGIN OK
 				return true;
