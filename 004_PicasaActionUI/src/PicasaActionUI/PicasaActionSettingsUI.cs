@@ -38,11 +38,11 @@ namespace PicasaActionUI
         public System.Windows.Forms.Control CreateControl()
         {
             control = new PicasaSettingControl();
-            control.SettingsValueChanged += new EventHandler(picasaSetingChanged);
+            control.SettingsValueChanged += new EventHandler(picasaSettingChanged);
             return control;
         }
 
-        void picasaSetingChanged(object sender, EventArgs e)
+        void picasaSettingChanged(object sender, EventArgs e)
         {
             if (SettingValueChanged != null)
                 SettingValueChanged(this, e);

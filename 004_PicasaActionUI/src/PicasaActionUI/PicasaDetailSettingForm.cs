@@ -33,7 +33,7 @@ namespace PicasaActionUI
         /// Returns true when the text needs more than maxLen bytes in the system's default code
         /// page.
         /// </summary>
-        private static bool IsValidLengthStringInBytes(string text, int maxLen)
+        private static bool IsTooLongInBytes(string text, int maxLen)
         {
             return (System.Text.Encoding.Default.GetByteCount(text) > maxLen);
         }
@@ -64,7 +64,7 @@ namespace PicasaActionUI
         {
             // Names are limited to 30 bytes, not 30 characters. Cancelling keeps focus in the box,
             // and the text is cut to fit.
-            e.Cancel = IsValidLengthStringInBytes(nameText.Text, 30);
+            e.Cancel = IsTooLongInBytes(nameText.Text, 30);
 
             if (e.Cancel)
             {
