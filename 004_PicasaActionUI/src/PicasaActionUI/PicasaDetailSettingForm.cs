@@ -98,8 +98,7 @@ namespace PicasaActionUI
 
         private PicasaActionImpl CreateAction()
         {
-            PicasaActionImpl action = picasaSettingControl1.Action;
-            return new PicasaActionImpl(action);
+            return new PicasaActionImpl(picasaSettingControl1.Action);
             
         }
 
