@@ -14,7 +14,7 @@ namespace DocumentCapture
         public Bitmap Process(Bitmap bmp)
         {
             byte[] buf = new byte[bmp.Width * 3 + 16];
-            long[] hist = CreateHistgram(bmp, buf);
+            long[] hist = CreateHistogram(bmp, buf);
 
             
             // 3% of the pixels are clipped at each end; for example, a 100×100 image gives 300
@@ -22,10 +22,10 @@ namespace DocumentCapture
             int edgePixels = (int)(bmp.Width * bmp.Height * 0.03);
             // This finds the median luminance bucket, the first value where the running count
             // reaches half the pixels.
-            long nHalfCount = GetMidPoint(hist, bmp.Width * bmp.Height / 2);
+            long nMidPoint = GetMidPoint(hist, bmp.Width * bmp.Height / 2);
             int nMin = GetMinValue(hist, edgePixels);
             int nMax = GetMaxValue(hist, edgePixels);
-            byte[] lut = CreateLut(nHalfCount, nMin, nMax);
+            byte[] lut = CreateLut(nMidPoint, nMin, nMax);
             ApplyAutoLevelize(bmp, buf, lut);
             return bmp;
         }
@@ -33,13 +33,13 @@ namespace DocumentCapture
         public void Process(IImageReader reader, IImageWriterFactory writerFactory)
         {
             byte[] buf = new byte[reader.Width * 3 + 16];
-            long[] hist = CreateHistgram(reader, buf);
+            long[] hist = CreateHistogram(reader, buf);
 
             int edgePixels = (int)(reader.Width * reader.Height * 0.03);
-            long nHalfCount = GetMidPoint(hist, reader.Width * reader.Height / 2);
+            long nMidPoint = GetMidPoint(hist, reader.Width * reader.Height / 2);
             int nMin = GetMinValue(hist, edgePixels);
             int nMax = GetMaxValue(hist, edgePixels);
-            byte[] lut = CreateLut(nHalfCount, nMin, nMax);
+            byte[] lut = CreateLut(nMidPoint, nMin, nMax);
             using (IImageWriter writer = writerFactory.CreateFileWriter(String.Empty, reader.Width, reader.Height, PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
             {
                 // The histogram pass read the whole image, so the reader is rewound before the
@@ -96,7 +96,7 @@ namespace DocumentCapture
             }
         }
 
-        private long[] CreateHistgram(Bitmap bmp, byte[] buf)
+        private long[] CreateHistogram(Bitmap bmp, byte[] buf)
         {
             long[] ret = new long[256];
             BitmapData srcBd = null;
@@ -121,7 +121,7 @@ namespace DocumentCapture
             return ret;
         }
 
-        private long[] CreateHistgram(IImageReader reader, byte[] buf)
+        private long[] CreateHistogram(IImageReader reader, byte[] buf)
         {
             long[] ret = new long[256];
             int jMax = reader.Height;
@@ -157,7 +157,7 @@ namespace DocumentCapture
                 }
             }
             // Returns the bucket index, not a count; it is 256 if the half count is never reached.
-            return (nHalfCount = i);
+            return i;
         }
 
         private static int GetMinValue(long[] hist, int threshold)
@@ -203,28 +203,28 @@ namespace DocumentCapture
             return nMax;
         }
 
-        private static byte[] CreateLut(long nHalfCount, int nMin, int nMax)
+        private static byte[] CreateLut(long nMidPoint, int nMin, int nMax)
         {
             // Values above the median are stretched over 128–255 and values below it over 0–127.
             // Math.Max(1, …) avoids a division by zero when the range collapses.
-            double dH = 127.0 / Math.Max(1, nMax - nHalfCount);
-            double dL = 127.0 / Math.Max(1, nHalfCount - nMin);
+            double dH = 127.0 / Math.Max(1, nMax - nMidPoint);
+            double dL = 127.0 / Math.Max(1, nMidPoint - nMin);
 
             byte[] lut = new byte[256];
             for (int i = 0; i < 256; i++)
             {
-                lut[i] = EnhancePixel(nHalfCount, nMin, dH, dL, (byte) i);
+                lut[i] = EnhancePixel(nMidPoint, nMin, dH, dL, (byte) i);
             }
             return lut;
         }
 
-        private static byte EnhancePixel(long nHalfCount, int nMin, double dH, double dL, byte value)
+        private static byte EnhancePixel(long nMidPoint, int nMin, double dH, double dL, byte value)
         {
             // For example, with min 20, median 100 and dL 127/80, the value 60 maps to 63.
-            return (byte) Math.Min(255, Math.Max(0, ((value < nHalfCount) ? (value - nMin) * dL : (value - nHalfCount) * dH + 128)));
+            return (byte) Math.Min(255, Math.Max(0, ((value < nMidPoint) ? (value - nMin) * dL : (value - nMidPoint) * dH + 128)));
         }
 
-        private static void GetBWPoint(long edge, long[] histogramm, out int black, out int white)
+        private static void GetBWPoint(long edge, long[] histogram, out int black, out int white)
         {
             black = 0;
             white = 255;
@@ -233,7 +233,7 @@ namespace DocumentCapture
 
             while (dSum < edge && black < 256)
             {
-                dSum += histogramm[black];
+                dSum += histogram[black];
                 if (dSum >= edge)
                 {
                     break;
@@ -245,7 +245,7 @@ namespace DocumentCapture
 
             while (dSum < edge && white > 0)
             {
-                dSum += histogramm[white];
+                dSum += histogram[white];
                 if (dSum >= edge)
                 {
                     break;
