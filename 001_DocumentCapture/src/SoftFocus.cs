@@ -31,7 +31,7 @@ namespace DocumentCapture
         private const int Bias = 1024;     // 分母１０２４固定
 
         // ストライドの幅がこの値を超える場合はメモリを分割する
-        private const int Threashold = 24 * 1024 * 1024;
+        private const int Threshold = 24 * 1024 * 1024;
 
         private readonly Dictionary<Guid, Int32> paramDict = new Dictionary<Guid, int>();
 
@@ -46,14 +46,14 @@ namespace DocumentCapture
             int stride = (reader.Width * 3 + 3) & ~3;
             // Tile mode is chosen when the whole image, stride times height, exceeds the
             // threshold. For example 3000x3000 gives 9000 * 3000 = 27,000,000 > 25,165,824.
-            if (stride * reader.Height > Threashold)
+            if (stride * reader.Height > Threshold)
             {
                 ProcessInTileMode(reader, writerFactory);
             }
             else
             {
                 // Whole-bitmap mode keeps the full image in memory as a Bitmap plus two byte
-                // copies inside ConvoluteHorizontal.
+                // copies inside ConvoluteVertical.
                 BlurByBitmap(reader, writerFactory, stride);
             }
         }
@@ -196,8 +196,7 @@ namespace DocumentCapture
                         // numbering BitmapTileMaker uses.
                         mosaics[i] = new Bitmap(tiles[i + y / Bias * xTile]);
                     }
-                    Int32 offset = mosaics[0].Height;
-                    begin += offset;
+                    begin += mosaics[0].Height;
                     line = 0;
                 }
                 GetLineData(xTile, buf, mosaics, line);
@@ -285,9 +284,8 @@ namespace DocumentCapture
 
             // 縦方向の積和演算
             Int32 stride;
-            // The comments above each pass name the opposite direction: this call sums along
-            // columns, and the loop below sums along rows.
-            Byte[] pBmp = ConvoluteHorizontal(bmp, Wm, Rm, msk, out stride);
+            // This call sums along columns, and the loop below sums along rows.
+            Byte[] pBmp = ConvoluteVertical(bmp, Wm, Rm, msk, out stride);
             Byte[] pStatic = new Byte[bmp.Width * 3 + 16];
 
             // 横方向の積和演算        
@@ -305,38 +303,38 @@ namespace DocumentCapture
                 Marshal.Copy(data.Scan0, pStatic, 0, data.Stride);
                 for (Int32 j = 0; j < width; j++)
                 {
-                    Int32 lightbluesum = 0;
-                    Int32 darkbluesum = 0;
-                    Int32 sum = 0;
+                    Int32 blueSum = 0;
+                    Int32 greenSum = 0;
+                    Int32 redSum = 0;
 
                     for (Int32 n = 0; n < Wm; n++)
                     {
                         Int32 point = pTable[j + n];
                         // pTable already includes the Rm offset and is clamped to the image, so
                         // edge pixels are repeated rather than read outside the row.
-                        lightbluesum += intMask[n] * pBmp[point * 3 + i * stride];
-                        darkbluesum += intMask[n] * pBmp[point * 3 + 1 + i * stride];
-                        sum += intMask[n] * pBmp[point * 3 + 2 + i * stride];
+                        blueSum += intMask[n] * pBmp[point * 3 + i * stride];
+                        greenSum += intMask[n] * pBmp[point * 3 + 1 + i * stride];
+                        redSum += intMask[n] * pBmp[point * 3 + 2 + i * stride];
                     }
-                    Int32 sumlblu = lightbluesum / Bias;
-                    Int32 sumdblu = darkbluesum / Bias;
-                    Int32 red = sum / Bias;
+                    Int32 blurredBlue = blueSum / Bias;
+                    Int32 blurredGreen = greenSum / Bias;
+                    Int32 blurredRed = redSum / Bias;
 
                     Int32 blue = pStatic[j * 3];
                     Int32 green = pStatic[j * 3 + 1];
-                    Int32 red2 = pStatic[j * 3 + 2];
+                    Int32 red = pStatic[j * 3 + 2];
 
                     // This is a screen blend, a + b - a*b/256; for example a=100 and b=100 give
                     // 161, so the result only brightens.
-                    blue = blue + sumlblu - blue * sumlblu / 256;
-                    green = green + sumdblu - green * sumdblu / 256;
-                    red2 = red2 + red - red2 * red / 256;
+                    blue = blue + blurredBlue - blue * blurredBlue / 256;
+                    green = green + blurredGreen - green * blurredGreen / 256;
+                    red = red + blurredRed - red * blurredRed / 256;
 
                     // The screen blend of two 0..255 values stays within 0..510, and the table is
                     // 512 long; the upper half clamps to 255.
                     pStatic[j * 3] = limitTable[blue];
                     pStatic[j * 3 + 1] = limitTable[green];
-                    pStatic[j * 3 + 2] = limitTable[red2];
+                    pStatic[j * 3 + 2] = limitTable[red];
                 }
                 Marshal.Copy(pStatic, 0, data.Scan0, data.Stride);
                 bmp.UnlockBits(data);
@@ -344,7 +342,7 @@ namespace DocumentCapture
                 if (ProgressChanged != null)
                 {
                     // The horizontal pass fills the second half of this effect's progress share,
-                    // after the half reported by ConvoluteHorizontal.
+                    // after the half reported by ConvoluteVertical.
                     ProgressChanged(this, new ProgressChangedEventArgs(((i * (progressPercentage / 2)) / bmp.Height)
                                                                        + (progressPercentage / 2) + progressOffset, null));
                 }
@@ -374,8 +372,8 @@ namespace DocumentCapture
 
             // The mask is exp(-d²/(2σ²)) / sqrt(2πσ²); with σ=3 the centre weight is about 0.133.
             s = 2 * s * s;
-            denominator = (int)s;
-            denominator2 = Math.Sqrt((double)denominator * Math.PI);
+            denominator = s;
+            denominator2 = Math.Sqrt(denominator * Math.PI);
             for (Int32 i = 0; i < Wm; i++)
             {
                 j = (i - Rm) * (i - Rm);
@@ -410,7 +408,7 @@ namespace DocumentCapture
             return pTable;
         }
 
-        private Byte[] ConvoluteHorizontal(Bitmap bmp, Int32 Wm, Int32 Rm, Double[] msk, out Int32 stride)
+        private Byte[] ConvoluteVertical(Bitmap bmp, Int32 Wm, Int32 Rm, Double[] msk, out Int32 stride)
         {
             stride = 0; 
             
