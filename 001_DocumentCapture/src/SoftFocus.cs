@@ -25,8 +25,7 @@ namespace DocumentCapture
         private int progressPercentage = 100;
 
         /// <summary>
-        /// The same figure is used as the fixed-point denominator of the integer mask and as the
-        /// tile size in WriteTiles, so it has to stay equal to BitmapTileMaker.Divisor.
+        /// The fixed-point denominator of the integer mask.
         /// </summary>
         private const int Bias = 1024;     // 分母１０２４固定
 
@@ -116,8 +115,8 @@ namespace DocumentCapture
 
             try
             {
-                // Tiles are Bias pixels square and are blurred one by one, so the blur does not
-                // reach across tile edges.
+                // Tiles are BitmapTileMaker.Divisor pixels square and are blurred one by one, so the
+                // blur does not reach across tile edges.
                 tiles = BitmapTileMaker.CreateBitmapTile(reader, null);
 
                 Dictionary<int, String> blurredTiles = new Dictionary<int, String>();
@@ -171,7 +170,7 @@ namespace DocumentCapture
         private static void WriteTiles(IImageReader reader, Int32 stride, Dictionary<Int32, String> tiles, IImageWriter writer)
         {
             // This is the number of tile columns, rounded up; for example a width of 2500 gives 3.
-            int xTile = (reader.Width + Bias - 1) / Bias;
+            int xTile = (reader.Width + BitmapTileMaker.Divisor - 1) / BitmapTileMaker.Divisor;
             Byte[] buf = new Byte[stride];
             Int32 height = reader.Height;
 
@@ -194,7 +193,7 @@ namespace DocumentCapture
                         }
                         // Tile keys are laid out row-major as column + tileRow * xTile, the same
                         // numbering BitmapTileMaker uses.
-                        mosaics[i] = new Bitmap(tiles[i + y / Bias * xTile]);
+                        mosaics[i] = new Bitmap(tiles[i + y / BitmapTileMaker.Divisor * xTile]);
                     }
                     begin += mosaics[0].Height;
                     line = 0;
