@@ -22,11 +22,11 @@ namespace DocumentCapture
         {
             // This is the tile column count, rounded up; for example a width of 2500 gives 3, with
             // the last column 452 pixels wide.
-            Int32 width = (reader.Width + Divisor - 1) / Divisor;
+            Int32 columns = (reader.Width + Divisor - 1) / Divisor;
 
             Dictionary<Int32, String> tiles = new Dictionary<Int32, string>();
 
-            Bitmap[] mosaics = new Bitmap[width];
+            Bitmap[] mosaics = new Bitmap[columns];
 
             byte[] buf = new byte[reader.Width * 4];
             int processHeight = reader.Height;
@@ -42,20 +42,20 @@ namespace DocumentCapture
                 // bitmaps; at i = 0 nothing has been made yet, so nothing is saved.
                 if (i % Divisor == 0)
                 {
-                    for (Int32 j = 0; j < width; j++)
+                    for (Int32 j = 0; j < columns; j++)
                     {
                         if (mosaics[j] != null)
                         {
-                            Int32 index = (i - 1) / Divisor;
-                            // Keys are row-major (column + tileRow * width), the numbering
+                            Int32 tileRow = (i - 1) / Divisor;
+                            // Keys are row-major (column + tileRow * columns), the numbering
                             // SoftFocus.WriteTiles reads back.
-                            tiles[j + index * width] = ProjectUtility.GetTempFileName(".png");
-                            mosaics[j].Save(tiles[j + index * width], ImageFormat.Png);
+                            tiles[j + tileRow * columns] = ProjectUtility.GetTempFileName(".png");
+                            mosaics[j].Save(tiles[j + tileRow * columns], ImageFormat.Png);
                             mosaics[j].Dispose();
                             mosaics[j] = null;
                         }
                     }
-                    for (Int32 j = 0; j < width; j++)
+                    for (Int32 j = 0; j < columns; j++)
                     {
                         Int32 left = j * Divisor;
                         Int32 right = Math.Min(cx, Divisor * (j + 1));
@@ -63,7 +63,7 @@ namespace DocumentCapture
                     }
                 }
                 reader.ReadLine(buf);
-                for (Int32 j = 0; j < width; j++)
+                for (Int32 j = 0; j < columns; j++)
                 {
                     Int32 left = j * Divisor;
                     Int32 right = Math.Min(cx, Divisor * (j + 1));
@@ -92,13 +92,13 @@ namespace DocumentCapture
             }
             // The last tile row never meets another multiple of Divisor inside the loop, so it is
             // saved here.
-            for (Int32 i = 0; i < width; i++)
+            for (Int32 i = 0; i < columns; i++)
             {
-                Int32 index = (processHeight - 1) / Divisor;
+                Int32 tileRow = (processHeight - 1) / Divisor;
                 if (mosaics[i] != null)
                 {
-                    tiles[i + index * width] = ProjectUtility.GetTempFileName(".png");
-                    mosaics[i].Save(tiles[i + index * width], ImageFormat.Png);
+                    tiles[i + tileRow * columns] = ProjectUtility.GetTempFileName(".png");
+                    mosaics[i].Save(tiles[i + tileRow * columns], ImageFormat.Png);
                     mosaics[i].Dispose();
                     mosaics[i] = null;
                 }
