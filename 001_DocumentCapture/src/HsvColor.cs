@@ -77,17 +77,16 @@ namespace DocumentCapture {
 		// RGBに変換
 		public void ToRgb( out int red, out int green, out int blue ) {
 
-			// Here h holds brightness and v holds saturation, despite the names.
-			float h = brightness;
-			float v = saturation;
+			float v = brightness;
+			float s = saturation;
 
 			float r;
 			float g;
 			float b;
-			if( v == 0.0F ) {
-				r = h;
-				g = h;
-				b = h;
+			if( s == 0.0F ) {
+				r = v;
+				g = v;
+				b = v;
 			}
 			else {
 				// 角度
@@ -97,43 +96,43 @@ namespace DocumentCapture {
 				float angleRemain = angle - angleBase;
 
 				// 変数
-				float p = h * ( 1.0f - v );
+				float p = v * ( 1.0f - s );
 				float q;
 				if( ( angleBase % 2 ) == 0 ) {
-					q = h * ( 1.0F - ( 1.0F - angleRemain ) * v );
+					q = v * ( 1.0F - ( 1.0F - angleRemain ) * s );
 				}
 				else {
-					q = h * ( 1.0F - ( angleRemain ) * v );
+					q = v * ( 1.0F - ( angleRemain ) * s );
 				}
 
 				switch( angleBase ) {
 					case 0:
-						r = h;
+						r = v;
 						g = q;
 						b = p;
 						break;
 					case 1:
 						r = q;
-						g = h;
+						g = v;
 						b = p;
 						break;
 					case 2:
 						r = p;
-						g = h;
+						g = v;
 						b = q;
 						break;
 					case 3:
 						r = p;
 						g = q;
-						b = h;
+						b = v;
 						break;
 					case 4:
 						r = q;
 						g = p;
-						b = h;
+						b = v;
 						break;
 					case 5:
-						r = h;
+						r = v;
 						g = p;
 						b = q;
 						break;
