@@ -16,7 +16,7 @@ namespace DocumentCapture
         /// <summary>
         /// Gets or sets the brightness offset, -1 to 1.
         /// </summary>
-        public float Brighness
+        public float Brightness
         {
             get { return GetValue(0) / 100f; }
             set { SetValue(0, (int)Math.Round(value * 100)); }
@@ -36,7 +36,7 @@ namespace DocumentCapture
         /// </summary>
         public void SetParameter(float brightness, float contrast)
         {
-            Brighness = brightness;
+            Brightness = brightness;
             Contrast = contrast;
         }
     }

@@ -10,27 +10,27 @@ namespace DocumentCapture
 		{
 			InitializeComponent();
 		}
-		private void brightnessControl1_ValueChaged(object sender, EventArgs e)
+		private void brightnessControl1_ValueChanged(object sender, EventArgs e)
 		{
 			if (this.changing)
 			{
 				return;
 			}
-			if (this.ValueChaged != null)
+			if (this.ValueChanged != null)
 			{
-				this.ValueChaged(this, EventArgs.Empty);
+				this.ValueChanged(this, EventArgs.Empty);
 			}
 		}
-		public event EventHandler ValueChaged;
-		private void colorControl1_ValueChaged(object sender, EventArgs e)
+		public event EventHandler ValueChanged;
+		private void colorControl1_ValueChanged(object sender, EventArgs e)
 		{
 			if (this.changing)
 			{
 				return;
 			}
-			if (this.ValueChaged != null)
+			if (this.ValueChanged != null)
 			{
-				this.ValueChaged(this, EventArgs.Empty);
+				this.ValueChanged(this, EventArgs.Empty);
 			}
 		}
 		private void colorModeButton_Click(object sender, EventArgs e)
@@ -52,15 +52,15 @@ namespace DocumentCapture
 			// listeners get one change event after the reset instead of one per field.
 			this.changing = true;
 			this.brightnessControl1.SetParameter(0f, 0f);
-			this.brightnessControl1.Brighness = 0f;
+			this.brightnessControl1.Brightness = 0f;
 			this.brightnessControl1.Contrast = 0f;
 			this.colorControl1.Red = 0;
 			this.colorControl1.Green = 0;
 			this.colorControl1.Blue = 0;
 			this.changing = false;
-			if (this.ValueChaged != null)
+			if (this.ValueChanged != null)
 			{
-				this.ValueChaged(this, EventArgs.Empty);
+				this.ValueChanged(this, EventArgs.Empty);
 			}
 		}
 		internal void SetParameter(float brightness, float contrast, int red, int green, int blue)
@@ -71,9 +71,9 @@ namespace DocumentCapture
 			this.brightnessControl1.SetParameter(brightness, contrast);
 			this.colorControl1.SetParameter(red, green, blue);
 			this.changing = false;
-			if (this.ValueChaged != null)
+			if (this.ValueChanged != null)
 			{
-				this.ValueChaged(this, EventArgs.Empty);
+				this.ValueChanged(this, EventArgs.Empty);
 			}
 		}
 		public float Contrast
@@ -87,15 +87,15 @@ namespace DocumentCapture
 				this.brightnessControl1.Contrast = value;
 			}
 		}
-		public float Brighness
+		public float Brightness
 		{
 			get
 			{
-				return this.brightnessControl1.Brighness;
+				return this.brightnessControl1.Brightness;
 			}
 			set
 			{
-				this.brightnessControl1.Brighness = value;
+				this.brightnessControl1.Brightness = value;
 			}
 		}
 		public int Red
@@ -170,12 +170,12 @@ namespace DocumentCapture
 			this.colorControl1.Green = 0;
 			this.colorControl1.Name = "colorControl1";
 			this.colorControl1.Red = 0;
-			this.colorControl1.ValueChaged += new System.EventHandler(this.colorControl1_ValueChaged);
+			this.colorControl1.ValueChanged += new System.EventHandler(this.colorControl1_ValueChanged);
 			componentResourceManager.ApplyResources(this.brightnessControl1, "brightnessControl1");
-			this.brightnessControl1.Brighness = 0f;
+			this.brightnessControl1.Brightness = 0f;
 			this.brightnessControl1.Contrast = 0f;
 			this.brightnessControl1.Name = "brightnessControl1";
-			this.brightnessControl1.ValueChaged += new System.EventHandler(this.brightnessControl1_ValueChaged);
+			this.brightnessControl1.ValueChanged += new System.EventHandler(this.brightnessControl1_ValueChanged);
 			componentResourceManager.ApplyResources(this, "$this");
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.Controls.Add(this.resetButton);
@@ -186,7 +186,7 @@ namespace DocumentCapture
 			this.ResumeLayout(false);
 		}
 		/// <summary>
-		/// While true, child ValueChaged events are not forwarded.
+		/// While true, child ValueChanged events are not forwarded.
 		/// </summary>
 		private bool changing;
 		private IContainer components;

@@ -168,16 +168,16 @@ namespace DocumentCapture
         public EffectControl CreateControl()
         {
             ManualRetouchControl cnt = new ManualRetouchControl();
-            cnt.ValueChaged += new EventHandler(cont_ValueChaged);
+            cnt.ValueChanged += new EventHandler(cont_ValueChanged);
 
             return cnt;
         }
 
-        private void cont_ValueChaged(object sender, EventArgs e)
+        private void cont_ValueChanged(object sender, EventArgs e)
         {
             ManualRetouchControl cnt = (ManualRetouchControl)sender;
             this.Contrast = cnt.Contrast;
-            this.Brightness = cnt.Brighness;
+            this.Brightness = cnt.Brightness;
             this.Red = cnt.Red;
             this.Green = cnt.Green;
             this.Blue = cnt.Blue;
@@ -259,7 +259,7 @@ namespace DocumentCapture
                 RetouchParameterSet parameter = new RetouchParameterSet();
                 ManualRetouchControl mrCtrl = (ManualRetouchControl)control;
 
-                parameter.Brightness = mrCtrl.Brighness;
+                parameter.Brightness = mrCtrl.Brightness;
                 parameter.Contrast = mrCtrl.Contrast;
                 parameter.Blue = mrCtrl.Blue;
                 parameter.Green = mrCtrl.Green;

@@ -28,7 +28,7 @@ namespace DocumentCapture
         /// <summary>
         /// Raised 500 ms after the last change made by the user.
         /// </summary>
-        public event EventHandler ValueChaged;
+        public event EventHandler ValueChanged;
 
         protected int GetValue(int row)
         {
@@ -66,9 +66,9 @@ namespace DocumentCapture
         private void timer1_Tick(object sender, EventArgs e)
         {
             timer1.Stop();
-            if (ValueChaged != null)
+            if (ValueChanged != null)
             {
-                ValueChaged(this, EventArgs.Empty);
+                ValueChanged(this, EventArgs.Empty);
             }
         }
 

@@ -463,12 +463,12 @@ namespace DocumentCapture
         public EffectControl CreateControl()
         {
             SoftFocusControl cnt = new SoftFocusControl();
-            cnt.ValueChaged += new EventHandler(cnt_ValueChaged);
+            cnt.ValueChanged += new EventHandler(cnt_ValueChanged);
 
             return cnt;
         }
 
-        private void cnt_ValueChaged(object sender, EventArgs e)
+        private void cnt_ValueChanged(object sender, EventArgs e)
         {
             SoftFocusControl cnt = (SoftFocusControl)sender;
             this.value = cnt.Value;

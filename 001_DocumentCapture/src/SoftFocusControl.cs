@@ -66,7 +66,7 @@ namespace DocumentCapture
         /// <summary>
         /// ぼかし量の値を変更通知
         /// </summary>
-        public event EventHandler ValueChaged;
+        public event EventHandler ValueChanged;
 
         /// <summary>
         /// ぼかし量　テキスト操作
@@ -96,9 +96,9 @@ namespace DocumentCapture
             // equals the one recorded then.
             if (counterValue == blurTrackBar.Value)
             {
-                if (ValueChaged != null)
+                if (ValueChanged != null)
                 {
-                    ValueChaged(this, EventArgs.Empty);
+                    ValueChanged(this, EventArgs.Empty);
                 }
 
                 // The range is 3 to 16, so -1 never matches and the same change is not reported
