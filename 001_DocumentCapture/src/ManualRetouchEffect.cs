@@ -46,7 +46,7 @@ namespace DocumentCapture
                         HsvColor c = HsvColor.FromRgb(drow[x + 2], drow[x + 1], drow[x]);
                         // Brightness adds straight onto V, and the result is clamped to 0..1
                         // before converting back to RGB.
-                        c.Brightness = (float)Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
+                        c.Brightness = Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
 
                         c.ToRgb(out red, out green, out blue);
                         // The offset of 255 turns a channel sum from -255..509 into a table
@@ -101,7 +101,7 @@ namespace DocumentCapture
                     for (int x = 0; x < len; x += 3)
                     {
                         HsvColor c = HsvColor.FromRgb(drow[x + 2], drow[x + 1], drow[x]);
-                        c.Brightness = (float)Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
+                        c.Brightness = Math.Max(0, Math.Min(1, c.Brightness * a + b + Brightness));
                         c.ToRgb(out red, out green, out blue);
                         
                         drow[x] = limitTable[blue + Blue + 255];
