@@ -72,7 +72,7 @@ namespace DocumentCapture
 		private object lockObj = new object();
 		private int progress;
 		private DoProcessDelegate processProc;
-		private DoProcessDelegate2 processProc2;
+		private DoProcessReaderDelegate processReaderProc;
 		private int[] indices = new int[0];
 		private IImageDatabase database;
 		private IImageReader targetImageStream;
@@ -98,8 +98,8 @@ namespace DocumentCapture
 		private System.Windows.Forms.Button okButton;
 
 		private delegate Bitmap DoProcessDelegate(Bitmap bmp);
-		private delegate Bitmap DoProcessDelegate2(IImageReader reader);
-		private delegate void SetBitmap2Delegate();
+		private delegate Bitmap DoProcessReaderDelegate(IImageReader reader);
+		private delegate void SetStoredResultDelegate();
 		private delegate void SetBitmapDelegate(Bitmap bmp);
 		private delegate void SetProgressDelegate(int progressPercentage);
 
@@ -209,7 +209,7 @@ namespace DocumentCapture
 			return bmp;
 		}
 
-		private Bitmap DoProcess2(IImageReader reader)
+		private Bitmap DoProcessReader(IImageReader reader)
 		{
 			progress = 0;
 			try
@@ -231,8 +231,8 @@ namespace DocumentCapture
 				imageStore.Remove(currentImageIndex);
 			}
 			// A null result means the output has gone to imageStore through the write factory, or
-			// that processing failed and the store has none. EndCallback2 then builds the preview
-			// from the store.
+			// that processing failed and the store has none. EndReaderCallback then builds the
+			// preview from the store.
 			return null;
 		}
 
@@ -276,7 +276,7 @@ namespace DocumentCapture
 
 		#region Process
 
-		private void SetResultBitmap2()
+		private void SetResultFromStore()
 		{
 			lock (this.lockObj)
 			{
@@ -453,7 +453,7 @@ namespace DocumentCapture
 			catch
 			{
 				// The effect failed: the form is usable again, with no result for this image, and
-				// SetResultBitmap2 shows the error.
+				// SetResultFromStore shows the error.
 				processProc = null;
 				imageStore.Remove(currentImageIndex);
 				try
@@ -461,11 +461,11 @@ namespace DocumentCapture
 					this.WaitCreated();
 					if (this.InvokeRequired)
 					{
-						this.BeginInvoke(new SetBitmap2Delegate(this.SetResultBitmap2));
+						this.BeginInvoke(new SetStoredResultDelegate(this.SetResultFromStore));
 					}
 					else
 					{
-						this.SetResultBitmap2();
+						this.SetResultFromStore();
 					}
 				}
 				catch
@@ -474,12 +474,12 @@ namespace DocumentCapture
 			}
 		}
 
-		private void EndCallback2(IAsyncResult ar)
+		private void EndReaderCallback(IAsyncResult ar)
 		{
 			try
 			{
-				Bitmap bmp = processProc2.EndInvoke(ar);
-				processProc2 = null;
+				Bitmap bmp = processReaderProc.EndInvoke(ar);
+				processReaderProc = null;
 
 				// To avoid the InvalidOperationException when the form is closing.
 				this.WaitCreated();
@@ -501,12 +501,12 @@ namespace DocumentCapture
 					{
 						if (this.InvokeRequired)
 						{
-							SetBitmap2Delegate proc = this.SetResultBitmap2;
+							SetStoredResultDelegate proc = this.SetResultFromStore;
 							this.BeginInvoke(proc);
 						}
 						else
 						{
-							this.SetResultBitmap2();
+							this.SetResultFromStore();
 						}
 					}
 				}
@@ -514,7 +514,7 @@ namespace DocumentCapture
 				{
 				}
 
-				processProc2 = null;
+				processReaderProc = null;
 			}
 			catch
 			{
@@ -551,9 +551,9 @@ namespace DocumentCapture
 		{
 			lock (lockObj)
 			{
-				// Only one run at a time. Another request while processProc or processProc2 is
-				// pending is ignored.
-				if (this.beforeImage.Image != null && processProc == null && processProc2 == null)
+				// Only one run at a time. Another request while processProc or processReaderProc
+				// is pending is ignored.
+				if (this.beforeImage.Image != null && processProc == null && processReaderProc == null)
 				{
 					progressBar1.Value = 0;
 					this.progressBar1.Visible = true;
@@ -598,8 +598,8 @@ namespace DocumentCapture
 					}
 					else
 					{
-						processProc2 = this.DoProcess2;
-						processProc2.BeginInvoke(targetImageStream, EndCallback2, null);
+						processReaderProc = this.DoProcessReader;
+						processReaderProc.BeginInvoke(targetImageStream, EndReaderCallback, null);
 					}
 				}
 			}
@@ -618,7 +618,7 @@ namespace DocumentCapture
 		[Browsable(false)]
 		private bool IsBusy
 		{
-			get { return this.processProc != null || processProc2 != null; }
+			get { return this.processProc != null || processReaderProc != null; }
 		}
 		#endregion
 
