@@ -276,7 +276,7 @@ namespace DocumentCapture
         {
         }
 
-        public bool IsCompletetionRequired
+        public bool IsCompletionRequired
         {
             get { return true; }
         }

@@ -175,7 +175,7 @@ namespace DocumentCapture
         /// 明るさの調整などの色味を変更する場合はtrueに
         /// 枠の補完などは補完する必要がない場合はfalse
         /// </summary>
-        public bool IsCompletetionRequired
+        public bool IsCompletionRequired
         {
             get { return false; }
         }

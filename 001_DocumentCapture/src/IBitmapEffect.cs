@@ -22,7 +22,7 @@ namespace DocumentCapture
         EffectControl CreateControl();
         event EventHandler Update;
         event ProgressChangedEventHandler ProgressChanged;
-        bool IsCompletetionRequired { get; }
+        bool IsCompletionRequired { get; }
 
     }
 }

@@ -1161,7 +1161,7 @@ namespace DocumentCapture
 			{
 				// If no completion is required, the dialog closes through the button's
 				// DialogResult without processing the remaining images.
-				if (Effect.IsCompletetionRequired)
+				if (Effect.IsCompletionRequired)
 				{
 					Enabled = false;
 

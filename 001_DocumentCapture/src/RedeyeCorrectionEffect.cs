@@ -198,7 +198,7 @@ namespace DocumentCapture
             }
         }
 
-        public Boolean IsCompletetionRequired
+        public Boolean IsCompletionRequired
         {
             get { return true; }
         }

@@ -817,7 +817,7 @@ namespace DocumentCapture
 			}
 		}
 
-		public bool IsCompletetionRequired
+		public bool IsCompletionRequired
 		{
 			get
 			{

@@ -102,7 +102,7 @@ namespace DocumentCapture
             get { return Properties.Resources.String_Sepia; }
         }
 
-        public bool IsCompletetionRequired
+        public bool IsCompletionRequired
         {
             get { return true; }
         }

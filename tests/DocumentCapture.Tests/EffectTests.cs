@@ -389,7 +389,7 @@ namespace DocumentCapture.Tests
             public EffectControl CreateControl() { return null; }
             public event EventHandler Update { add { } remove { } }
             public event System.ComponentModel.ProgressChangedEventHandler ProgressChanged { add { } remove { } }
-            public bool IsCompletetionRequired { get { return true; } }
+            public bool IsCompletionRequired { get { return true; } }
             public void Dispose() { }
         }
 
