@@ -141,7 +141,7 @@ namespace DocumentCapture
             return croppingControl;
         }
 
-        private void cnt_ValueChaged(object sender, EventArgs e)
+        private void cnt_ValueChanged(object sender, EventArgs e)
         {
             Update(this, EventArgs.Empty);
         }

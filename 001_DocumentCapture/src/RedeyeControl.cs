@@ -13,7 +13,7 @@ namespace DocumentCapture
             this.effect = effect;
         }
 
-        public event EventHandler ValueChaged;
+        public event EventHandler ValueChanged;
 
         /// <summary>
         /// Upper limit on pixel count (width × height). 8000×6000 (48,000,000) passes, while
@@ -52,9 +52,9 @@ namespace DocumentCapture
                             if (fc.ShowDialog(this) == DialogResult.OK)
                             {
                                 effect.Params = new RedeyeRemovalParameters(fc.AutoCorrectionEnabled, fc.DrawParams);
-                                if (ValueChaged != null)
+                                if (ValueChanged != null)
                                 {
-                                    ValueChaged(this, EventArgs.Empty);
+                                    ValueChanged(this, EventArgs.Empty);
                                 }
                             }
                             infoLabel.Visible = effect.Params.EnableAutoRedeyeRemoval;

@@ -165,11 +165,11 @@ namespace DocumentCapture
         public EffectControl CreateControl()
         {
             RedeyeControl cont = new RedeyeControl(this);
-            cont.ValueChaged += new EventHandler(cont_ValueChaged);
+            cont.ValueChanged += new EventHandler(cont_ValueChanged);
             return cont;
         }
 
-        void cont_ValueChaged(object sender, EventArgs e)
+        void cont_ValueChanged(object sender, EventArgs e)
         {
             this.Update(this, EventArgs.Empty);
         }

@@ -11,7 +11,7 @@ namespace DocumentCapture
         /// <summary>
         /// Raised when another angle is checked, by the user or by <see cref="Angle"/>.
         /// </summary>
-        public event EventHandler ValueChaged;
+        public event EventHandler ValueChanged;
 
         /// <summary>
         /// Gets or sets the checked angle.
@@ -63,9 +63,9 @@ namespace DocumentCapture
         private void radio_CheckedChanged(object sender, EventArgs e)
         {
             // Only the newly checked button reports, so one change gives one notice.
-            if (((RadioButton)sender).Checked && ValueChaged != null)
+            if (((RadioButton)sender).Checked && ValueChanged != null)
             {
-                ValueChaged(this, EventArgs.Empty);
+                ValueChanged(this, EventArgs.Empty);
             }
         }
 

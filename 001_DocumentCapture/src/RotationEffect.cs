@@ -790,12 +790,12 @@ namespace DocumentCapture
 		public EffectControl CreateControl()
 		{
 			var result = new RotationControl();
-			result.ValueChaged += new EventHandler(cnt_ValueChaged);
+			result.ValueChanged += new EventHandler(cnt_ValueChanged);
 
 			return result;
 		}
 
-		void cnt_ValueChaged(object sender, EventArgs e)
+		void cnt_ValueChanged(object sender, EventArgs e)
 		{
 			RotationControl ctrl = (RotationControl)sender;
 			Angle = ctrl.Angle;
