@@ -357,13 +357,13 @@ namespace DocumentCapture {
 			float ratioH = (float)canvasSize.Height / (float)imageSize.Height;
 			ratio = Math.Min(ratio, ratioH);
 
-			int x1 = (int)Math.Round((double)(rc.X * ratio));
-			int y1 = (int)Math.Round((double)(rc.Y * ratio));
-			int x2 = (int)Math.Round((double)(rc.Right * ratio));
-			int y2 = (int)Math.Round((double)(rc.Bottom * ratio));
+			int x1 = (int)Math.Round(rc.X * ratio);
+			int y1 = (int)Math.Round(rc.Y * ratio);
+			int x2 = (int)Math.Round(rc.Right * ratio);
+			int y2 = (int)Math.Round(rc.Bottom * ratio);
 
-			int shiftX = (canvasSize.Width - (int)Math.Round((double)(imageSize.Width * ratio))) / 2;
-			int shiftY = (canvasSize.Height - (int)Math.Round((double)(imageSize.Height * ratio))) / 2;
+			int shiftX = (canvasSize.Width - (int)Math.Round(imageSize.Width * ratio)) / 2;
+			int shiftY = (canvasSize.Height - (int)Math.Round(imageSize.Height * ratio)) / 2;
 
 			return new Rectangle(x1 + shiftX, y1 + shiftY, x2 - x1, y2 - y1);
 		}

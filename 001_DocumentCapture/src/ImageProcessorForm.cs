@@ -564,7 +564,7 @@ namespace DocumentCapture
 					this.beforeImage.Invalidate();
 					if (afterImage.Image != null)
 					{
-						((IDisposable)afterImage.Image).Dispose();
+						afterImage.Image.Dispose();
 						this.afterImage.Image = null;
 					}
 					if (control != null)

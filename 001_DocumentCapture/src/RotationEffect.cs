@@ -145,7 +145,7 @@ namespace DocumentCapture
 				using (var writer = writerFactory.CreateFileWriter(string.Empty, reader.Height, reader.Width, System.Drawing.Imaging.PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
 				{
 					// 横方向のタイルの数を計算する
-					int xTile = (int)((reader.Height + 1024 - 1) / 1024);
+					int xTile = (reader.Height + 1024 - 1) / 1024;
 					Bitmap[] bitmaps = new Bitmap[xTile];
 
 					try
@@ -167,10 +167,10 @@ namespace DocumentCapture
 		void WriteCCWTile(Mivolix.Imaging.IO.IImageReader reader, Dictionary<int, string> tileInfo, Mivolix.Imaging.IO.IImageWriter writer, int xTile, Bitmap[] bitmaps)
 		{
 			// 横方向のタイルの数を計算する
-			int xTileCnt = (int)((reader.Width + 1024 - 1) / 1024);
+			int xTileCnt = (reader.Width + 1024 - 1) / 1024;
 
 			// 幅
-			int width = (int)reader.Width;
+			int width = reader.Width;
 
 			// 一行分のバッファ
 			byte[] buf = new byte[reader.Height * 4];
@@ -244,21 +244,21 @@ namespace DocumentCapture
 			bool result = false;
 
 			// メモリ上に一時作成する画像のstrideを求める
-			int stride = (int)(reader.Height * 3 + 3) & ~3;
+			int stride = (reader.Height * 3 + 3) & ~3;
 
 			if (stride * reader.Width < Threshold)
 			{
 				// 一行分のバッファ
-				byte[] buf = new byte[Math.Max((int)reader.Width, (int)reader.Height) * 4];
+				byte[] buf = new byte[Math.Max(reader.Width, reader.Height) * 4];
 
 				// メモリブロックを作成する
 				IntPtr ptr = IntPtr.Zero;
 
 				try
 				{
-					ptr = Memory.Alloc((int)(stride * reader.Width));
-					int height = (int)reader.Height;
-					int width = (int)reader.Width;
+					ptr = Memory.Alloc(stride * reader.Width);
+					int height = reader.Height;
+					int width = reader.Width;
 
 					// 画像の読み込みと書き込み
 					for (int y = 0; y < height; y++)
@@ -277,7 +277,7 @@ namespace DocumentCapture
 
 						if (ProgressChanged != null)
 						{
-							ProgressChanged(this, new ProgressChangedEventArgs((int)y * 50 / (int)height, null));
+							ProgressChanged(this, new ProgressChangedEventArgs(y * 50 / height, null));
 						}
 					}
 
@@ -295,7 +295,7 @@ namespace DocumentCapture
 
 							if (ProgressChanged != null)
 							{
-								ProgressChanged(this, new ProgressChangedEventArgs(50 + (int)y * 50 / (int)width, null));
+								ProgressChanged(this, new ProgressChangedEventArgs(50 + y * 50 / width, null));
 							}
 						}
 					}
@@ -316,21 +316,21 @@ namespace DocumentCapture
 			bool result = false;
 
 			// メモリ上に一時作成する画像のstrideを求める
-			int stride = (int)(reader.Height * 3 + 3) & ~3;
+			int stride = (reader.Height * 3 + 3) & ~3;
 
 			if (stride * reader.Width < Threshold)
 			{
 				// 一行分のバッファ
-				byte[] buf = new byte[Math.Max((int)reader.Width, (int)reader.Height) * 4];
+				byte[] buf = new byte[Math.Max(reader.Width, reader.Height) * 4];
 
 				// メモリブロックを作成する
 				IntPtr ptr = IntPtr.Zero;
 
 				try
 				{
-					ptr = Memory.Alloc((int)(stride * reader.Width));
-					int height = (int)reader.Height;
-					int width = (int)reader.Width;
+					ptr = Memory.Alloc(stride * reader.Width);
+					int height = reader.Height;
+					int width = reader.Width;
 
 					// 画像の読み込みと書き込み
 					for (int y = 0; y < height; y++)
@@ -349,7 +349,7 @@ namespace DocumentCapture
 
 						if (ProgressChanged != null)
 						{
-							ProgressChanged(this, new ProgressChangedEventArgs((int)y * 50 / (int)height, null));
+							ProgressChanged(this, new ProgressChangedEventArgs(y * 50 / height, null));
 						}
 					}
 
@@ -367,7 +367,7 @@ namespace DocumentCapture
 
 							if (ProgressChanged != null)
 							{
-								ProgressChanged(this, new ProgressChangedEventArgs(50 + (int)y * 50 / (int)width, null));
+								ProgressChanged(this, new ProgressChangedEventArgs(50 + y * 50 / width, null));
 							}
 						}
 					}
@@ -420,7 +420,7 @@ namespace DocumentCapture
 				using (var writer = writerFactory.CreateFileWriter(string.Empty, reader.Height, reader.Width, System.Drawing.Imaging.PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
 				{
 					// 横方向のタイルの数を計算する
-					int xTile = (int)((reader.Height + 1024 - 1) / 1024);
+					int xTile = (reader.Height + 1024 - 1) / 1024;
 					Bitmap[] bitmaps = new Bitmap[xTile];
 
 					try
@@ -442,10 +442,10 @@ namespace DocumentCapture
 		void WriteClockwiseTile(Mivolix.Imaging.IO.IImageReader reader, Dictionary<int, string> tileInfo, Mivolix.Imaging.IO.IImageWriter writer, int xTile, Bitmap[] bitmaps)
 		{
 			// 横方向のタイルの数を計算する
-			int xTileCnt = (int)((reader.Width + 1024 - 1) / 1024);
+			int xTileCnt = (reader.Width + 1024 - 1) / 1024;
 
 			// 幅
-			int width = (int)reader.Width;
+			int width = reader.Width;
 
 			// 一行分のバッファ
 			byte[] buf = new byte[reader.Height * 4];
@@ -496,7 +496,7 @@ namespace DocumentCapture
 
 				lineIndex++;
 
-				int percent = 50 + ((int)x * 50 / (int)width);
+				int percent = 50 + (x * 50 / width);
 				if (ProgressChanged != null)
 				{
 					ProgressChanged(this, new ProgressChangedEventArgs(percent, null));
@@ -584,8 +584,8 @@ namespace DocumentCapture
 			string fileName = ProjectUtility.GetTempFileName(".png");
 
 			bool result = false;
-			byte[] lineBuf = new byte[(int)reader.Width * 4];
-			int stride = ((int)reader.Width * 3 + 3) & (~3);
+			byte[] lineBuf = new byte[reader.Width * 4];
+			int stride = (reader.Width * 3 + 3) & (~3);
 
 			try
 			{
@@ -593,8 +593,8 @@ namespace DocumentCapture
 				using (FileStream lineStream = new FileStream(fileName, FileMode.Create))
 				{
 					// row毎に処理していく
-					int height = (int)reader.Height;
-					int width = (int)reader.Width;
+					int height = reader.Height;
+					int width = reader.Width;
 
 					for (int y = 0; y < height; y++)
 					{
@@ -627,7 +627,7 @@ namespace DocumentCapture
 						// 進捗報告
 						if (ProgressChanged != null)
 						{
-							ProgressChanged(this, new ProgressChangedEventArgs((int)y * 50 / (int)height, null));
+							ProgressChanged(this, new ProgressChangedEventArgs(y * 50 / height, null));
 						}
 					}
 
@@ -649,7 +649,7 @@ namespace DocumentCapture
 							// 進捗報告
 							if (ProgressChanged != null)
 							{
-								ProgressChanged(this, new ProgressChangedEventArgs(50 + (int)y * 50 / (int)height, null));
+								ProgressChanged(this, new ProgressChangedEventArgs(50 + y * 50 / height, null));
 							}
 						}
 					}
@@ -672,22 +672,22 @@ namespace DocumentCapture
 		bool Process180InMemory(Mivolix.Imaging.IO.IImageReader reader, IImageWriterFactory writerFactory)
 		{
 			bool result = false;
-			byte[] buf = new byte[(int)reader.Width * 4];
+			byte[] buf = new byte[reader.Width * 4];
 
 			// メモリ上に一時作成する画像のstrideを求める
-			int stride = ((int)reader.Width * 3 + 3) & (~3);
+			int stride = (reader.Width * 3 + 3) & (~3);
 
-			if (((int)stride * (int)reader.Height) < Threshold)
+			if ((stride * reader.Height) < Threshold)
 			{
 				// メモリブロックを作成する
 				IntPtr ptr = IntPtr.Zero;
 
 				try
 				{
-					ptr = Memory.Alloc((int)(stride * reader.Height));
+					ptr = Memory.Alloc(stride * reader.Height);
 
-					int height = (int)reader.Height;
-					int width = (int)reader.Width;
+					int height = reader.Height;
+					int width = reader.Width;
 
 					// 最終行から順番に読んでいくことで回転
 					for (int y = 0; y < height; y++)
@@ -722,7 +722,7 @@ namespace DocumentCapture
 						// 進捗状況を報告
 						if (ProgressChanged != null)
 						{
-							ProgressChanged(this, new ProgressChangedEventArgs((int)y * 50 / (int)height, null));
+							ProgressChanged(this, new ProgressChangedEventArgs(y * 50 / height, null));
 						}
 					}
 
@@ -742,7 +742,7 @@ namespace DocumentCapture
 							// 進捗状況を報告
 							if (ProgressChanged != null)
 							{
-								ProgressChanged(this, new ProgressChangedEventArgs(50 + (int)y * 50 / (int)height, null));
+								ProgressChanged(this, new ProgressChangedEventArgs(50 + y * 50 / height, null));
 							}
 						}
 					}
@@ -764,10 +764,10 @@ namespace DocumentCapture
 			using (Mivolix.Imaging.IO.IImageWriter writer = writerFactory.CreateFileWriter(string.Empty, reader.Width, reader.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
 			{
 				// 一行分のバッファ
-				byte[] buf = new byte[(int)reader.Width * 4];
+				byte[] buf = new byte[reader.Width * 4];
 
 				// row毎に処理していく
-				int height = (int)reader.Height;
+				int height = reader.Height;
 
 				for (int y = 0; y < height; y++)
 				{
@@ -779,7 +779,7 @@ namespace DocumentCapture
 					{
 						// A plain copy has no separate phase, so it reports from 0 to 100 in one
 						// pass.
-						ProgressChanged(this, new ProgressChangedEventArgs((int)y * 100 / (int)height, null));
+						ProgressChanged(this, new ProgressChangedEventArgs(y * 100 / height, null));
 					}
 				}
 			}
