@@ -194,21 +194,21 @@ namespace DocumentCapture
         {
             if (control != null)
             {
-                CroppingControl ebCtrl = (CroppingControl)control;
+                CroppingControl cropCtrl = (CroppingControl)control;
 
                 if (paramDict.ContainsKey(imageId))
                 {
-                    ebCtrl.AspectRatio = paramDict[imageId].AspectRatio;
-                    ebCtrl.IsPortrait = paramDict[imageId].IsPortrait;
-                    ebCtrl.CroppingRect = paramDict[imageId].CroppingRect;
-                    ebCtrl.ImageSize = paramDict[imageId].ImageSize;
+                    cropCtrl.AspectRatio = paramDict[imageId].AspectRatio;
+                    cropCtrl.IsPortrait = paramDict[imageId].IsPortrait;
+                    cropCtrl.CroppingRect = paramDict[imageId].CroppingRect;
+                    cropCtrl.ImageSize = paramDict[imageId].ImageSize;
                 }
                 else
                 {
-                    ebCtrl.CroppingRect = Rectangle.Empty;
-                    ebCtrl.AspectRatio = CroppingAspect.AspectFree;
-                    ebCtrl.IsPortrait = false;
-                    ebCtrl.ImageSize = Size.Empty;
+                    cropCtrl.CroppingRect = Rectangle.Empty;
+                    cropCtrl.AspectRatio = CroppingAspect.AspectFree;
+                    cropCtrl.IsPortrait = false;
+                    cropCtrl.ImageSize = Size.Empty;
                 }
             }
         }

@@ -996,13 +996,13 @@ namespace DocumentCapture
 			// The preview is fitted by the larger of the two ratios and centred. A 4000x3000 image
 			// in a 400x400 box gives scale 10 and a vertical margin of (400-300)/2 = 50. A click
 			// at (200, 150) then maps to (2000, 1000), clamped to the image bounds.
-			float oldScale = (float)size.Width / (float)beforeImage.ClientSize.Width;
+			float widthScale = (float)size.Width / (float)beforeImage.ClientSize.Width;
 			float scale = (float)size.Height / (float)beforeImage.ClientSize.Height;
-			scale = Math.Max(oldScale, scale);
-			int oldMarginX = (int)((beforeImage.ClientSize.Width - Math.Round(size.Width / scale)) / 2);
-			int oldMarginY = (int)((beforeImage.ClientSize.Height - Math.Round(size.Height / scale))) / 2;
-			int x = Math.Max(0, Math.Min(size.Width, (int)Math.Round((e.X - oldMarginX) * scale)));
-			int y = Math.Max(0, Math.Min(size.Height, (int)Math.Round((e.Y - oldMarginY) * scale)));
+			scale = Math.Max(widthScale, scale);
+			int marginX = (int)((beforeImage.ClientSize.Width - Math.Round(size.Width / scale)) / 2);
+			int marginY = (int)((beforeImage.ClientSize.Height - Math.Round(size.Height / scale))) / 2;
+			int x = Math.Max(0, Math.Min(size.Width, (int)Math.Round((e.X - marginX) * scale)));
+			int y = Math.Max(0, Math.Min(size.Height, (int)Math.Round((e.Y - marginY) * scale)));
 			return new MouseEventArgs(e.Button, e.Clicks, x, y, e.Delta);
 		}
 
