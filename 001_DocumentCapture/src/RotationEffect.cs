@@ -145,7 +145,7 @@ namespace DocumentCapture
 				using (var writer = writerFactory.CreateFileWriter(string.Empty, reader.Height, reader.Width, System.Drawing.Imaging.PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
 				{
 					// 横方向のタイルの数を計算する
-					int xTile = (reader.Height + 1024 - 1) / 1024;
+					int xTile = (reader.Height + BitmapTileMaker.Divisor - 1) / BitmapTileMaker.Divisor;
 					Bitmap[] bitmaps = new Bitmap[xTile];
 
 					try
@@ -167,7 +167,7 @@ namespace DocumentCapture
 		void WriteCCWTile(Mivolix.Imaging.IO.IImageReader reader, Dictionary<int, string> tileInfo, Mivolix.Imaging.IO.IImageWriter writer, int xTile, Bitmap[] bitmaps)
 		{
 			// 横方向のタイルの数を計算する
-			int xTileCnt = (reader.Width + 1024 - 1) / 1024;
+			int xTileCnt = (reader.Width + BitmapTileMaker.Divisor - 1) / BitmapTileMaker.Divisor;
 
 			// 幅
 			int width = reader.Width;
@@ -420,7 +420,7 @@ namespace DocumentCapture
 				using (var writer = writerFactory.CreateFileWriter(string.Empty, reader.Height, reader.Width, System.Drawing.Imaging.PixelFormat.Format24bppRgb, reader.HorizontalResolution, reader.VerticalResolution, reader.Palette))
 				{
 					// 横方向のタイルの数を計算する
-					int xTile = (reader.Height + 1024 - 1) / 1024;
+					int xTile = (reader.Height + BitmapTileMaker.Divisor - 1) / BitmapTileMaker.Divisor;
 					Bitmap[] bitmaps = new Bitmap[xTile];
 
 					try
@@ -442,7 +442,7 @@ namespace DocumentCapture
 		void WriteClockwiseTile(Mivolix.Imaging.IO.IImageReader reader, Dictionary<int, string> tileInfo, Mivolix.Imaging.IO.IImageWriter writer, int xTile, Bitmap[] bitmaps)
 		{
 			// 横方向のタイルの数を計算する
-			int xTileCnt = (reader.Width + 1024 - 1) / 1024;
+			int xTileCnt = (reader.Width + BitmapTileMaker.Divisor - 1) / BitmapTileMaker.Divisor;
 
 			// 幅
 			int width = reader.Width;
