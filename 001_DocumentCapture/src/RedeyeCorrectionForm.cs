@@ -107,13 +107,13 @@ namespace DocumentCapture
         {
             // The hit test uses the bounding rectangle in image pixels, not the ellipse. When
             // areas overlap, the earliest one in the list wins.
-            Point ptCanvas = CanvasToPicture(new Point(e.X, e.Y));
+            Point ptPicture = CanvasToPicture(new Point(e.X, e.Y));
             selectedIndex = -1;
             int i =0;
             foreach (RedeyeFixDrawParameter prm in drawParams)
             {
                 Rectangle rc = prm.TargetRectangle;
-                if (rc.Contains(ptCanvas))
+                if (rc.Contains(ptPicture))
                 {
                     selectedIndex = i;
                     break;
@@ -163,8 +163,8 @@ namespace DocumentCapture
             {
                 case 0: // fit to window
                     float scale = (float)this.TargetImage.Width / this.zoomPicture.ClientSize.Width;
-                    float w2h = (float)this.TargetImage.Height / this.zoomPicture.ClientSize.Height;
-                    scale = Math.Max(scale, w2h);
+                    float heightScale = (float)this.TargetImage.Height / this.zoomPicture.ClientSize.Height;
+                    scale = Math.Max(scale, heightScale);
                     int dx = (this.zoomPicture.ClientSize.Width - (int)Math.Round(this.TargetImage.Width / scale)) / 2;
                     int dy = (this.zoomPicture.ClientSize.Height - (int)Math.Round(this.TargetImage.Height / scale)) / 2;
                     pt.X = Math.Max(0, Math.Min(this.zoomPicture.ClientSize.Width, (int)Math.Round(pt.X / scale + dx)));
@@ -199,8 +199,8 @@ namespace DocumentCapture
             {
                 case 0: // fit to window
                     float scale = (float)this.TargetImage.Width / this.zoomPicture.ClientSize.Width;
-                    float w2h = (float)this.TargetImage.Height / this.zoomPicture.ClientSize.Height;
-                    scale = Math.Max(scale, w2h);
+                    float heightScale = (float)this.TargetImage.Height / this.zoomPicture.ClientSize.Height;
+                    scale = Math.Max(scale, heightScale);
                     int dx = (this.zoomPicture.ClientSize.Width - (int)Math.Round(this.TargetImage.Width / scale)) / 2;
                     int dy = (this.zoomPicture.ClientSize.Height - (int)Math.Round(this.TargetImage.Height / scale)) / 2;
                     pt.X = Math.Max(0, Math.Min(this.TargetImage.Width, (int)Math.Round((pt.X - dx) * scale)));
@@ -248,8 +248,8 @@ namespace DocumentCapture
             {
                 case 0: // fit to window
                     float scale = (float)this.TargetImage.Width / this.zoomPicture.ClientSize.Width;
-                    float w2h = (float)this.TargetImage.Height / this.zoomPicture.ClientSize.Height;
-                    scale = Math.Max(scale, w2h);
+                    float heightScale = (float)this.TargetImage.Height / this.zoomPicture.ClientSize.Height;
+                    scale = Math.Max(scale, heightScale);
                     int dx = (this.zoomPicture.ClientSize.Width - (int)Math.Round(this.TargetImage.Width / scale)) / 2;
                     int dy = (this.zoomPicture.ClientSize.Height - (int)Math.Round(this.TargetImage.Height / scale)) / 2;
                     this.ptDown.X = Math.Max(0, Math.Min(this.TargetImage.Width, (int)Math.Round((this.ptDown.X - dx) * scale)));
