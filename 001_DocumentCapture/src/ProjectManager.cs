@@ -93,9 +93,7 @@ namespace DocumentCapture
         {
             get
             {
-                string root = this.CurrentDeviceDir;
-
-                return root + Path.DirectorySeparatorChar + "AppInfo1";
+                return this.CurrentDeviceDir + Path.DirectorySeparatorChar + "AppInfo1";
             }
         }
 
@@ -118,7 +116,7 @@ namespace DocumentCapture
             this.projects.Clear();
             this.LoadCustomProjects();
 
-            this.LoadPrededinedProjects();
+            this.LoadPredefinedProjects();
             string loc = Path.Combine(this.CurrentDeviceDir, "actions");
             // If the action store fails to load, ActionDataStore may be left null or partly set
             // up, and Create still finishes.
@@ -149,7 +147,7 @@ namespace DocumentCapture
             }
         }
 
-        private void LoadPrededinedProjects()
+        private void LoadPredefinedProjects()
         {
             this.projects.Add(ProjectInfo.CreateNullProject());
             try
