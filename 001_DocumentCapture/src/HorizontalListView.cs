@@ -321,7 +321,7 @@ namespace DocumentCapture
             {
                 try
                 {
-                    DoThumbanailDragAndDrop(e);
+                    DoThumbnailDragAndDrop(e);
                 }
                 catch (Exception)
                 {
@@ -379,26 +379,26 @@ namespace DocumentCapture
             // Dragging starts only for a single selection; the payload holds global indices.
             if (SelectedIndexes.Count == 1)
             {
-                int[] cpKeyString = new int[SelectedIndexes.Count];
+                int[] dragItems = new int[SelectedIndexes.Count];
                 for (int i = 0; i < SelectedIndexes.Count; i++)
                 {
-                    cpKeyString[i] = SelectedIndexes[i];
+                    dragItems[i] = SelectedIndexes[i];
                 }
-                DoDragDrop(cpKeyString, DragDropEffects.Move);
+                DoDragDrop(dragItems, DragDropEffects.Move);
             }
         }
 
-        private void DoThumbanailDragAndDrop(DragEventArgs e)
+        private void DoThumbnailDragAndDrop(DragEventArgs e)
         {
             int[] itemOrders = (int[])e.Data.GetData(typeof(int[]));
 
             Array.Sort(itemOrders);
 
             Point pos = thumbnailView.PointToClient(new Point(e.X, e.Y));
-            ListViewItem distItem = thumbnailView.GetItemAt(pos.X, pos.Y);
+            ListViewItem destItem = thumbnailView.GetItemAt(pos.X, pos.Y);
             // Requires a drop onto an existing slot and a payload that is not empty and is smaller
             // than the slot count.
-            if (distItem != null && itemOrders.Length > 0 && itemOrders.Length < thumbnailView.Items.Count)
+            if (destItem != null && itemOrders.Length > 0 && itemOrders.Length < thumbnailView.Items.Count)
             {
                 // Ids are collected before any move, because each move shifts the indices of the
                 // items after it.
@@ -406,7 +406,7 @@ namespace DocumentCapture
                 for (int i = 0; i < itemOrders.Length; i++)
                 {
                     // Dropping onto one of the dragged items leaves the order unchanged.
-                    if (itemOrders[i] == distItem.Index + hScrollBar1.Value)
+                    if (itemOrders[i] == destItem.Index + hScrollBar1.Value)
                     {
                         return;
                     }
@@ -417,7 +417,7 @@ namespace DocumentCapture
                 //移動対象の先頭―あとで対象を探す
                 Guid targetBaseID = (Guid)ImageDb.GetImageProperty(itemOrders[0], "Id");
                 //移動先ID
-                Guid targetID = (Guid)ImageDb.GetImageProperty(distItem.Index + hScrollBar1.Value, "Id");
+                Guid targetID = (Guid)ImageDb.GetImageProperty(destItem.Index + hScrollBar1.Value, "Id");
 
                 for (int i = 0; i < itemOrders.Length; i++)
                 {

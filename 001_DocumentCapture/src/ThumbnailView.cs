@@ -91,12 +91,12 @@ namespace DocumentCapture
 		{
 			string iName = String.Empty;
 
-			ImageDatabase ImageDatabase = GetDatabase();
+			ImageDatabase imageDatabase = GetDatabase();
 			try
 			{
 				// A missing or failing DisplayName falls back to the file name without its
 				// extension. If both fail, the result is an empty string.
-				iName = (string)ImageDatabase.GetImageProperty(i, "DisplayName");
+				iName = (string)imageDatabase.GetImageProperty(i, "DisplayName");
 			}
 			catch
 			{
@@ -106,7 +106,7 @@ namespace DocumentCapture
 			{
 				if (string.IsNullOrEmpty(iName))
 				{
-					iName = System.IO.Path.GetFileNameWithoutExtension((string)ImageDatabase.GetImageProperty(i, "FileName"));
+					iName = System.IO.Path.GetFileNameWithoutExtension((string)imageDatabase.GetImageProperty(i, "FileName"));
 				}
 			}
 			catch
@@ -158,7 +158,7 @@ namespace DocumentCapture
 				}
 			}
 
-			bool senterAlign = false;
+			bool textDrawn = false;
 
 			// This is skipped while a label is being edited, so no drawn text sits under the edit
 			// box.
@@ -181,14 +181,14 @@ namespace DocumentCapture
 						// ellipsis.
 						if (e.Graphics.MeasureString(e.Item.Text, e.Item.Font, e.Bounds.Size, sf).Height / 2 + 1 > wSize.Height)
 						{
-							senterAlign = true;
+							textDrawn = true;
 							e.Graphics.DrawString(e.Item.Text, e.Item.Font, forecolor, e.Bounds, sf);
 						}
 					}
 				}
 			}
 
-			if (!senterAlign)
+			if (!textDrawn)
 			{
 				e.DrawText(TextFormatFlags.Bottom | TextFormatFlags.HorizontalCenter | TextFormatFlags.WordEllipsis);
 			}
@@ -552,11 +552,11 @@ namespace DocumentCapture
 			this.lockViewUpdate = true;
 
 			// 全てのサムネイル項目を走査して
-			for (int itemCount = 0; itemCount < this.thumbnailListView.Items.Count; itemCount++)
+			for (int index = 0; index < this.thumbnailListView.Items.Count; index++)
 			{
 				// 指定したインデックス以外のサムネイルは非選択にする
-				if (itemCount != itemIndex)
-					this.thumbnailListView.Items[itemCount].Selected = false;
+				if (index != itemIndex)
+					this.thumbnailListView.Items[index].Selected = false;
 			}
 
 			this.lockViewUpdate = false;
@@ -574,8 +574,8 @@ namespace DocumentCapture
 			// The whole pass runs under the lock, so no selection notification is raised here.
 			this.lockViewUpdate = true;
 			
-			for (int itemCount = 0; itemCount < this.thumbnailListView.Items.Count; itemCount++)
-				this.thumbnailListView.Items[itemCount].Selected = (Array.IndexOf(items, itemCount) >= 0);
+			for (int index = 0; index < this.thumbnailListView.Items.Count; index++)
+				this.thumbnailListView.Items[index].Selected = (Array.IndexOf(items, index) >= 0);
 
 			this.lockViewUpdate = false;
 		}
@@ -595,10 +595,10 @@ namespace DocumentCapture
 				int[] dragItems = new int[this.thumbnailListView.SelectedIndices.Count];
 
 				// 選択しているIndex数分走査
-				for (int itemCount = 0; itemCount < this.thumbnailListView.SelectedIndices.Count; itemCount++)
+				for (int index = 0; index < this.thumbnailListView.SelectedIndices.Count; index++)
 				{
 					// UIから選択しているインデックスを取得
-					dragItems[itemCount] = this.thumbnailListView.SelectedIndices[itemCount];
+					dragItems[index] = this.thumbnailListView.SelectedIndices[index];
 				}
 
 				DoDragDrop(dragItems, DragDropEffects.Move);
@@ -624,7 +624,7 @@ namespace DocumentCapture
 			{
 				try
 				{
-					this.DoThumbanailDragAndDrop(e);
+					this.DoThumbnailDragAndDrop(e);
 				}
 				catch (Exception)
 				{
@@ -636,7 +636,7 @@ namespace DocumentCapture
 		/// サムネイルドラッグ&ドロップの移動処理
 		/// </summary>
 		/// <param name="e">DragEventArgs</param>
-		private void DoThumbanailDragAndDrop(DragEventArgs e)
+		private void DoThumbnailDragAndDrop(DragEventArgs e)
 		{
 			//選択したインデックス番号（配列）
 			int[] selItems = (int[])e.Data.GetData(typeof(int[]));
@@ -672,7 +672,7 @@ namespace DocumentCapture
 
 				//ドラッグ元ナンバーをぶち込んでる配列のうち、
 				//0番目の項目の番号からGuidを取得する
-				Guid staticID = (Guid)database.GetImageProperty(selItems[0], "Id");
+				Guid firstDragID = (Guid)database.GetImageProperty(selItems[0], "Id");
 
 				//ドロップ先のアイテムからGuidを取得する
 				Guid dropID = (Guid)database.GetImageProperty(item.Index, "Id");
@@ -681,15 +681,15 @@ namespace DocumentCapture
 				// shifts the indices that follow it.
 				for (int i = 0; i < selItems.Length; i++)
 				{
-					int move_Source = database.FindIndex(dropID);
-					database.MoveImage(move_Source, dragID[i], false);
+					int targetIndex = database.FindIndex(dropID);
+					database.MoveImage(targetIndex, dragID[i], false);
 				}
 
 				// Names are read again from the database because the items now sit at new indices.
 				this.RefreshItemName();
 
 				//移動した項目のうち、最初に移動した項目を選択状態にする
-				this.SelectItem(database.FindIndex(staticID));
+				this.SelectItem(database.FindIndex(firstDragID));
 				thumbnailListView.Invalidate();
 			}
 		}
