@@ -410,8 +410,7 @@ namespace DocumentCapture
                     {
                         return;
                     }
-                    Guid imageID = (Guid)ImageDb.GetImageProperty(itemOrders[i], "Id");
-                    ids[i] = imageID;
+                    ids[i] = (Guid)ImageDb.GetImageProperty(itemOrders[i], "Id");
                 }
 
                 //移動対象の先頭―あとで対象を探す

@@ -31,8 +31,7 @@ namespace DocumentCapture
         /// </summary>
         private void renameText_TextChanged(object sender, EventArgs e)
         {
-            string s = this.renameText.Text; s = s.Trim();
-            this.okButton.Enabled = s.Length > 0;
+            this.okButton.Enabled = this.renameText.Text.Trim().Length > 0;
         }
     }
 }

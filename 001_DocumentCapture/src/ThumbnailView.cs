@@ -76,15 +76,14 @@ namespace DocumentCapture
 		{
 			// The ushort cast stops a negative low part from sign-extending into the high word.
 			// Example: cx 192 and cy 202 pack to 0x00CA00C0.
-			return (int)(ushort)lowPart | (int)((int)highPart << 16);
+			return (ushort)lowPart | (highPart << 16);
 		}
 
 		private void ListView_SetSpacing(ListView listview, short cx, short cy)
 		{
 			const int LVM_SETICONSPACING = 0x1035;
 
-			IntPtr LPARAM = (IntPtr)MakeLong(cx, cy);
-			SendMessage(listview.Handle, LVM_SETICONSPACING, IntPtr.Zero, LPARAM);
+			SendMessage(listview.Handle, LVM_SETICONSPACING, IntPtr.Zero, (IntPtr)MakeLong(cx, cy));
 		}
 
 		private string GetItemName(int i)
@@ -213,7 +212,7 @@ namespace DocumentCapture
 			// The frame is 176 px wide, centred on the item, with a 3 px pen.
 			Rectangle selectRect = new Rectangle((e.Bounds.Left + e.Bounds.Right) / 2 - ThumbnailItemSize / 2, e.Bounds.Top + 1, ThumbnailItemSize, e.Bounds.Height - 3);
 
-			using (Pen selectPen = new Pen(Color.FromArgb((int)255, 98, 199, 243), (float)3))
+			using (Pen selectPen = new Pen(Color.FromArgb(255, 98, 199, 243), 3))
 			{
 				e.Graphics.DrawRectangle(selectPen, selectRect);
 			}
@@ -257,9 +256,7 @@ namespace DocumentCapture
 				for (int i = 0; i < imageDatabase.ItemCount; i++)
 				{
 					// Every item points at image index 0 of the empty list.
-					ListViewItem item = new ListViewItem(GetItemName(imageDatabase, i), (int)0);
-
-					items[i] = item;
+					items[i] = new ListViewItem(GetItemName(imageDatabase, i), 0);
 				}
 				thumbnailListView.Items.AddRange(items);
 
@@ -665,9 +662,7 @@ namespace DocumentCapture
 					
 					//ドラッグ元ナンバーをぶち込んでる配列を走査しながら、Guid型の配列に
 					//ドラッグ元のIDを格納していく
-					Guid i_d = (Guid)database.GetImageProperty(selItems[i], "Id");
-					
-					dragID[i] = i_d;
+					dragID[i] = (Guid)database.GetImageProperty(selItems[i], "Id");
 				}
 
 				//ドラッグ元ナンバーをぶち込んでる配列のうち、
