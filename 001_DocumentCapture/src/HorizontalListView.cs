@@ -761,9 +761,9 @@ namespace DocumentCapture
             string newName = label;
             try
             {
-                if (label.Length > 100)
+                if (label.Length > AppConstants.MaxNameLen)
                 {
-                    newName = label.Substring(0, 100);
+                    newName = label.Substring(0, AppConstants.MaxNameLen);
                     thumbnailView.Items[e.Item].Text = newName;
                     // Cancelling stops the ListView from writing the full typed label over the
                     // slot; the truncated text set just above is shown instead. A 120-character

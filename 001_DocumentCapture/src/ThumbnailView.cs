@@ -459,9 +459,9 @@ namespace DocumentCapture
 				// Labels over 100 characters are cut to the first 100. The edit is cancelled so
 				// the list view does not apply the long text, and the cut text is set on the item
 				// directly.
-				if (label.Length > 100)
+				if (label.Length > AppConstants.MaxNameLen)
 				{
-					newLabel = label.Substring(0, 100);
+					newLabel = label.Substring(0, AppConstants.MaxNameLen);
 					thumbnailListView.Items[e.Item].Text = newLabel;
 					e.CancelEdit = true;
 				}
