@@ -20,9 +20,9 @@ namespace DocumentCapture
         private readonly List<Rectangle> itemRectangles = new List<Rectangle>();
         private Size prevSize = Size.Empty;
 
-        public FourUpPageLayout(ICanvasInfo scrollInfo)
+        public FourUpPageLayout(ICanvasInfo canvasInfo)
         {
-            this.canvasInfo = scrollInfo;
+            this.canvasInfo = canvasInfo;
             this.totalSize.Height = 16;
         }
 

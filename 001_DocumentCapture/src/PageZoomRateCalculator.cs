@@ -106,12 +106,12 @@ namespace DocumentCapture
                 screenSize.Height = (screenSize.Height - PagePresentationManager.PageCenterMargin) / 2;
             }
 
-            double screenHeiteRate = (double)screenSize.Height / (double)screenSize.Width;
-            double imageHeiteRate = (double)originalSize.Height / (double)originalSize.Width;
+            double screenHeightRate = (double)screenSize.Height / (double)screenSize.Width;
+            double imageHeightRate = (double)originalSize.Height / (double)originalSize.Width;
 
             // If the screen is relatively taller than the image, width is the limit; otherwise
             // height is.
-            if (screenHeiteRate > imageHeiteRate)
+            if (screenHeightRate > imageHeightRate)
             {
                 Int32 newHeight = originalSize.Height * screenSize.Width / originalSize.Width;
                 return new Size(screenSize.Width, newHeight);

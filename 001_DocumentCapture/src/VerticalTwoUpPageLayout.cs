@@ -61,11 +61,11 @@ namespace DocumentCapture
             get { return this.pageRanges.Count; }
         }
 
-        public void AddPageItem(Size drawSize, bool isLastPage)
+        public void AddPageItem(Size drawSize, bool isLastImage)
         {
             // A page closes on every second item (addCount 1, 3, ...) or on the last item, so a
             // final odd item gets a page of its own.
-            bool completesPage = (addCount % 2 == 1) || isLastPage;
+            bool completesPage = (addCount % 2 == 1) || isLastImage;
             this.addCount++;
             if ((this.addCount % 2) == 1)
             {
@@ -153,17 +153,17 @@ namespace DocumentCapture
                         // and Y positions are only used for width and height here.
                         int imageOffsetX = System.Math.Max(16, (this.canvasInfo.CanvasSize.Width - itemRc.Width) / 2);
 
-                        Rectangle rctemp0 = itemRectangles[pageIndex * 2];
-                        Rectangle rctemp1 = Rectangle.Empty;
+                        Rectangle upperRc = itemRectangles[pageIndex * 2];
+                        Rectangle lowerRc = Rectangle.Empty;
 
                         if (pageIndex * 2 + 1 < imageDatabase.ItemCount)
                         {
-                            rctemp1 = itemRectangles[pageIndex * 2 + 1];
+                            lowerRc = itemRectangles[pageIndex * 2 + 1];
                         }
 
                         // The pair is centred vertically in the canvas but kept at least 16 from
                         // the top; a lone final item is pinned to the top instead.
-                        int imageOffsetY = System.Math.Max((this.canvasInfo.CanvasSize.Height - rctemp1.Height - rctemp0.Height) / 2, (16));
+                        int imageOffsetY = System.Math.Max((this.canvasInfo.CanvasSize.Height - lowerRc.Height - upperRc.Height) / 2, (16));
 
                         if (pageIndex * 2 + 1 >= imageDatabase.ItemCount)
                         {
@@ -180,7 +180,7 @@ namespace DocumentCapture
                         }
                         else
                         {
-                            itemRc.Offset(-itemRc.Left + imageOffsetX - pageOffsetX, imageOffsetY - itemRc.Top + rctemp0.Height - pageOffsetY + 6);
+                            itemRc.Offset(-itemRc.Left + imageOffsetX - pageOffsetX, imageOffsetY - itemRc.Top + upperRc.Height - pageOffsetY + 6);
                         }
                         ImageRenderer.DrawImage(g, (Bitmap)image, itemRc);
                     }
