@@ -2639,9 +2639,9 @@ namespace DocumentCapture {
                 double finalZoomRate = this.pageZoomRate;
                 this.UpdatePageFitStyle(PageZoomMode.Actual_Size);
                 // ActualSizeZoom can clamp the requested rate. The combo text is rewritten only
-                // when the applied rate differs by more than 0.0001, so in-range typing is left as
-                // typed.
-                if (finalZoomRate + 0.0001 <= this.pageZoomRate || finalZoomRate - 0.0001 >= this.pageZoomRate) {
+                // when the applied rate differs by more than ZoomEpsilon, so in-range typing is left
+                // as typed.
+                if (finalZoomRate + ActualSizeZoom.ZoomEpsilon <= this.pageZoomRate || finalZoomRate - ActualSizeZoom.ZoomEpsilon >= this.pageZoomRate) {
                     this.toolStripViewRangeCombo.Text = (this.pageZoomRate * 100).ToString("F1", CultureInfo.CurrentCulture) + "%";
                 }
             }
