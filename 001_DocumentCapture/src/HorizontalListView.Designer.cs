@@ -69,7 +69,7 @@ namespace DocumentCapture
             this.thumbnailView.DrawItem += new System.Windows.Forms.DrawListViewItemEventHandler(this.thumbnailView_DrawItem);
             this.thumbnailView.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.thumbnailView_ItemDrag);
             this.thumbnailView.SelectedIndexChanged += new System.EventHandler(this.thumbnailView_SelectedIndexChanged);
-            this.thumbnailView.SizeChanged += new System.EventHandler(this.thumbanailView_SizeChanged);
+            this.thumbnailView.SizeChanged += new System.EventHandler(this.thumbnailView_SizeChanged);
             this.thumbnailView.DragDrop += new System.Windows.Forms.DragEventHandler(this.thumbnailView_DragDrop);
             this.thumbnailView.DragEnter += new System.Windows.Forms.DragEventHandler(this.thumbnailView_DragEnter);
             this.thumbnailView.KeyDown += new System.Windows.Forms.KeyEventHandler(this.thumbnailView_KeyDown);

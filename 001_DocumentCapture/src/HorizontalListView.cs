@@ -158,7 +158,7 @@ namespace DocumentCapture
             UpdateSelectionState();
         }
 
-        private void thumbanailView_SizeChanged(object sender, EventArgs e)
+        private void thumbnailView_SizeChanged(object sender, EventArgs e)
         {
             if(thumbnailView.Items.Count > 0)
             {
