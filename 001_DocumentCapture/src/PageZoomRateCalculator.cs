@@ -37,7 +37,7 @@ namespace DocumentCapture
             this.PageZoom = 1;
         }
 
-        #region IPageZoomRateCalcurator メンバ
+        #region IPageZoom メンバ
 
         public Double GetZoomRatio(ImageInfo screenInfo, ImageInfo imageInfo, PageViewStyle pageViewStyle)
         {
@@ -83,7 +83,7 @@ namespace DocumentCapture
 
         #endregion
 
-        #region IPageZoomCalcurator メンバ
+        #region IPageZoom メンバ
 
         public Size CalcDrawSize(ImageInfo screenInfo, ImageInfo imageInfo, PageViewStyle pageViewStyle)
         {
@@ -144,7 +144,7 @@ namespace DocumentCapture
 
         #endregion
 
-        #region IPageZoomCalcurator メンバ
+        #region IPageZoom メンバ
 
         public Size CalcDrawSize(ImageInfo screenInfo, ImageInfo imageInfo, PageViewStyle pageViewStyle)
         {
@@ -188,7 +188,7 @@ namespace DocumentCapture
 
         #endregion
 
-        #region IPageZoomCalcurator メンバ
+        #region IPageZoom メンバ
 
         public Size CalcDrawSize(ImageInfo screenInfo, ImageInfo imageInfo, PageViewStyle pageViewStyle)
         {
